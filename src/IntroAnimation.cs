@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// Both callbacks are empty, so this component does nothing at runtime.
+/// </summary>
+public class IntroAnimation : MonoBehaviour {
+    void Start() {
+    }
+
+    void Update() {
+    }
+}
