@@ -41,7 +41,7 @@ public static class BoxColliderExtension
     /// <summary>
     /// True when the point lies within 5 local units ahead of or behind t, regardless of x and y.
     /// </summary>
-    public static bool CheckWaypoint(Transform t, Vector3 point)
+    public static bool CheckWaypoint(this Transform t, Vector3 point)
     {
         point = t.InverseTransformPoint(point);
 

@@ -1,5 +1,5 @@
 using UnityEngine;
-public class MathExtension
+public static class MathExtension
 {
 
     public const float MetersPerSecondToMilesPerHour = 2.2369363f;
@@ -49,7 +49,7 @@ public class MathExtension
         // Zero counts as positive, so SignEqual(0, -1) is false and SignEqual(0, 5) is true.
         return f < 0 ? -1 : 1;
     }
-    public static bool SignEqual(float a, float b)
+    public static bool SignEqual(this float a, float b)
     {
         return Sign(a) == Sign(b);
     }
@@ -114,7 +114,7 @@ public class MathExtension
         return new Vector2(vector.x, vector.z);
     }
 
-    public static bool Approximately(float a, float b, float error) { return Mathf.Abs(a - b) <= error; }
+    public static bool Approximately(this float a, float b, float error) { return Mathf.Abs(a - b) <= error; }
 	
     public static bool PointInPolygon(Vector2[] verts, Vector2 test)
     {

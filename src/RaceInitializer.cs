@@ -211,7 +211,7 @@ public class RaceInitializer : MonoBehaviour {
 		player.BroadcastMessage("SetProgressPointOverride", firstWaypoint);
 
 		CarPhysics cp = player.GetComponent<CarPhysics>();
-		cp.UpdateInput(0, 0);
+		cp.UpdateInput(0, 0, false);
 		cars.Add(cp);
 
 		// Whenever racerProperties is set, each racer's aggressiveness is reset to 1, so values

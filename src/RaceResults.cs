@@ -141,7 +141,7 @@ public class RaceResults : MonoBehaviour {
         }
         else
         {
-            if (RaceInitializer.instance.opponentType == RaceInitializer.OpponentType.Rivals)
+            if (RaceInitializer.instance.opponentType == RaceInitializer.OpponentType.Car)
             {
                 if (RacePosition == 1)
                     place += "st";

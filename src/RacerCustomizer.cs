@@ -298,15 +298,15 @@ public class RacerCustomizer : MonoBehaviour
         List<int> indices = new List<int>();
         // Collects every slot that uses defaultMat so all painted panels share one generated
         // material.
-        MeshRenderer[] renderers = GetComponentsInChildren<MeshRenderer>(true);
-        for (int i = 0; i < renderers.Length; i++)
+        MeshRenderer[] allRenderers = GetComponentsInChildren<MeshRenderer>(true);
+        for (int i = 0; i < allRenderers.Length; i++)
         {
-            Material[] mats = renderers[i].sharedMaterials;
+            Material[] mats = allRenderers[i].sharedMaterials;
             for (int ii = 0; ii < mats.Length; ii++)
             {
                 if (mats[ii] == defaultMat)
                 {
-                    targetRenderers.Add(renderers[i]);
+                    targetRenderers.Add(allRenderers[i]);
                     indices.Add(ii);
                 }
             }

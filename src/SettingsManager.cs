@@ -130,7 +130,7 @@ public class SettingsManager : MonoBehaviour
             UnitText.text = metric ? "Metric" : "Imperial";
         }
 
-        PlayerController.DisplayUnits = metric ? CarPhysics.Unit.Metric : CarPhysics.Unit.Imperial;
+        PlayerController.DisplayUnits = metric ? CarPhysics.Unit.KilometersPerHour : CarPhysics.Unit.MilesPerHour;
 
         // Applies the saved quality again each time, which also saves it back to prefs.
         SetQualityLevel(PlayerPrefs.GetInt("Quality Level", 3));
@@ -148,7 +148,7 @@ public class SettingsManager : MonoBehaviour
     {
         bool b = !ArrayPrefs.GetBool("Metric", false);
         UnitText.text = b ? "Metric" : "Imperial";
-        PlayerController.DisplayUnits = b ? CarPhysics.Unit.Metric : CarPhysics.Unit.Imperial;
+        PlayerController.DisplayUnits = b ? CarPhysics.Unit.KilometersPerHour : CarPhysics.Unit.MilesPerHour;
         ArrayPrefs.SetBool("Metric", b);
         ArrayPrefs.Save();
     }

@@ -44,9 +44,15 @@ public class StatsManager : MonoBehaviour {
 	}
     public static void AddReputation(int rep)
     {
+        // Kept within 0..MaxReputation.
+        PlayerPrefs.SetInt("Reputation", Mathf.Clamp(GetReputation() + rep, 0, MaxReputation));
+        PlayerPrefs.Save();
     }
     public static void SubtractReputation(int rep)
     {
+        // Never below 0; RaceResults already caps a loss at the reputation earned within the level.
+        PlayerPrefs.SetInt("Reputation", Mathf.Clamp(GetReputation() - rep, 0, MaxReputation));
+        PlayerPrefs.Save();
     }
     public static int GetReputation()
     {

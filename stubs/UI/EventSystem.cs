@@ -1,0 +1,205 @@
+// Engine stand-in: UnityEngine.EventSystems: UIBehaviour, the EventSystem (current system, the
+// selected object, raycasts over the enabled raycasters), the event data, RaycastResult,
+// BaseRaycaster, the handler interfaces and ExecuteEvents, which calls them on a target's components.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        protected UIBehaviour() { }
+        protected virtual void Awake() { }
+        protected virtual void OnEnable() { }
+        protected virtual void OnDisable() { }
+        public virtual bool IsActive() { return isActiveAndEnabled; }
+    }
+
+    public enum MoveDirection { Left = 0, Up = 1, Right = 2, Down = 3, None = 4 }
+
+    public class BaseEventData
+    {
+        readonly EventSystem m_EventSystem;
+        public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
+        public GameObject selectedObject
+        {
+            get { return m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null; }
+            set { if (m_EventSystem != null) m_EventSystem.SetSelectedGameObject(value, this); }
+        }
+    }
+
+    public class AxisEventData : BaseEventData
+    {
+        public Vector2 moveVector { get; set; }
+        public MoveDirection moveDir { get; set; }
+        public AxisEventData(EventSystem eventSystem) : base(eventSystem) { moveVector = Vector2.zero; moveDir = MoveDirection.None; }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+
+        public Vector2 position { get; set; }
+        public Vector2 delta { get; set; }
+        public InputButton button { get; set; }
+    }
+
+    public struct RaycastResult
+    {
+        GameObject m_GameObject;
+        public BaseRaycaster module;
+        public float distance;
+        public float index;
+        public int depth;
+        public int sortingOrder;
+        public Vector3 worldPosition;
+        public Vector3 worldNormal;
+        public Vector2 screenPosition;
+
+        public GameObject gameObject { get { return m_GameObject; } set { m_GameObject = value; } }
+    }
+
+    public abstract class BaseRaycaster : UIBehaviour
+    {
+        internal static readonly List<BaseRaycaster> s_Raycasters = new List<BaseRaycaster>();
+
+        public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
+        public abstract Camera eventCamera { get; }
+        public virtual int sortOrderPriority { get { return int.MinValue; } }
+        protected override void OnEnable() { base.OnEnable(); if (!s_Raycasters.Contains(this)) s_Raycasters.Add(this); }
+        protected override void OnDisable() { s_Raycasters.Remove(this); base.OnDisable(); }
+    }
+
+    public class EventSystem : UIBehaviour
+    {
+        static readonly List<EventSystem> s_Systems = new List<EventSystem>();
+
+        [SerializeField] GameObject m_FirstSelected;
+        [SerializeField] bool m_sendNavigationEvents = true;
+        [NonSerialized] GameObject m_CurrentSelected;
+        [NonSerialized] bool m_SelectionGuard;
+
+        protected EventSystem() { }
+
+        /// <summary>The first enabled event system; a setter puts the given one first.</summary>
+        public static EventSystem current
+        {
+            get { s_Systems.RemoveAll(s => s == null); return s_Systems.Count > 0 ? s_Systems[0] : null; }
+            set
+            {
+                int i = s_Systems.IndexOf(value);
+                if (i > 0) s_Systems.RemoveAt(i);
+                if (i != 0 && value != null) s_Systems.Insert(0, value);
+            }
+        }
+
+        public GameObject firstSelectedGameObject { get { return m_FirstSelected; } set { m_FirstSelected = value; } }
+        public bool sendNavigationEvents { get { return m_sendNavigationEvents; } set { m_sendNavigationEvents = value; } }
+        public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
+        public bool alreadySelecting { get { return m_SelectionGuard; } }
+
+        public void SetSelectedGameObject(GameObject selected) { SetSelectedGameObject(selected, new BaseEventData(this)); }
+        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
+        {
+            if (m_SelectionGuard) { Debug.LogError("Attempting to select " + selected + "while already selecting an object."); return; }
+            m_SelectionGuard = true;
+            if (selected != m_CurrentSelected)
+            {
+                ExecuteEvents.Execute(m_CurrentSelected, pointer, ExecuteEvents.deselectHandler);
+                m_CurrentSelected = selected;
+                ExecuteEvents.Execute(m_CurrentSelected, pointer, ExecuteEvents.selectHandler);
+            }
+            m_SelectionGuard = false;
+        }
+
+        /// <summary>Every enabled raycaster's hits, topmost first.</summary>
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+        {
+            raycastResults.Clear();
+            foreach (BaseRaycaster r in BaseRaycaster.s_Raycasters.ToArray())
+                if (r != null && r.IsActive()) r.Raycast(eventData, raycastResults);
+            var order = new List<RaycastResult>(raycastResults);
+            order.Sort((a, b) =>
+            {
+                if (a.module != b.module)
+                {
+                    int p = b.module.sortOrderPriority.CompareTo(a.module.sortOrderPriority);
+                    if (p != 0) return p;
+                }
+                if (a.sortingOrder != b.sortingOrder) return b.sortingOrder.CompareTo(a.sortingOrder);
+                if (a.module == b.module && a.depth != b.depth) return b.depth.CompareTo(a.depth);
+                if (a.distance != b.distance) return a.distance.CompareTo(b.distance);
+                return a.index.CompareTo(b.index);
+            });
+            raycastResults.Clear();
+            raycastResults.AddRange(order);
+        }
+
+        protected override void OnEnable() { base.OnEnable(); s_Systems.Add(this); }
+        protected override void OnDisable() { s_Systems.Remove(this); base.OnDisable(); }
+
+        /// <summary>Stand-in reset: forgets the event systems and raycasters of the last run.</summary>
+        internal static void Reset()
+        {
+            s_Systems.Clear();
+            BaseRaycaster.s_Raycasters.Clear();
+            UI.Selectable.s_Selectables.Clear();
+        }
+    }
+
+    public interface IEventSystemHandler { }
+    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
+    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+    public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+    public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+    public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
+    public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
+    public interface IMoveHandler : IEventSystemHandler { void OnMove(AxisEventData eventData); }
+    public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }
+
+    public static class ExecuteEvents
+    {
+        public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
+
+        public static T ValidateEventData<T>(BaseEventData data) where T : class
+        {
+            if (!(data is T t)) throw new ArgumentException(string.Format("Invalid type: {0} passed to event expecting {1}", data?.GetType(), typeof(T)));
+            return t;
+        }
+
+        public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get; } = (h, d) => h.OnPointerEnter(ValidateEventData<PointerEventData>(d));
+        public static EventFunction<IPointerExitHandler> pointerExitHandler { get; } = (h, d) => h.OnPointerExit(ValidateEventData<PointerEventData>(d));
+        public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, d) => h.OnPointerDown(ValidateEventData<PointerEventData>(d));
+        public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, d) => h.OnPointerUp(ValidateEventData<PointerEventData>(d));
+        public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, d) => h.OnPointerClick(ValidateEventData<PointerEventData>(d));
+        public static EventFunction<IBeginDragHandler> beginDragHandler { get; } = (h, d) => h.OnBeginDrag(ValidateEventData<PointerEventData>(d));
+        public static EventFunction<IDragHandler> dragHandler { get; } = (h, d) => h.OnDrag(ValidateEventData<PointerEventData>(d));
+        public static EventFunction<IEndDragHandler> endDragHandler { get; } = (h, d) => h.OnEndDrag(ValidateEventData<PointerEventData>(d));
+        public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);
+        public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);
+        public static EventFunction<IMoveHandler> moveHandler { get; } = (h, d) => h.OnMove(ValidateEventData<AxisEventData>(d));
+        public static EventFunction<ISubmitHandler> submitHandler { get; } = (h, d) => h.OnSubmit(d);
+
+        /// <summary>Calls the handler on every enabled component of the target that implements T;
+        /// returns whether there was one. A handler's exception is logged and the rest go on.</summary>
+        public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
+        {
+            if (target == null) return false;
+            var handlers = new List<T>();
+            foreach (Component c in target.GetComponents<Component>())
+                if (c is T h && (!(c is Behaviour b) || b.isActiveAndEnabled)) handlers.Add(h);
+            foreach (T h in handlers)
+            {
+                try { functor(h, eventData); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
+            return handlers.Count > 0;
+        }
+    }
+}
