@@ -112,7 +112,7 @@ public class GamepadTests : JobTest
         rect.horizontal = false;
         Button[] items = new Button[5];
         for (int i = 0; i < items.Length; i++)
-            items[i] = Ui.Button(list, "Item" + i, new int[1]);
+            items[i] = Ui.Button(list, "Item" + i);
         list.AddComponent<ScrollViewHandler>();
         list.SetActive(true);
 

@@ -15,8 +15,7 @@ public static class Ui
 
     public static GameObject Canvas(string name = "Canvas")
     {
-        GameObject canvas = new GameObject(name, typeof(Canvas), typeof(GraphicRaycaster));
-        return canvas;
+        return new GameObject(name, typeof(Canvas), typeof(GraphicRaycaster));
     }
 
     /// <summary>A child with an Image, at x, y from its parent's centre, 100 by 100.</summary>
@@ -29,11 +28,12 @@ public static class Ui
         return panel;
     }
 
-    /// <summary>A button that counts its clicks in clicks[0].</summary>
-    public static Button Button(GameObject parent, string name, int[] clicks, float x = 0f, float y = 0f)
+    /// <summary>A button that counts its clicks in clicks[0] (when given).</summary>
+    public static Button Button(GameObject parent, string name, int[] clicks = null, float x = 0f, float y = 0f)
     {
         Button button = Panel(parent, name, x, y).AddComponent<Button>();
-        button.onClick.AddListener(() => clicks[0]++);
+        if (clicks != null)
+            button.onClick.AddListener(() => clicks[0]++);
         return button;
     }
 }
