@@ -107,8 +107,7 @@ public class AudioManager : MonoBehaviour
 	}
 
     /// <summary>
-    /// Unmuting writes the raw saved 0..1 slider value, not the decibel value SetMasterVolume would
-    /// compute.
+    /// Unmuting restores the saved master volume.
     /// </summary>
     public static bool Mute
     {
@@ -122,7 +121,7 @@ public class AudioManager : MonoBehaviour
             }
             else
             {
-                m_master.SetFloat("Gameplay Volume", PlayerPrefs.GetFloat("Master Volume", 1.0f));
+                SetMasterVolume(PlayerPrefs.GetFloat("Master Volume", 1.0f));
             }
         }
     }
