@@ -1,0 +1,114 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Shared builders of the garage ("Menu") and the showroom: the managers their code reaches, the car
+/// selector (CarChooser) with its display models and physics prefabs, and the garage screen
+/// (CustomizerInitializer) with the sliders, texts and panels it binds.
+/// </summary>
+public static class Garage
+{
+    /// <summary>The garage with these models: managers, screen and chooser, one frame run, so the
+    /// chosen model is shown and its components started.</summary>
+    public static CustomizerInitializer Menu(params GameObject[] models)
+    {
+        Managers();
+        CustomizerInitializer init = Screen();
+        Chooser(models);
+        StandIn.Step();
+        return init;
+    }
+
+    /// <summary>The persistent managers: StatsManager (money), GraphicsManager (car shaders, neon
+    /// material) and CustomWheels (two custom rim materials, carbon fibre).</summary>
+    public static void Managers()
+    {
+        GameObject managers = new GameObject("Managers");
+        managers.SetActive(false);
+        managers.AddComponent<StatsManager>();
+        GraphicsManager graphics = managers.AddComponent<GraphicsManager>();
+        graphics.gloss = Shader.Find("Gloss");
+        graphics.metallic = Shader.Find("Metallic");
+        graphics.bakedMatte = Shader.Find("BakedMatte");
+        graphics.pearlescent = Shader.Find("Pearlescent");
+        graphics.NeonMat = Mat("Neon");
+        CustomWheels wheels = managers.AddComponent<CustomWheels>();
+        wheels.Wheels = new[] { Mat("Custom 0"), Mat("Custom 1") };
+        wheels.CarbonFiber = Mat("CarbonFiber");
+        managers.SetActive(true);
+    }
+
+    /// <summary>A car's display model, inactive as CarChooser keeps every model but the one shown;
+    /// fill adds and fills its components.</summary>
+    public static GameObject Model(string name, Action<GameObject> fill = null)
+    {
+        GameObject model = new GameObject(name);
+        model.SetActive(false);
+        fill?.Invoke(model);
+        return model;
+    }
+
+    /// <summary>The CarChooser over these models, each with a physics prefab (model name +
+    /// "Prefab") that prefab fills (e.g. with CarPhysics).</summary>
+    public static CarChooser Chooser(GameObject[] models, Action<GameObject, int> prefab = null)
+    {
+        GameObject root = new GameObject("CarChooser");
+        root.SetActive(false);
+        CarChooser chooser = root.AddComponent<CarChooser>();
+        chooser.CarModels = models.ToList();
+        chooser.CorrespondingPrefabs = models.Select((m, i) => StandIn.Prefab(m.name + "Prefab", p => prefab?.Invoke(p, i))).ToArray();
+        root.SetActive(true);
+        return chooser;
+    }
+
+    /// <summary>The garage screen: CustomizerInitializer with every slider (0..1), text, panel and
+    /// preview material it binds, and the InsufficientFunds window the customizers open.</summary>
+    public static CustomizerInitializer Screen()
+    {
+        Panel("InsufficientFunds");
+        GameObject ui = new GameObject("CustomizerInitializer");
+        ui.SetActive(false);
+        CustomizerInitializer init = ui.AddComponent<CustomizerInitializer>();
+        init.PartState = Label("PartState");
+        init.PartNumber = Label("PartNumber");
+        init.paintType = Label("PaintType");
+        init.NeonText = Label("NeonText");
+        init.Purchase = Panel("Purchase");
+        init.Install = Panel("Install");
+        init.Installed = Panel("Installed");
+        init.pearlescentWindow = Panel("PearlescentWindow");
+        init.NeonOff = Panel("NeonOff");
+        init.NeonNotPurchased = Panel("NeonNotPurchased");
+        Slider[] s = Enumerable.Range(0, 14).Select(i => new GameObject("Slider" + i).AddComponent<Slider>()).ToArray();
+        init.RideHeight = s[0]; init.Camber = s[1];
+        init.Hue = s[2]; init.Saturation = s[3]; init.Value = s[4];
+        init.m_Hue = s[5]; init.m_Saturation = s[6]; init.m_Value = s[7];
+        init.NeonHue = s[8]; init.NeonSaturation = s[9];
+        init.GearRatios = s[10]; init.SteerBias = s[11]; init.NitroBias = s[12]; init.RestrictorPlate = s[13];
+        init.SaturationMat = Mat("Saturation");
+        init.ValueMat = Mat("Value");
+        init.m_SaturationMat = Mat("PearlSaturation");
+        init.m_ValueMat = Mat("PearlValue");
+        ui.SetActive(true);
+        return init;
+    }
+
+    public static Material Mat(string name)
+    {
+        return new Material(Shader.Find("Standard")) { name = name };
+    }
+
+    static Text Label(string name)
+    {
+        return new GameObject(name).AddComponent<Text>();
+    }
+
+    static GameObject Panel(string name)
+    {
+        GameObject panel = new GameObject(name);
+        panel.SetActive(false);
+        return panel;
+    }
+}
