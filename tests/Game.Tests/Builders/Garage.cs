@@ -50,6 +50,37 @@ public static class Garage
         return model;
     }
 
+    /// <summary>A display model with the customizers of the part, rim, tail-light and paint
+    /// screens: two hoods ("Hood0" free, "Hood1" $2500), two wheels ("Wheel0", "Wheel1") in the
+    /// stock rim material, tail lights (Stock and Blacked textures) and red paint; all under
+    /// CarName = name. more adds the car's other components.</summary>
+    public static GameObject Car(string name, Action<GameObject> more = null)
+    {
+        return Model(name, m =>
+        {
+            Customizer hoods = m.AddComponent<Customizer>();
+            hoods.CarName = name;
+            hoods.PartType = "Hood";
+            hoods.Parts = new[] { new Customizer.item(Child(m, "Hood0"), 0), new Customizer.item(Child(m, "Hood1"), 2500) };
+            hoods.Wheels = new Transform[0];
+            RimCustomizer rims = m.AddComponent<RimCustomizer>();
+            rims.CarName = name;
+            rims.defaultMaterial = Mat("Stock rims");
+            Child(m, "Wheel0").GetComponent<MeshRenderer>().sharedMaterial = rims.defaultMaterial;
+            Child(m, "Wheel1").GetComponent<MeshRenderer>().sharedMaterial = rims.defaultMaterial;
+            TailLightChanger lights = m.AddComponent<TailLightChanger>();
+            lights.CarName = name;
+            lights.Stock = new Texture2D(1, 1) { name = "Stock" };
+            lights.Blacked = new Texture2D(1, 1) { name = "Blacked" };
+            lights.material = Mat("Tail lights");
+            MaterialChanger paint = m.AddComponent<MaterialChanger>();
+            paint.CarName = name;
+            paint.material = Mat("Paint");
+            paint.material.SetColor("_AlphaCol", Color.red);
+            more?.Invoke(m);
+        });
+    }
+
     /// <summary>The CarChooser over these models, each with a physics prefab (model name +
     /// "Prefab") that prefab fills (e.g. with CarPhysics).</summary>
     public static CarChooser Chooser(GameObject[] models, Action<GameObject, int> prefab = null)
@@ -98,6 +129,13 @@ public static class Garage
     public static Material Mat(string name)
     {
         return new Material(Shader.Find("Standard")) { name = name };
+    }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        GameObject child = new GameObject(name, typeof(MeshRenderer));
+        child.transform.SetParent(parent.transform, false);
+        return child;
     }
 
     static Text Label(string name)
