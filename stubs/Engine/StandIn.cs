@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Emit;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -195,7 +196,20 @@ namespace UnityEngine
             }
             foreach (Type t in assembly.GetTypes())
                 if (!t.IsGenericTypeDefinition && t.TypeInitializer != null)
-                    try { t.TypeInitializer.Invoke(null, null); } catch (Exception) { }
+                    try { RunAgain(t.TypeInitializer); } catch (Exception) { }
+        }
+
+        /// <summary>Runs a type's static initializer once more. Reflection runs it only the first
+        /// time (later Invokes do nothing), so it is called through its code pointer.</summary>
+        static void RunAgain(ConstructorInfo initializer)
+        {
+            var method = new DynamicMethod("RunAgain", typeof(void), Type.EmptyTypes, typeof(StandIn).Module, true);
+            ILGenerator il = method.GetILGenerator();
+            il.Emit(OpCodes.Ldc_I8, initializer.MethodHandle.GetFunctionPointer().ToInt64());
+            il.Emit(OpCodes.Conv_I);
+            il.EmitCalli(OpCodes.Calli, CallingConventions.Standard, typeof(void), Type.EmptyTypes, null);
+            il.Emit(OpCodes.Ret);
+            ((Action)method.CreateDelegate(typeof(Action)))();
         }
 
         internal static void Write(LogType type, string text)
