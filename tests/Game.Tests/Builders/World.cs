@@ -82,8 +82,8 @@ public static class TestWorld
 
     /// <summary>A player car: a 1.8 x 1.2 x 4.2 m body box with the "DriveMat" material, four
     /// wheels (the front ones under steering parents), lights, engine and skid sounds and six
-    /// gears; tagged "Player", with PlayerController.</summary>
-    public static GameObject PlayerCarPrefab(string name = "PlayerCar")
+    /// gears; tagged "Player", with PlayerController and ApplyCustomizations. more adds parts.</summary>
+    public static GameObject PlayerCarPrefab(string name = "PlayerCar", System.Action<GameObject> more = null)
     {
         return StandIn.Prefab(name, root =>
         {
@@ -121,6 +121,8 @@ public static class TestWorld
             for (int i = 0; i < upshift.Length; i++)
                 car.Gears[i] = new CarPhysics.Gear { upshiftSpeed = upshift[i], downshiftSpeed = i == 0 ? 0f : upshift[i - 1] * 0.7f, torqueMultiplier = 1f };
             root.AddComponent<PlayerController>();
+            root.AddComponent<ApplyCustomizations>();
+            more?.Invoke(root);
         });
     }
 
