@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Emit;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -195,18 +196,20 @@ namespace UnityEngine
             }
             foreach (Type t in assembly.GetTypes())
                 if (!t.IsGenericTypeDefinition && t.TypeInitializer != null)
-                    try { RunInitializer(t.TypeInitializer); } catch (Exception) { }
+                    try { RunAgain(t.TypeInitializer); } catch (Exception) { }
         }
 
-        /// <summary>Runs a static initializer again (reflection's Invoke does not rerun one that has
-        /// already run).</summary>
-        static void RunInitializer(ConstructorInfo initializer)
+        /// <summary>Runs a type's static initializer once more. Reflection runs it only the first
+        /// time (later Invokes do nothing), so it is called through its code pointer.</summary>
+        static void RunAgain(ConstructorInfo initializer)
         {
-            var rerun = new System.Reflection.Emit.DynamicMethod("rerun", null, Type.EmptyTypes, initializer.Module, true);
-            var il = rerun.GetILGenerator();
-            il.Emit(System.Reflection.Emit.OpCodes.Call, initializer);
-            il.Emit(System.Reflection.Emit.OpCodes.Ret);
-            ((Action)rerun.CreateDelegate(typeof(Action)))();
+            var method = new DynamicMethod("RunAgain", typeof(void), Type.EmptyTypes, typeof(StandIn).Module, true);
+            ILGenerator il = method.GetILGenerator();
+            il.Emit(OpCodes.Ldc_I8, initializer.MethodHandle.GetFunctionPointer().ToInt64());
+            il.Emit(OpCodes.Conv_I);
+            il.EmitCalli(OpCodes.Calli, CallingConventions.Standard, typeof(void), Type.EmptyTypes, null);
+            il.Emit(OpCodes.Ret);
+            ((Action)method.CreateDelegate(typeof(Action)))();
         }
 
         internal static void Write(LogType type, string text)
