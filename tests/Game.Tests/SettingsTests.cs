@@ -79,4 +79,72 @@ public class SettingsTests : JobTest
         AudioManager.Mute = false;
         Assert.Equal(-25f, Level(gameplay, "Gameplay Volume"));
     }
+
+    static Text Label(string name) { return new GameObject(name).AddComponent<Text>(); }
+    static bool Shown(string name) { return GameObjectExtension.Find(name).activeSelf; }
+
+    /// <summary>A camera view of ToggleViews: a camera under it.</summary>
+    static GameObject View(GameObject views, string name)
+    {
+        GameObject view = TestWorld.Child(views, name);
+        TestWorld.Child(view, "Camera").AddComponent<Camera>();
+        return view;
+    }
+
+    [Fact]
+    public void TheControlCameraUnitAndGearboxHandlersSaveAndShowOnThePlayersCar()
+    {
+        PlayerPrefs.SetInt("Control", 0);
+        CarPhysics car = TestWorld.SpawnPlayer(Vector3.zero);
+        GameObject views = new GameObject("Views");
+        views.SetActive(false);
+        ToggleViews toggle = views.AddComponent<ToggleViews>();
+        toggle.FarForward = View(views, "FarForward");
+        toggle.FarReverse = View(views, "FarReverse");
+        toggle.CloseForward = View(views, "CloseForward");
+        toggle.CloseReverse = View(views, "CloseReverse");
+        toggle.BumperForward = View(views, "BumperForward");
+        toggle.BumperReverse = View(views, "BumperReverse");
+        toggle.BonnetForward = View(views, "BonnetForward");
+        toggle.BonnetReverse = View(views, "BonnetReverse");
+        views.SetActive(true);
+        GameObject menu = new GameObject("Settings");
+        menu.SetActive(false);
+        SettingsManager settings = menu.AddComponent<SettingsManager>();
+        settings.ControlText = Label("Control");
+        settings.CameraText = Label("Camera");
+        settings.UnitText = Label("Units");
+        settings.TransmissionText = Label("Transmission");
+        settings.Transmission = new[] { TestWorld.Child(GameObject.Find("Canvas"), "ShiftUp") };
+        settings.Highlights = new[] { new GameObject("Tilt"), new GameObject("Touch"), new GameObject("Wheel") };
+        menu.SetActive(true);
+        StandIn.Step(2);
+
+        // The saved tilt control is applied at the start.
+        Assert.Equal("Tilt", settings.ControlText.text);
+        Assert.Equal((false, true, false), (Shown("Touch Input"), Shown("Tilt Input"), Shown("Wheel Input")));
+        settings.SetControlMode(1);
+        StandIn.Step();
+        Assert.Equal((1, "Touch", true), (PlayerPrefs.GetInt("Control"), settings.ControlText.text, settings.Highlights[1].activeSelf));
+        Assert.Equal((true, false, false), (Shown("Touch Input"), Shown("Tilt Input"), Shown("Wheel Input")));
+        settings.ToggleControlMode(settings.ControlText);
+        StandIn.Step();
+        Assert.Equal((2, PlayerController.Controls.steeringWheel), (PlayerPrefs.GetInt("Control"), PlayerController.ControlType));
+        Assert.Equal((false, false, true), (Shown("Touch Input"), Shown("Tilt Input"), Shown("Wheel Input")));
+
+        Assert.Equal("Far", settings.CameraText.text);
+        settings.ToggleCamera(settings.CameraText);
+        StandIn.Step();
+        Assert.Equal((1, "Near"), (PlayerPrefs.GetInt("Camera"), settings.CameraText.text));
+        Assert.Equal((false, true, true), (toggle.FarForward.activeSelf, toggle.CloseForward.activeSelf, toggle.CloseReverse.activeSelf));
+        Assert.Equal((true, false), (toggle.CloseForward.GetComponentInChildren<Camera>().enabled, toggle.CloseReverse.GetComponentInChildren<Camera>().enabled));
+
+        settings.ToggleUnits();
+        StandIn.Step();
+        Assert.Equal((true, "Metric", "KPH"), (ArrayPrefs.GetBool("Metric"), settings.UnitText.text, GameObject.Find("UnitText").GetComponent<Text>().text));
+
+        Assert.False(car.ManualTransmission);
+        settings.ToggleManual();
+        Assert.Equal((true, "Manual", true, true), (ArrayPrefs.GetBool("Manual"), settings.TransmissionText.text, settings.Transmission[0].activeSelf, car.ManualTransmission));
+    }
 }
