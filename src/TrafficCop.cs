@@ -129,7 +129,7 @@ public class TrafficCop : MonoBehaviour {
 
                 // Climbs parents until a CarPhysics turns up or the root is reached, since the
                 // contact collider may be a child of the car.
-                while (!cp) {
+                while (!cp && t.parent) {
                     t = t.parent;
                     cp = t.GetComponent<CarPhysics>();
                     if (!t.parent) {

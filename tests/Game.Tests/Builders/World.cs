@@ -88,42 +88,150 @@ public static class TestWorld
         return StandIn.Prefab(name, root =>
         {
             root.tag = "Player";
-            root.AddComponent<Rigidbody>().mass = 1000f;
-            AudioSource engine = root.AddComponent<AudioSource>();
-            CarPhysics car = root.AddComponent<CarPhysics>();
-            car.Sound = engine;
-            car.minPitch = 0.5f;
-            car.maxPitch = 2f;
-            car.groundLayers = GroundMask;
-            car.body = Child(root, "Body").transform;
-            BoxCollider box = Child(root, "Collider").AddComponent<BoxCollider>();
-            box.size = new Vector3(1.8f, 1.2f, 4.2f);
-            box.sharedMaterial = new PhysicMaterial("DriveMat");
-            car.brakeLight = Child(root, "BrakeLight");
-            car.reverseLight = Child(root, "ReverseLight");
-            car.skidSound = Child(root, "Skid").AddComponent<AudioSource>();
-            car.DefaultWheelMaterial = new Material(Shader.Find("Standard")) { name = "Wheel" };
-            car.frontWheelDiameter = car.rearWheelDiameter = 0.7f;
-            car.frontWheelWidth = car.rearWheelWidth = 0.25f;
-            car.frontRimSize = car.rearRimSize = 1f;
-            Transform fl = Child(root, "FL", new Vector3(-0.8f, 0.35f, 1.3f)).transform;
-            Transform fr = Child(root, "FR", new Vector3(0.8f, 0.35f, 1.3f)).transform;
-            car.frontWheelParents = new[] { fl, fr };
-            car.wheels = new[]
-            {
-                Child(fl.gameObject, "WheelFL").transform,
-                Child(fr.gameObject, "WheelFR").transform,
-                Child(root, "WheelRL", new Vector3(-0.8f, 0.35f, -1.3f)).transform,
-                Child(root, "WheelRR", new Vector3(0.8f, 0.35f, -1.3f)).transform,
-            };
-            float[] upshift = { 30f, 50f, 75f, 100f, 130f, 160f };
-            car.Gears = new CarPhysics.Gear[upshift.Length];
-            for (int i = 0; i < upshift.Length; i++)
-                car.Gears[i] = new CarPhysics.Gear { upshiftSpeed = upshift[i], downshiftSpeed = i == 0 ? 0f : upshift[i - 1] * 0.7f, torqueMultiplier = 1f };
+            Car(root);
             root.AddComponent<PlayerController>();
             root.AddComponent<ApplyCustomizations>();
             more?.Invoke(root);
         });
+    }
+
+    /// <summary>The car that the player's and the other drivers' prefabs share: rigidbody, engine
+    /// sound and CarPhysics with its body, collider, lights, wheels and gears.</summary>
+    static CarPhysics Car(GameObject root)
+    {
+        root.AddComponent<Rigidbody>().mass = 1000f;
+        AudioSource engine = root.AddComponent<AudioSource>();
+        CarPhysics car = root.AddComponent<CarPhysics>();
+        car.Sound = engine;
+        car.minPitch = 0.5f;
+        car.maxPitch = 2f;
+        car.groundLayers = GroundMask;
+        car.body = Child(root, "Body").transform;
+        BoxCollider box = Child(root, "Collider").AddComponent<BoxCollider>();
+        box.size = new Vector3(1.8f, 1.2f, 4.2f);
+        box.sharedMaterial = new PhysicMaterial("DriveMat");
+        car.brakeLight = Child(root, "BrakeLight");
+        car.reverseLight = Child(root, "ReverseLight");
+        car.skidSound = Child(root, "Skid").AddComponent<AudioSource>();
+        car.DefaultWheelMaterial = new Material(Shader.Find("Standard")) { name = "Wheel" };
+        car.frontWheelDiameter = car.rearWheelDiameter = 0.7f;
+        car.frontWheelWidth = car.rearWheelWidth = 0.25f;
+        car.frontRimSize = car.rearRimSize = 1f;
+        Transform fl = Child(root, "FL", new Vector3(-0.8f, 0.35f, 1.3f)).transform;
+        Transform fr = Child(root, "FR", new Vector3(0.8f, 0.35f, 1.3f)).transform;
+        car.frontWheelParents = new[] { fl, fr };
+        car.wheels = new[]
+        {
+            Child(fl.gameObject, "WheelFL").transform,
+            Child(fr.gameObject, "WheelFR").transform,
+            Child(root, "WheelRL", new Vector3(-0.8f, 0.35f, -1.3f)).transform,
+            Child(root, "WheelRR", new Vector3(0.8f, 0.35f, -1.3f)).transform,
+        };
+        float[] upshift = { 30f, 50f, 75f, 100f, 130f, 160f };
+        car.Gears = new CarPhysics.Gear[upshift.Length];
+        for (int i = 0; i < upshift.Length; i++)
+            car.Gears[i] = new CarPhysics.Gear { upshiftSpeed = upshift[i], downshiftSpeed = i == 0 ? 0f : upshift[i - 1] * 0.7f, torqueMultiplier = 1f };
+        return car;
+    }
+
+    /// <summary>A police car on the same car: pooled traffic (TrafficCar, which drives on the drive
+    /// collider and is hit on the car's collider) until TrafficCop notices a target and hands it to
+    /// ChaseAI; its sirens (SirenFlash) are off until then. ChaseAI sees cars on the default layer.
+    /// Damageable; what it instantiates comes from CarGraphics.</summary>
+    public static GameObject CopCarPrefab(string name = "Cop", int level = 0)
+    {
+        return StandIn.Prefab(name, root =>
+        {
+            CarPhysics car = Car(root);
+            ChaseAI ai = root.AddComponent<ChaseAI>();
+            ai.CopLevel = level;
+            ai.CollisionLayers = 1;
+            // TrafficCop wakes before TrafficCar: it hands it the car's body and brake lights.
+            TrafficCop cop = root.AddComponent<TrafficCop>();
+            TrafficCar traffic = root.AddComponent<TrafficCar>();
+            traffic.Horn = Child(root, "Horn").AddComponent<AudioSource>();
+            traffic.MainBody = Child(root, "MainBody");
+            traffic.hitCollider = car.transform.Find("Collider").gameObject;
+            traffic.driveCollider = Child(root, "DriveCollider");
+            BoxCollider drive = traffic.driveCollider.AddComponent<BoxCollider>();
+            drive.size = new Vector3(1.8f, 1.2f, 4.2f);
+            drive.center = new Vector3(0f, 0.6f, 0f);
+            drive.sharedMaterial = new PhysicMaterial("TrafficMat");
+            traffic.Wheels = car.wheels;
+            traffic.groundLayers = GroundMask;
+            traffic.collisionLayers = 1;
+            traffic.castPointLeft = Child(root, "CastLeft", new Vector3(-0.8f, 0.6f, 2.2f)).transform;
+            traffic.castPointRight = Child(root, "CastRight", new Vector3(0.8f, 0.6f, 2.2f)).transform;
+            cop.prefab = root;
+            cop.sirens = Child(root, "Sirens", new Vector3(0f, 1.4f, 0f));
+            cop.sirens.SetActive(false);
+            SirenFlash flash = cop.sirens.AddComponent<SirenFlash>();
+            flash.Sound = cop.sirens.AddComponent<AudioSource>();
+            flash.Sound.clip = Resources.Load<AudioClip>("Siren");
+            flash.Red = new MeshRenderer[0];
+            flash.Blue = new MeshRenderer[0];
+            flash.RedLights = new Behaviour[0];
+            flash.BlueLights = new Behaviour[0];
+            Damageable(root);
+        });
+    }
+
+    /// <summary>What cars instantiate beyond driving (GraphicsManager's shadows, head light, damage
+    /// effects and health meter; AudioManager's crash sounds) and the sun the shadows are cast from
+    /// ("Directional Light").</summary>
+    public static void CarGraphics()
+    {
+        new GameObject("Directional Light").transform.forward = Vector3.down;
+        GraphicsManager graphics = GraphicsManager.instance;
+        graphics.BlobShadow = StandIn.Prefab("BlobShadow", root =>
+        {
+            Child(root, "Shadow");
+            root.AddComponent<BlobShadow>();
+        });
+        graphics.BlobShadowNoScale = StandIn.Prefab("BlobShadowNoScale", root =>
+        {
+            Child(root, "Shadow");
+            root.AddComponent<BlobShadow>().scaleShadow = false;
+        });
+        graphics.OcclusionShadow = StandIn.Prefab("OcclusionShadow", root => root.AddComponent<OcclusionShadow>());
+        graphics.HeadLight = StandIn.Prefab("HeadLight", root => root.AddComponent<Light>());
+        graphics.WreckedChunks = StandIn.Prefab("WreckedChunks", root =>
+        {
+            root.AddComponent<ParticleSystem>();
+            root.AddComponent<WreckedChunks>();
+        });
+        graphics.Sparks = StandIn.Prefab("Sparks", root =>
+        {
+            root.AddComponent<ParticleSystem>();
+            root.AddComponent<Sparks>();
+        });
+        graphics.HealthMeter = new Material(Shader.Find("HealthMeter"));
+        AudioClip crash = Resources.Load<AudioClip>("Crash");
+        AudioManager.instance.SmallCrashSounds = AudioManager.instance.MediumCrashSounds = AudioManager.instance.LargeCrashSounds = new[] { crash };
+    }
+
+    /// <summary>Makes a car prefab damageable: CarDamage with a painted body mesh that dents
+    /// (materialRenderer) and the engine smoke point; on the player's car (which dents its lights
+    /// too) CarLights with a head light, whose light test needs a DaylightCycle.</summary>
+    public static CarDamage Damageable(GameObject root)
+    {
+        GameObject body = root.GetComponent<CarPhysics>().body.gameObject;
+        Mesh mesh = new Mesh();
+        mesh.vertices = new[] { new Vector3(-0.9f, 0.3f, -2f), new Vector3(-0.9f, 0.3f, 2f), new Vector3(0.9f, 0.3f, 2f), new Vector3(0.9f, 0.3f, -2f) };
+        mesh.uv = new[] { Vector2.zero, Vector2.up, Vector2.one, Vector2.right };
+        mesh.triangles = new[] { 0, 1, 2, 0, 2, 3 };
+        body.AddComponent<MeshFilter>().sharedMesh = mesh;
+        MeshRenderer paint = body.AddComponent<MeshRenderer>();
+        paint.sharedMaterial = new Material(Shader.Find("Standard")) { name = "Paint" };
+        CarDamage damage = root.AddComponent<CarDamage>();
+        damage.materialRenderer = paint;
+        damage.Smoke = Child(root, "Smoke", new Vector3(0f, 0.8f, 1.8f)).transform;
+        if (!root.GetComponent<PlayerController>()) return damage;
+        CarLights lights = Child(root, "Lights").AddComponent<CarLights>();
+        lights.RearLights = lights.ReverseLights = lights.FrontLights = new Transform[0];
+        lights.AdditionalLights = new GameObject[0];
+        lights.HeadLight = Child(lights.gameObject, "HeadLight", new Vector3(0f, 0.6f, 2.1f)).transform;
+        return damage;
     }
 
     /// <summary>The player's car in the world at a position, facing the yaw in degrees: the ground,
