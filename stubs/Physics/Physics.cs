@@ -1,5 +1,5 @@
 // Engine stand-in: UnityEngine.Physics, plainly: ray casts against the live colliders, the fixed
-// step (bodies integrate, overlapping world boxes are pushed apart along the shallowest axis) and
+// step (bodies integrate, overlapping world boxes are pushed apart along the axis they met on) and
 // the trigger and collision messages; with RaycastHit, Collision, ContactPoint, QueryTriggerInteraction.
 using System;
 using System.Collections.Generic;
@@ -202,7 +202,7 @@ namespace UnityEngine
                     if (!trigger && !Dynamic(a.body) && !Dynamic(b.body)) continue;
                     if (!Touching(a, b) || Ignored(a.c, b.c)) continue;
                     var p = new Pair { key = Key(a.c, b.c), a = a.c, b = b.c, bodyA = a.body, bodyB = b.body, trigger = trigger };
-                    if (!trigger) Resolve(p, a, b, byBody);
+                    if (!trigger) Resolve(p, a, b, byBody, dt);
                     pairs[p.key] = p;
                     order.Add(p);
                 }
@@ -223,25 +223,30 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>Pushes the pair apart along the axis of shallowest overlap, shared by mass between
-        /// two moving bodies, and takes away their approach speed along that axis.</summary>
-        static void Resolve(Pair p, Entry a, Entry b, Dictionary<Rigidbody, List<Entry>> byBody)
+        /// <summary>Pushes the pair apart along the axis on which they met (of the axes on which this
+        /// step's approach closed a gap, the one closed last; for a pair already touching, the axis
+        /// of shallowest overlap), shared by mass between two moving bodies, and takes away their
+        /// approach speed along that axis.</summary>
+        static void Resolve(Pair p, Entry a, Entry b, Dictionary<Rigidbody, List<Entry>> byBody, float dt)
         {
+            bool dynA = Dynamic(a.body), dynB = Dynamic(b.body);
+            Vector3 va = dynA ? a.body.m_Velocity : Vector3.zero;
+            Vector3 vb = dynB ? b.body.m_Velocity : Vector3.zero;
             int axis = 0;
-            float depth = float.PositiveInfinity;
+            float depth = float.PositiveInfinity, met = 0f;
             for (int k = 0; k < 3; k++)
             {
                 float o = Math.Min(a.max[k] - b.min[k], b.max[k] - a.min[k]);
-                if (o < depth) { depth = o; axis = k; }
+                float side = a.min[k] + a.max[k] >= b.min[k] + b.max[k] ? 1f : -1f;
+                float closed = -(va[k] - vb[k]) * side * dt;
+                float at = closed > o ? 1f - o / closed : 0f;
+                if (at > met || met == 0f && o < depth) { depth = o; axis = k; met = at; }
             }
             Vector3 n = Vector3.zero, nb = Vector3.zero;
             n[axis] = a.min[axis] + a.max[axis] >= b.min[axis] + b.max[axis] ? 1f : -1f;
             nb[axis] = -n[axis];
             Vector3 point = (Vector3.Max(a.min, b.min) + Vector3.Min(a.max, b.max)) * 0.5f;
 
-            bool dynA = Dynamic(a.body), dynB = Dynamic(b.body);
-            Vector3 va = dynA ? a.body.m_Velocity : Vector3.zero;
-            Vector3 vb = dynB ? b.body.m_Velocity : Vector3.zero;
             p.forA = new Collision { m_Collider = b.c, m_Rigidbody = b.body, m_RelativeVelocity = vb - va, m_Contacts = new[] { new ContactPoint { m_Point = point, m_Normal = n, m_This = a.c, m_Other = b.c } } };
             p.forB = new Collision { m_Collider = a.c, m_Rigidbody = a.body, m_RelativeVelocity = va - vb, m_Contacts = new[] { new ContactPoint { m_Point = point, m_Normal = nb, m_This = b.c, m_Other = a.c } } };
 

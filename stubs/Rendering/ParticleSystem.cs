@@ -1,10 +1,11 @@
-// Engine stand-in: UnityEngine.ParticleSystem. The modules are views whose values are kept on the
-// system; Play/Stop/Pause/Clear/Emit keep the playing state and count emitted particles (none
-// are simulated). The system's clock runs on game time from Play.
+// Engine stand-in: UnityEngine.ParticleSystem, which comes with its renderer. The modules are views
+// whose values are kept on the system; Play/Stop/Pause/Clear/Emit keep the playing state and count
+// emitted particles (none are simulated). The system's clock runs on game time from Play.
 using System;
 
 namespace UnityEngine
 {
+    [RequireComponent(typeof(ParticleSystemRenderer))]
     public sealed class ParticleSystem : Component
     {
         public struct MinMaxCurve

@@ -183,19 +183,22 @@ public class PoliceTests : JobTest
         StandIn.SetAxis("TriggerLeft", 0f);
         StandIn.SetKey(PlayerController.Handbrake, true);
         ChaseManager chase = Chase;
-        // The cop pulls up alongside: the arrest timer runs down from 3 s.
+        // The cop pulls up alongside: the 3 s arrest timer runs down while it stays there.
         Assert.True(StandIn.RunUntil(() => chase.isArresting, 1200));
-        Assert.InRange(Distance, 0f, 16f);
-        float start = Time.time;
         Assert.True(StandIn.RunUntil(() => chase.Busted, 1200));
+        Assert.True(chase.ArrestTimer < 0f);
+        Assert.InRange(Distance, 0f, 16f);
         int fine = ChaseUI.instance.fine;
         StandIn.Step();
+        // EndChase.Fail: the bust camera turns to the cop and the "Busted Canvas" takes the fine.
+        Assert.Same(Object.FindObjectOfType<EndChase>().endChaseCam, CameraManager.current);
         GameObject canvas = GameObject.Find("Busted Canvas(Clone)");
         Assert.NotNull(canvas);
         Assert.False(player.Enabled);
         Assert.Equal(StatsManager.DefaultMoney - fine, PlayerPrefs.GetInt("Money"));
         Assert.True(ArrayPrefs.GetBool("Busted", false));
         StandIn.RunSeconds(7.5f);
+        Assert.True(canvas.transform.Find("Busted").gameObject.activeSelf && canvas.transform.Find("Restart").gameObject.activeSelf);
         Assert.Equal("$" + fine.ToString("N0"), canvas.transform.Find("Busted/Fine").GetComponent<Text>().text);
         // 17 s on, the player is taken to the police station, repaired and no longer wanted.
         Assert.True(StandIn.RunUntil(() => !ArrayPrefs.GetBool("Busted", true), 1200));
@@ -210,6 +213,45 @@ public class PoliceTests : JobTest
         StandIn.RunSeconds(6.5f);
         Assert.True(player.Enabled);
         Assert.True(PlayerController.Instance.enabled);
+    }
+
+    /// <summary>The chase challenge comes with the race finished at progress 5, 15, 25 and so on.</summary>
+    [Theory]
+    [InlineData(15, true)]
+    [InlineData(6, false)]
+    public void FinishingTheFrontierRaceSetsAChaseChallengeEveryTenRaces(int progress, bool challenge)
+    {
+        new GameObject("RaceProgression").AddComponent<RaceProgression>();
+        StandIn.Step();
+        PlayerPrefs.SetInt(RaceProgression.Progress, progress);
+        RaceProgression.IncrementProgress(progress);
+        Assert.Equal(progress + 1, RaceProgression.GetProgress());
+        Assert.Equal(challenge, ArrayPrefs.GetBool("ChaseChallenge", false));
+        Assert.Equal(challenge, ArrayPrefs.GetBool("ShowChallenge", false));
+    }
+
+    [Fact]
+    public void WreckingACopDuringTheChaseMeetsTheChaseChallenge()
+    {
+        Patrol();
+        PlayerPrefs.SetInt(RaceProgression.Progress, 5);
+        RaceProgression.IncrementProgress(5);
+        GameObject notice = TestWorld.Child(GameObject.Find("Canvas"), "ChaseChallenge");
+        StandIn.SetAxis("TriggerRight", 1f);
+        Assert.True(StandIn.RunUntil(() => ChaseManager.isPlayerWanted, 1000));
+        // A battered patrol car comes the other way in the player's lane; the player runs into it.
+        StandIn.RunUntil(() => player.transform.position.z > 400f);
+        WaypointTraffic[] lane = TestPolice.Road(new Vector3(0f, 0f, 640f), new Vector3(0f, 0f, 140f), 50f, 15f);
+        TrafficCop second = TestPolice.Patrol(TestWorld.CopCarPrefab(), lane[0]);
+        CarDamage damage = second.GetComponent<CarDamage>();
+        damage.currentHealth = 100f;
+        Assert.True(StandIn.RunUntil(() => damage.isWrecked, 300));
+        Assert.False(second.GetComponent<CarPhysics>().Enabled);
+        Assert.True(ChaseManager.isPlayerWanted);
+        // ChaseChallenge.Complete46: the challenge is met and its notice hidden.
+        Assert.False(ArrayPrefs.GetBool("ChaseChallenge", true));
+        Assert.False(ArrayPrefs.GetBool("ShowChallenge", true));
+        Assert.False(notice.activeSelf);
     }
 
     static int HeatBars()

@@ -177,7 +177,7 @@ public static class TestWorld
     }
 
     /// <summary>What cars instantiate beyond driving (GraphicsManager's shadows, head light, damage
-    /// effects and health meter; AudioManager's crash sounds) and the sun the shadows are cast from
+    /// effects, engine smoke and health meter; AudioManager's crash sounds) and the sun the shadows are cast from
     /// ("Directional Light").</summary>
     public static void CarGraphics()
     {
@@ -205,6 +205,7 @@ public static class TestWorld
             root.AddComponent<ParticleSystem>();
             root.AddComponent<Sparks>();
         });
+        graphics.EngineSmoke = StandIn.Prefab("EngineSmoke", root => root.AddComponent<ParticleSystem>());
         graphics.HealthMeter = new Material(Shader.Find("HealthMeter"));
         AudioClip crash = Resources.Load<AudioClip>("Crash");
         AudioManager.instance.SmallCrashSounds = AudioManager.instance.MediumCrashSounds = AudioManager.instance.LargeCrashSounds = new[] { crash };
