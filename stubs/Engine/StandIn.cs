@@ -195,7 +195,18 @@ namespace UnityEngine
             }
             foreach (Type t in assembly.GetTypes())
                 if (!t.IsGenericTypeDefinition && t.TypeInitializer != null)
-                    try { t.TypeInitializer.Invoke(null, null); } catch (Exception) { }
+                    try { Rerun(t.TypeInitializer); } catch (Exception) { }
+        }
+
+        /// <summary>Runs a static initializer again: reflection's Invoke does not rerun one that
+        /// has already run, a call from emitted code does.</summary>
+        static void Rerun(ConstructorInfo initializer)
+        {
+            var method = new System.Reflection.Emit.DynamicMethod("Rerun", null, Type.EmptyTypes, initializer.DeclaringType.Module, true);
+            System.Reflection.Emit.ILGenerator il = method.GetILGenerator();
+            il.Emit(System.Reflection.Emit.OpCodes.Call, initializer);
+            il.Emit(System.Reflection.Emit.OpCodes.Ret);
+            ((Action)method.CreateDelegate(typeof(Action)))();
         }
 
         internal static void Write(LogType type, string text)
