@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Emit;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -195,17 +196,19 @@ namespace UnityEngine
             }
             foreach (Type t in assembly.GetTypes())
                 if (!t.IsGenericTypeDefinition && t.TypeInitializer != null)
-                    try { Rerun(t.TypeInitializer); } catch (Exception) { }
+                    try { RunAgain(t.TypeInitializer); } catch (Exception) { }
         }
 
-        /// <summary>Runs a static initializer again: reflection's Invoke does not rerun one that
-        /// has already run, a call from emitted code does.</summary>
-        static void Rerun(ConstructorInfo initializer)
+        /// <summary>Runs a type's static initializer once more. Reflection runs it only the first
+        /// time (later Invokes do nothing), so it is called through its code pointer.</summary>
+        static void RunAgain(ConstructorInfo initializer)
         {
-            var method = new System.Reflection.Emit.DynamicMethod("Rerun", null, Type.EmptyTypes, initializer.DeclaringType.Module, true);
-            System.Reflection.Emit.ILGenerator il = method.GetILGenerator();
-            il.Emit(System.Reflection.Emit.OpCodes.Call, initializer);
-            il.Emit(System.Reflection.Emit.OpCodes.Ret);
+            var method = new DynamicMethod("RunAgain", typeof(void), Type.EmptyTypes, typeof(StandIn).Module, true);
+            ILGenerator il = method.GetILGenerator();
+            il.Emit(OpCodes.Ldc_I8, initializer.MethodHandle.GetFunctionPointer().ToInt64());
+            il.Emit(OpCodes.Conv_I);
+            il.EmitCalli(OpCodes.Calli, CallingConventions.Standard, typeof(void), Type.EmptyTypes, null);
+            il.Emit(OpCodes.Ret);
             ((Action)method.CreateDelegate(typeof(Action)))();
         }
 
