@@ -42,6 +42,7 @@ public class EnterGarage : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
         Garages.Add(this);
+        MiniMapIcons.Request(0, GarageLocation.position);
         GameObject enterButton = GameObjectExtension.Find("Garage Entry Button");
         fadeOut = GameObjectExtension.Find("Garage Entry Fadeout").GetComponent<Image>();
         enterCanvas = GameObjectExtension.Find("Garage Entry Canvas");

@@ -15,6 +15,7 @@ public class RepairShop : MonoBehaviour
         // never collides.
         bounds = GetComponent<BoxCollider>().bounds;
         GetComponent<BoxCollider>().enabled = false;
+        MiniMapIcons.Request(1, bounds.center);
         flash = GameObjectExtension.Find("WhiteFlashUI").GetComponent<FlashTransition>();
     }
 

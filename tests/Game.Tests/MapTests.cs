@@ -1,4 +1,6 @@
+using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>J36: the maps, through MiniMap, MenuMap, MiniMapIcons and MiniMapTracker.</summary>
@@ -31,5 +33,124 @@ public class MapTests : JobTest
         StandIn.Step(2);
         Assert.True(copMarker == null);
         Assert.Equal(new[] { playerMarker }, MiniMapTracker.Trackers);
+    }
+
+    static readonly Mesh Far = new Mesh { name = "Far" }, Close = new Mesh { name = "Close" };
+
+    /// <summary>The player's car, the current camera and GraphicsManager's map icon prefabs.</summary>
+    static void World(Vector3 player)
+    {
+        TestWorld.SpawnPlayer(player);
+        GraphicsManager graphics = GraphicsManager.instance;
+        graphics.Garage = Icon("Garage");
+        graphics.Repair = Icon("Repair");
+        graphics.Race = Icon("Race");
+        graphics.EventIndicator = StandIn.Prefab("EventIndicator", root =>
+        {
+            GameObject c = TestWorld.Child(TestWorld.Child(root, "Mesh"), "C");
+            TestWorld.Child(c, "EventType").AddComponent<Text>();
+            TestWorld.Child(c, "EventName").AddComponent<Text>();
+        });
+        GameObject camera = new GameObject("Main Camera", typeof(Camera), typeof(CameraManager));
+        camera.transform.SetPositionAndRotation(player + new Vector3(-10, 5, -10), Quaternion.Euler(0, 30, 0));
+    }
+
+    static GameObject Icon(string name)
+    {
+        return StandIn.Prefab(name, root =>
+        {
+            root.AddComponent<MeshFilter>().sharedMesh = Far;
+            root.AddComponent<MeshRenderer>();
+            root.AddComponent<MiniMapIcons>().CloseMesh = Close;
+        });
+    }
+
+    [Fact]
+    public void GaragesRepairShopsAndUnlockedEventsGetIcons()
+    {
+        World(Vector3.zero);
+        // A garage with its entry prompt.
+        GameObject prompt = new GameObject("Garage Entry Canvas", typeof(Canvas));
+        TestWorld.Child(prompt, "Garage Entry Button").AddComponent<Button>();
+        TestWorld.Child(prompt, "Garage Entry Fadeout").AddComponent<Image>();
+        TestWorld.Child(prompt, "Garage Entry Image").AddComponent<Image>();
+        TestWorld.Child(prompt, "Garage Entry Text").AddComponent<Text>();
+        GameObject garage = new GameObject("Garage");
+        garage.SetActive(false);
+        EnterGarage enter = garage.AddComponent<EnterGarage>();
+        enter.GarageLocation = enter.spawnLocation = TestWorld.Child(garage, "Door", new Vector3(300, 0, 40)).transform;
+        enter.camera = TestWorld.Child(garage, "Garage Camera").AddComponent<Camera>();
+        garage.SetActive(true);
+        // A repair shop and its flash.
+        GameObject flash = new GameObject("WhiteFlashUI");
+        flash.SetActive(false);
+        flash.AddComponent<FlashTransition>();
+        GameObject shop = new GameObject("Repair Shop");
+        shop.transform.position = new Vector3(-200, 0, 80);
+        shop.AddComponent<BoxCollider>().size = new Vector3(20, 5, 20);
+        shop.AddComponent<RepairShop>();
+        // Two events; with no race won only the first is open.
+        GameObject events = new GameObject("Events");
+        events.SetActive(false);
+        for (int i = 0; i < 2; i++)
+            TestWorld.Child(events, "Event" + i, new Vector3(50 * i, 0, 500)).AddComponent<StartEvent>();
+        events.AddComponent<RaceProgression>();
+        events.SetActive(true);
+        StandIn.Step(2);
+
+        Assert.Equal(new[] { "Garage(Clone) (300.0, 1005.0, 40.0)", "Race(Clone) (0.0, 1005.0, 500.0)", "Repair(Clone) (-200.0, 1005.0, 80.0)" },
+            MiniMapIcons.Icons.Select(icon => icon.name + " " + icon.transform.position.ToString("F1")).OrderBy(s => s));
+        Assert.Equal(2, Resources.FindObjectsOfTypeAll<MiniMapIcons>().Count(icon => icon.name == "Race(Clone)"));
+    }
+
+    [Fact]
+    public void TheMiniMapFollowsTheCameraAndTheMenuMapRecentresZoomsAndPans()
+    {
+        World(new Vector3(100, 0, 50));
+        MiniMapIcons icon = MiniMapIcons.Request(2, new Vector3(120, 0, 90));
+        GameObject hud = new GameObject("Map Canvas", typeof(Canvas));
+        TestWorld.Child(hud, "Minimap Display").AddComponent<RawImage>();
+        GameObject display = TestWorld.Child(hud, "Menu Map");
+        display.AddComponent<RawImage>();
+        GameObject mini = new GameObject("MiniMap");
+        mini.SetActive(false);
+        MiniMap miniMap = mini.AddComponent<MiniMap>();
+        miniMap.m_camera = TestWorld.Child(mini, "Map Camera").AddComponent<Camera>();
+        miniMap.m_Transform = miniMap.m_camera.transform;
+        mini.SetActive(true);
+        StandIn.Step();
+        Assert.Equal(new Vector3(90, 1100, 40), miniMap.m_Transform.position);
+        Assert.Equal(30, icon.transform.eulerAngles.y, 3);
+        Assert.Same(Close, icon.GetComponent<MeshFilter>().sharedMesh);
+
+        // The pause menu's map: opened on the player, then pinched and dragged.
+        GameObject map = new GameObject("Menu Map Camera", typeof(Camera));
+        map.SetActive(false);
+        MenuMap menuMap = map.AddComponent<MenuMap>();
+        menuMap.minZoom = 100;
+        menuMap.maxZoom = 1000;
+        menuMap.minimumCorner = new Vector2(-2000, -2000);
+        menuMap.maximumCorner = new Vector2(2000, 2000);
+        menuMap.Enable();
+        Camera camera = map.GetComponent<Camera>();
+        Assert.Equal(new Vector3(100, 1100, 50), map.transform.position);
+        Assert.Equal(100, camera.orthographicSize);
+        StandIn.SetTouches(new Touch { position = new Vector2(0, 0) }, new Touch { position = new Vector2(100, 0) });
+        StandIn.Step();
+        StandIn.SetTouches(new Touch { position = new Vector2(0, 0) }, new Touch { position = new Vector2(96, 0) });
+        StandIn.Step();
+        Assert.Equal(200, camera.orthographicSize, 3);
+        StandIn.SetTouches(new Touch { position = new Vector2(500, 500) });
+        StandIn.Step();
+        StandIn.SetTouches(new Touch { position = new Vector2(510, 500) });
+        StandIn.Step();
+        // Dragging right by 10 moves the map left by 10 x 5, slowed to a fifth when zoomed in this far.
+        Assert.Equal(90, map.transform.position.x, 3);
+        Assert.Same(Far, icon.GetComponent<MeshFilter>().sharedMesh);
+
+        StandIn.SetTouches();
+        display.SetActive(false);
+        StandIn.Step();
+        Assert.False(map.activeSelf);
     }
 }
