@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -98,5 +99,56 @@ public class MenuTests : JobTest
         Assert.Equal(new[] { "Menu" }, loaded);
         Assert.Equal(1f, Time.timeScale);
         Assert.False(AudioListener.pause);
+    }
+
+    /// <summary>What the world's restore reads in the open world: the day, the pause menu, the
+    /// roadblocks, and the race texts the player's spawner hides.</summary>
+    static void OpenWorld(Scene scene)
+    {
+        TestWorld.Ground();
+        TestWorld.Hud();
+        new GameObject("CountdownAnim", typeof(Text));
+        new GameObject("Race Window");
+        new GameObject("Sun");
+        GameObject day = new GameObject("Daylight");
+        day.SetActive(false);
+        DaylightCycle cycle = day.AddComponent<DaylightCycle>();
+        cycle.Light = new GameObject("Directional Light", typeof(Light)).transform;
+        cycle.skyMaterial = new Material(Shader.Find("Sky"));
+        cycle.SunBackMaterial = new Material(Shader.Find("SunBack"));
+        cycle.sunMaterial = new Material(Shader.Find("Sun"));
+        day.SetActive(true);
+        new GameObject("Pause Menu").AddComponent<PauseMenuHandler>();
+        GameObject roadblocks = new GameObject("Roadblocks");
+        roadblocks.SetActive(false);
+        roadblocks.AddComponent<RoadBlockSpawner>().CarObjects = new[] { StandIn.Prefab("Roadblock Car") };
+        roadblocks.SetActive(true);
+    }
+
+    [Fact]
+    public void AwayFromTheGaragePlayGoesThroughTheGarageIntoTheRestoredWorld()
+    {
+        ArrayPrefs.SetBool("OwnsCar0", true);
+        ArrayPrefs.SetBool("In Garage", false);
+        PlayerPrefs.SetFloat("Time", 700);
+        ArrayPrefs.SetVector3("SpawnPosition", new Vector3(30, 0.5f, -20));
+        // Kept across loads: the managers, and the startup's world keeper and player spawner.
+        TestWorld.Managers();
+        GameObject startup = new GameObject("Startup");
+        startup.SetActive(false);
+        startup.AddComponent<PersistentWorld>().LoadingScreen = LoadingScreen();
+        startup.AddComponent<SpawnPlayer>();
+        Object.DontDestroyOnLoad(startup);
+        startup.SetActive(true);
+        SpawnPlayer.Prefab = TestWorld.PlayerCarPrefab();
+        StandIn.SceneContents["OpenWorld"] = OpenWorld;
+
+        PlayButton().loadLevel();
+        Assert.True(StandIn.RunUntil(() => !PersistentWorld.instance.loadDirect, 600));
+        Assert.Equal(new[] { "Menu", "OpenWorld" }, loaded.Where(name => !name.StartsWith("zone")));
+        Assert.Equal(700, DaylightCycle.instance.time);
+        Assert.Equal(new Vector3(30, 0.5f, -20), CarPhysics.PlayerTransform.position);
+        Assert.True(PauseMenuHandler.isPaused);
+        Assert.Null(GameObject.Find("LoadingScreen(Clone)"));
     }
 }
