@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Rendering;
@@ -103,5 +104,49 @@ public class LevelToolTests : JobTest
         Assert.Empty(windowFilter.sharedMesh.uv2);
         Assert.Empty(roof.uv2);
         Assert.Equal(2, uvs.meshes.Count);
+    }
+
+    [Fact]
+    public void RecordingLaysRaceWaypointsAlongTheDrive()
+    {
+        GameObject prefab = TestWorld.PlayerCarPrefab();
+        prefab.AddComponent<RaceWaypointUtility>();
+        CarPhysics car = TestWorld.SpawnPlayer(Vector3.zero, 0, prefab);
+        ButtonSelector.ControllerEnabled = true;
+        RaceWaypointUtility recorder = car.GetComponent<RaceWaypointUtility>();
+
+        recorder.StartRecording();
+        StandIn.SetAxis("TriggerRight", 1f);
+        StandIn.RunSeconds(2f);
+        StandIn.SetAxis("TriggerRight", 0f);
+        StandIn.RunSeconds(0.6f);
+        recorder.StopRecording();
+        List<RaceWaypoints> path = RaceWaypointUtility.Waypoints;
+        int count = path.Count;
+        StandIn.RunSeconds(1f);
+        Assert.Equal(count, path.Count);
+        Assert.InRange(count, 8, 10);
+        for (int i = 0; i < count - 1; i++)
+        {
+            Assert.Equal("Waypoint" + i, path[i].name);
+            Assert.Same(path[i + 1].transform, path[i].next);
+            Assert.True(path[i + 1].transform.position.z > path[i].transform.position.z);
+        }
+        // Five above the ground, straight down the road, the box from side to side where no wall is hit.
+        Assert.All(path, waypoint => Assert.Equal(5, waypoint.transform.position.y, 3));
+        Assert.All(path, waypoint => Assert.Equal(0, waypoint.transform.position.x, 2));
+        Assert.Equal("Waypoints", path[0].transform.parent.name);
+        Assert.Equal(new Vector3(202, 10, 10), path[0].GetComponent<BoxCollider>().size);
+        // No limit where the throttle was down, a limit where the car coasted.
+        Assert.Equal(-1, path[1].maxSpeed);
+        Assert.InRange(path[count - 1].maxSpeed, 1f, 200f);
+
+        // Rewinding to the third waypoint drops the rest and puts the car back there.
+        recorder.resetFrame = 3;
+        recorder.ResumeFromPoint();
+        Assert.Equal(3, path.Count);
+        Assert.Equal(path[2].transform.position - new Vector3(0, 5, 0), car.transform.position);
+        StandIn.Step();
+        Assert.Equal(3, GameObject.Find("Waypoints").transform.childCount);
     }
 }
