@@ -1655,7 +1655,7 @@ public class UpgradeInitializer : MonoBehaviour
                 break;
         }
 
-        int index1 = PlayerPrefs.GetInt("EngineIndex", -1);
+        int index1 = PlayerPrefs.GetInt(system.CarName + "EngineIndex", -1);
         if (closeToOriginal)
         {
             HideButtons(e.Length + 1);
