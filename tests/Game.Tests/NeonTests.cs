@@ -7,11 +7,11 @@ public class NeonTests : JobTest
     CustomizerInitializer ui;
     GameObject model;
 
-    void Garage(int money)
+    void Open(int money)
     {
         PlayerPrefs.SetInt("Money", money);
-        model = Garage2.Model("GT", m => m.AddComponent<NeonCustomizer>().CarName = "GT");
-        ui = Garage2.Menu(p => p.AddComponent<BoxCollider>().size = new Vector3(2, 1, 4), model);
+        model = Garage.Model("GT", m => m.AddComponent<NeonCustomizer>().CarName = "GT");
+        ui = Garage.Menu((p, i) => p.AddComponent<BoxCollider>().size = new Vector3(2, 1, 4), model);
         ui.InitializeNeon();
     }
 
@@ -25,7 +25,7 @@ public class NeonTests : JobTest
     [Fact]
     public void FirstToggleBuysNeonThenColourIsSavedRevertedAndToggledOff()
     {
-        Garage(15500);
+        Open(15500);
         Assert.Equal("$5,000", ui.NeonText.text);
         Assert.True(ui.NeonNotPurchased.activeSelf);
 
@@ -56,7 +56,7 @@ public class NeonTests : JobTest
     [Fact]
     public void TooLittleMoneyBuysNoNeon()
     {
-        Garage(4999);
+        Open(4999);
         ui.ToggleNeon();
         Assert.True(GameObject.Find("InsufficientFunds").activeSelf);
         Assert.False(ArrayPrefs.GetBool("GTOwnsNeon"));

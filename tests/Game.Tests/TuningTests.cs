@@ -9,7 +9,7 @@ public class TuningTests : JobTest
     public void RideHeightLimitsCamberSaveKeepsAndLeavingRevertsTheRest()
     {
         Transform body = null, left = null, right = null;
-        GameObject model = Garage2.Model("GT", m =>
+        GameObject model = Garage.Model("GT", m =>
         {
             body = new GameObject("Body").transform;
             left = new GameObject("WheelL").transform;
@@ -24,7 +24,7 @@ public class TuningTests : JobTest
             s.Min = -0.1f;
             s.Max = 0.1f;
         });
-        CustomizerInitializer ui = Garage2.Menu(p => { }, model);
+        CustomizerInitializer ui = Garage.Menu(model);
         ui.Camber.maxValue = 15;
         ui.InitializeSuspension();
         Assert.Equal(0.1f, ui.RideHeight.maxValue);
@@ -50,11 +50,11 @@ public class TuningTests : JobTest
     [Fact]
     public void AppliedTuningReachesTheStaticsAndTheRestrictorWarningRevertDropsEdits()
     {
-        GameObject model = Garage2.Model("GT", m => m.AddComponent<CarTuning>().CarName = "GT");
-        CustomizerInitializer ui = Garage2.Menu(p => { }, model);
+        GameObject model = Garage.Model("GT", m => m.AddComponent<CarTuning>().CarName = "GT");
+        CustomizerInitializer ui = Garage.Menu(model);
         ui.NitroBias.minValue = 1;
         ui.NitroBias.maxValue = 5;
-        GameObject warning = Garage2.Panel("RestrictorWarning");
+        GameObject warning = Garage.Panel("RestrictorWarning");
         new GameObject("Warnings").AddComponent<RestrictorWarning>().Warning = new[] { warning };
 
         ui.InitializeTuning();

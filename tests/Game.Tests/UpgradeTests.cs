@@ -10,10 +10,10 @@ public class UpgradeTests : JobTest
 
     /// <summary>The garage on a car with an inline-4 of this size: its model carries the UpgradeSystem,
     /// its prefab the stock CarPhysics (torque 7, brakes 8, grip 0.9, shift 0.3 s, five gears).</summary>
-    void Garage(int engineSize)
+    void Open(int engineSize)
     {
         PlayerPrefs.SetInt("Money", 100000);
-        GameObject model = Garage2.Model("GT", m =>
+        GameObject model = Garage.Model("GT", m =>
         {
             UpgradeSystem system = m.AddComponent<UpgradeSystem>();
             system.CarName = "GT";
@@ -21,7 +21,7 @@ public class UpgradeTests : JobTest
             system.Cylinders = 4;
             system.EngineSize = engineSize;
         });
-        Garage2.Menu(p =>
+        Garage.Menu((p, n) =>
         {
             CarPhysics car = p.AddComponent<CarPhysics>();
             car.MaxTorque = 7;
@@ -31,23 +31,23 @@ public class UpgradeTests : JobTest
             car.Gears = new CarPhysics.Gear[5];
             for (int i = 0; i < 5; i++) car.Gears[i].upshiftSpeed = 30 * (i + 1);
         }, model);
-        up = Garage2.Upgrades();
+        up = Garage.UpgradeScreen();
     }
 
     Button Row(int i) { return up.Viewport.GetChild(i).GetComponent<Button>(); }
 
-    void Buy() { Garage2.Click(up.PartButton.gameObject); }
+    void Buy() { Garage.Click(up.PartButton.gameObject); }
 
     [Fact]
     public void TiresAreBoughtPutBackToStockAndReinstalledFreeTooDearOnesRefused()
     {
-        Garage(1);
+        Open(1);
         up.InitializeTires();
         Assert.Equal("Stock", Row(0).GetComponentInChildren<Text>().text);
         Assert.Equal("Installed", up.PartText.text);
         Assert.Equal("0.90 g", up.GripText.text);
 
-        Garage2.Click(Row(3).gameObject);
+        Garage.Click(Row(3).gameObject);
         Assert.Equal("$4,500", up.PartText.text);
         Assert.Equal("0.94 g", up.GripGainText.text);
         Assert.Equal(Color.green, up.GripGainText.color);
@@ -59,18 +59,18 @@ public class UpgradeTests : JobTest
         Assert.Equal("Installed", up.PartText.text);
         Assert.Equal("0.94 g", up.GripText.text);
 
-        Garage2.Click(Row(0).gameObject);
+        Garage.Click(Row(0).gameObject);
         Assert.Equal("Install", up.PartText.text);
         Buy();
         Assert.Equal(-1, PlayerPrefs.GetInt("GTTireIndex"));
-        Garage2.Click(Row(3).gameObject);
+        Garage.Click(Row(3).gameObject);
         Assert.Equal("Install", up.PartText.text);
         Buy();
         Assert.Equal(2, PlayerPrefs.GetInt("GTTireIndex"));
         Assert.Equal(95500, PlayerPrefs.GetInt("Money"));
 
         PlayerPrefs.SetInt("Money", 40000);
-        Garage2.Click(Row(10).gameObject);
+        Garage.Click(Row(10).gameObject);
         Assert.Equal("$50,000", up.PartText.text);
         Buy();
         Assert.True(GameObject.Find("InsufficientFunds").activeSelf);
@@ -82,17 +82,17 @@ public class UpgradeTests : JobTest
     [Fact]
     public void EnginesOutsideTheSizeRangeCannotBePickedTheBoughtOneShowsInstalledOnReopening()
     {
-        Garage(3);
+        Open(3);
         up.InitializeEngine();
-        Garage2.Click(Row(5).gameObject);
+        Garage.Click(Row(5).gameObject);
         Assert.Equal("Inline-4", up.PartIdentifier.text);
         Assert.Equal("Installed", up.PartText.text);
         // Size-1 engines (rows 1 and 2) are below the size-3 car's range (2 to 5).
         Assert.False(Row(1).interactable || Row(2).interactable);
-        Garage2.Click(Row(1).gameObject);
+        Garage.Click(Row(1).gameObject);
         Assert.Equal("Installed", up.PartText.text);
 
-        Garage2.Click(Row(3).gameObject);
+        Garage.Click(Row(3).gameObject);
         Assert.Equal("$25,000", up.PartText.text);
         Buy();
         Assert.Equal(75000, PlayerPrefs.GetInt("Money"));
@@ -101,7 +101,7 @@ public class UpgradeTests : JobTest
         Assert.Equal(0.5f, ApplyCustomizations.Power, 4);
 
         up.Back();
-        Garage2.Click(Row(5).gameObject);
+        Garage.Click(Row(5).gameObject);
         Assert.Equal("Installed", up.PartText.text);
         Assert.Equal(up.PushedColor, Row(3).colors.normalColor);
     }

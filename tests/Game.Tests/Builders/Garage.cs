@@ -1,12 +1,15 @@
 using System;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
 /// Shared builders of the garage ("Menu") and the showroom: the managers their code reaches, the car
 /// selector (CarChooser) with its display models and physics prefabs, and the garage screen
-/// (CustomizerInitializer) with the sliders, texts and panels it binds.
+/// (CustomizerInitializer) with the sliders, texts and panels it binds, and the upgrade screen
+/// (UpgradeInitializer).
 /// </summary>
 public static class Garage
 {
@@ -14,9 +17,15 @@ public static class Garage
     /// chosen model is shown and its components started.</summary>
     public static CustomizerInitializer Menu(params GameObject[] models)
     {
+        return Menu(null, models);
+    }
+
+    /// <summary>The same, with physics prefabs that prefab fills (see Chooser).</summary>
+    public static CustomizerInitializer Menu(Action<GameObject, int> prefab, params GameObject[] models)
+    {
         Managers();
         CustomizerInitializer init = Screen();
-        Chooser(models);
+        Chooser(models, prefab);
         StandIn.Step();
         return init;
     }
@@ -126,6 +135,53 @@ public static class Garage
         return init;
     }
 
+    /// <summary>The upgrade screen: UpgradeInitializer with its row prefab (button, click sound,
+    /// label), the scroll view's viewport, the part pane with its buy button, the stat bars and
+    /// texts, the event system the rows are selected through and the AudioManager (with blank
+    /// mixers) that sounds their clicks; one frame run, so the rows are made.</summary>
+    public static UpgradeInitializer UpgradeScreen()
+    {
+        StandIn.AddResource("Gameplay", Resources.Load<AudioMixer>("Gameplay"));
+        StandIn.AddResource("Music", Resources.Load<AudioMixer>("Music"));
+        new GameObject("AudioManager", typeof(AudioManager));
+        new GameObject("EventSystem", typeof(EventSystem));
+        GameObject ui = new GameObject("UpgradeInitializer");
+        ui.SetActive(false);
+        UpgradeInitializer up = ui.AddComponent<UpgradeInitializer>();
+        up.UpgradeButton = StandIn.Prefab("UpgradeButton", row =>
+        {
+            row.AddComponent<RectTransform>().sizeDelta = new Vector2(300, 40);
+            row.AddComponent<Button>();
+            row.AddComponent<ButtonSounds>();
+            Label("Text").transform.SetParent(row.transform, false);
+        });
+        GameObject scroll = new GameObject("ScrollView", typeof(RectTransform), typeof(ScrollRect), typeof(ScrollViewHandler));
+        up.Viewport = new GameObject("Viewport", typeof(RectTransform)).GetComponent<RectTransform>();
+        up.Viewport.SetParent(scroll.transform, false);
+        up.PartPane = Panel("PartPane");
+        up.BackButton = Panel("BackButton");
+        up.MultiLayerBackButton = Panel("MultiLayerBackButton");
+        up.PartIdentifier = Label("PartIdentifier");
+        up.PushedColor = Color.yellow;
+        up.PartButton = new GameObject("PartButton").AddComponent<Button>();
+        up.PartText = Label("PartText");
+        up.Brand = Bar("Brand");
+        up.Brands = new Sprite[0];
+        up.TopSpeed = Bar("TopSpeed"); up.Acceleration = Bar("Acceleration"); up.Brakes = Bar("Brakes"); up.Grip = Bar("Grip"); up.Nitro = Bar("Nitro");
+        up.TopSpeedGain = Bar("TopSpeedGain"); up.AccelerationGain = Bar("AccelerationGain"); up.BrakeGain = Bar("BrakeGain"); up.GripGain = Bar("GripGain"); up.NitroGain = Bar("NitroGain");
+        up.TopSpeedText = Label("TopSpeedText"); up.AccelerationText = Label("AccelerationText"); up.BrakeText = Label("BrakeText"); up.GripText = Label("GripText"); up.NitroText = Label("NitroText");
+        up.TopSpeedGainText = Label("TopSpeedGainText"); up.AccelerationGainText = Label("AccelerationGainText"); up.BrakeGainText = Label("BrakeGainText"); up.GripGainText = Label("GripGainText"); up.NitroGainText = Label("NitroGainText");
+        ui.SetActive(true);
+        StandIn.Step();
+        return up;
+    }
+
+    /// <summary>A pointer click on the object, as a player's tap.</summary>
+    public static void Click(GameObject target)
+    {
+        ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+    }
+
     public static Material Mat(string name)
     {
         return new Material(Shader.Find("Standard")) { name = name };
@@ -138,12 +194,17 @@ public static class Garage
         return child;
     }
 
-    static Text Label(string name)
+    public static Text Label(string name)
     {
         return new GameObject(name).AddComponent<Text>();
     }
 
-    static GameObject Panel(string name)
+    static Image Bar(string name)
+    {
+        return new GameObject(name).AddComponent<Image>();
+    }
+
+    public static GameObject Panel(string name)
     {
         GameObject panel = new GameObject(name);
         panel.SetActive(false);
