@@ -51,6 +51,7 @@ public class UpgradeTests : JobTest
         Assert.Equal("$4,500", up.PartText.text);
         Assert.Equal("0.94 g", up.GripGainText.text);
         Assert.Equal(Color.green, up.GripGainText.color);
+        Assert.Equal((0.94f - 0.8f) / 0.55f, up.GripGain.fillAmount, 4);
         Buy();
         Assert.Equal(95500, PlayerPrefs.GetInt("Money"));
         Assert.True(ArrayPrefs.GetBool("GTOwnsTire2"));
