@@ -195,7 +195,18 @@ namespace UnityEngine
             }
             foreach (Type t in assembly.GetTypes())
                 if (!t.IsGenericTypeDefinition && t.TypeInitializer != null)
-                    try { t.TypeInitializer.Invoke(null, null); } catch (Exception) { }
+                    try { RunInitializer(t.TypeInitializer); } catch (Exception) { }
+        }
+
+        /// <summary>Runs a static initializer again (reflection's Invoke does not rerun one that has
+        /// already run).</summary>
+        static void RunInitializer(ConstructorInfo initializer)
+        {
+            var rerun = new System.Reflection.Emit.DynamicMethod("rerun", null, Type.EmptyTypes, initializer.Module, true);
+            var il = rerun.GetILGenerator();
+            il.Emit(System.Reflection.Emit.OpCodes.Call, initializer);
+            il.Emit(System.Reflection.Emit.OpCodes.Ret);
+            ((Action)rerun.CreateDelegate(typeof(Action)))();
         }
 
         internal static void Write(LogType type, string text)
