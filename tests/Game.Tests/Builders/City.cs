@@ -15,10 +15,83 @@ public static class City
         return component;
     }
 
-    public static GameObject Child(GameObject parent, string name)
+    public static GameObject Child(GameObject parent, string name, Vector3 position = default(Vector3))
     {
         var child = new GameObject(name);
         child.transform.SetParent(parent.transform, false);
+        child.transform.localPosition = position;
         return child;
+    }
+
+    /// <summary>The ground (layer Ground) under the whole map, and the sun's light that shadows
+    /// look up by name.</summary>
+    public static void Ground()
+    {
+        var ground = new GameObject("Ground", typeof(BoxCollider)) { layer = 9 };
+        ground.GetComponent<BoxCollider>().size = new Vector3(2000, 1, 2000);
+        ground.transform.position = new Vector3(0, -0.5f, 0);
+        new GameObject("Directional Light", typeof(Light)).transform.forward = Vector3.down;
+    }
+
+    /// <summary>The graphics manager kept from the startup, with the effect prefabs cars spawn.</summary>
+    public static GraphicsManager Graphics()
+    {
+        return Make<GraphicsManager>("GraphicsManager", g =>
+        {
+            g.RedFlare = StandIn.Prefab("RedFlare");
+            g.WhiteFlare = StandIn.Prefab("WhiteFlare");
+            g.HeadLight = StandIn.Prefab("HeadLight", h => Child(h, "Light").AddComponent<Light>());
+            g.BlobShadowNoScale = StandIn.Prefab("BlobShadow", s =>
+            {
+                s.AddComponent<BlobShadow>().scaleShadow = false;
+                Child(s, "Quad");
+            });
+            g.OcclusionShadow = StandIn.Prefab("OcclusionShadow", s => s.AddComponent<OcclusionShadow>());
+        });
+    }
+
+    /// <summary>A traffic car prefab: body, drive and hit colliders, a wheel, lights and look-ahead
+    /// points, on the cars' layer.</summary>
+    public static GameObject TrafficCarPrefab()
+    {
+        return StandIn.Prefab("Sedan", root =>
+        {
+            root.layer = 11;
+            root.AddComponent<Rigidbody>();
+            TrafficCar car = root.AddComponent<TrafficCar>();
+            car.Horn = root.AddComponent<AudioSource>();
+            car.driveCollider = Child(root, "DriveCollider");
+            car.driveCollider.AddComponent<BoxCollider>().size = new Vector3(2, 1, 4);
+            car.driveCollider.GetComponent<BoxCollider>().center = new Vector3(0, 1, 0);
+            car.hitCollider = Child(root, "HitCollider");
+            car.hitCollider.AddComponent<BoxCollider>().size = new Vector3(2, 1.5f, 4.5f);
+            car.driveCollider.layer = car.hitCollider.layer = 11;
+            car.VisualBody = Child(Child(root, "Visual"), "Body").transform;
+            car.MainBody = Child(car.VisualBody.gameObject, "MainBody");
+            car.brakeLights = Child(car.VisualBody.gameObject, "BrakeLights");
+            GameObject wheel = Child(car.VisualBody.gameObject, "Wheel");
+            Child(wheel, "Rim").AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null) { name = "Rim" };
+            car.Wheels = new[] { wheel.transform };
+            car.castPointLeft = Child(root, "CastLeft", new Vector3(-0.8f, 0.5f, 2)).transform;
+            car.castPointRight = Child(root, "CastRight", new Vector3(0.8f, 0.5f, 2)).transform;
+            car.groundLayers = 1 << 9;
+            car.collisionLayers = 1;
+        });
+    }
+
+    /// <summary>A traffic waypoint: a trigger box that hands passing cars their next target.</summary>
+    public static WaypointTraffic Waypoint(Vector3 position, bool canSpawn = true, params WaypointTraffic[] next)
+    {
+        return Make<WaypointTraffic>("Waypoint", w =>
+        {
+            w.transform.position = position;
+            w.gameObject.layer = 2;
+            var box = w.gameObject.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = new Vector3(8, 4, 2);
+            w.canSpawn = canSpawn;
+            w.nextWaypoints.AddRange(next);
+            w.speedLimit = new[] { 20f };
+        });
     }
 }
