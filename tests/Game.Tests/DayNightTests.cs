@@ -11,18 +11,13 @@ public class DayNightTests : JobTest
         Camera camera = City.Make<Camera>("Main Camera", c => c.gameObject.AddComponent<CameraManager>());
         CustomBloom bloom = camera.gameObject.AddComponent<CustomBloom>();
 
-        City.Make<GraphicsManager>("GraphicsManager", g =>
-        {
-            g.RedFlare = StandIn.Prefab("RedFlare");
-            g.WhiteFlare = StandIn.Prefab("WhiteFlare");
-            g.HeadLight = StandIn.Prefab("HeadLight", h => City.Child(h, "Light").AddComponent<Light>());
-        });
+        City.Managers();
 
         DaylightCycle cycle = City.Make<DaylightCycle>("DaylightCycle", d =>
         {
             d.time = 300;
             d.timeMultiplier = 20;
-            d.Light = City.Child(d.gameObject, "Directional Light").transform;
+            d.Light = TestWorld.Child(d.gameObject, "Sunlight").transform;
             d.Light.gameObject.AddComponent<Light>();
             d.skyMaterial = new Material((Shader)null);
             d.SunBackMaterial = new Material((Shader)null);
@@ -33,24 +28,24 @@ public class DayNightTests : JobTest
         new GameObject("Sun");
 
         Light street = null;
-        City.Make<StreetLight>("StreetLight", s => { street = City.Child(s.gameObject, "Lamp").AddComponent<Light>(); street.intensity = 2; });
+        City.Make<StreetLight>("StreetLight", s => { street = TestWorld.Child(s.gameObject, "Lamp").AddComponent<Light>(); street.intensity = 2; });
 
         Transform front = null;
         City.Make<CarLights>("TrafficCar", c =>
         {
             c.RearLights = new Transform[0];
-            front = City.Child(c.gameObject, "FrontLight").transform;
+            front = TestWorld.Child(c.gameObject, "FrontLight").transform;
             c.FrontLights = new[] { front };
             c.AdditionalLights = new GameObject[0];
-            c.HeadLight = City.Child(c.gameObject, "HeadLight").transform;
+            c.HeadLight = TestWorld.Child(c.gameObject, "HeadLight").transform;
         });
 
         Image flareGlow = null;
         City.Make<Flare>("Flare", f =>
         {
             f.gameObject.AddComponent<RectTransform>();
-            f.Sun = City.Child(f.gameObject, "Sun").AddComponent<RectTransform>();
-            flareGlow = City.Child(f.gameObject, "Glow").AddComponent<Image>();
+            f.Sun = TestWorld.Child(f.gameObject, "Sun").AddComponent<RectTransform>();
+            flareGlow = TestWorld.Child(f.gameObject, "Glow").AddComponent<Image>();
             f.ColoredGraphics = new Graphic[] { flareGlow };
             f.UncoloredGraphics = new Graphic[0];
             f.Rotating = f.Distance = f.SunRays = new RectTransform[0];

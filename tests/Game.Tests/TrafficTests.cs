@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -7,11 +8,8 @@ public class TrafficTests : JobTest
     [Fact]
     public void TrafficSpawnsInTheRingFollowsItsWaypointsAndReturnsToThePoolFarAway()
     {
-        City.Ground();
-        City.Graphics();
+        City.Managers();
         City.Make<Camera>("Main Camera", c => c.gameObject.AddComponent<CameraManager>());
-        StandIn.Step();
-        City.Make<PhysicsUpdator>("PhysicsUpdator");
         GameObject prefab = City.TrafficCarPrefab();
         City.Make<TrafficPool>("TrafficPool", p => { p.Prefabs = new[] { prefab }; p.SpawnAmount = new[] { 1 }; });
         City.Make<TrafficSpawner>("TrafficSpawner");
@@ -41,7 +39,7 @@ public class TrafficTests : JobTest
         {
             // A square loop of 400 units, run from its first corner.
             foreach (Vector3 corner in new[] { Vector3.zero, new Vector3(100, 0, 0), new Vector3(100, 0, 100), new Vector3(0, 0, 100) })
-                City.Child(t.gameObject, "Rail", corner);
+                TestWorld.Child(t.gameObject, "Rail", corner);
             t.TrainFrontPrefab = StandIn.Prefab("Engine");
             t.TrainCarPrefabs = new[] { StandIn.Prefab("Wagon") };
             t.TrainCount = 3;
@@ -50,9 +48,9 @@ public class TrafficTests : JobTest
         {
             c.transform.position = new Vector3(50, 0, 0);
             c.train = train;
-            c.Blocker = City.Child(c.gameObject, "Barrier");
-            c.Light1 = City.Child(c.gameObject, "Light1");
-            c.Light2 = City.Child(c.gameObject, "Light2");
+            c.Blocker = TestWorld.Child(c.gameObject, "Barrier");
+            c.Light1 = TestWorld.Child(c.gameObject, "Light1");
+            c.Light2 = TestWorld.Child(c.gameObject, "Light2");
             c.audioSource = c.gameObject.AddComponent<AudioSource>();
             c.audioSource.clip = Resources.Load<AudioClip>("Crossing Bell");
             c.bounds = c.gameObject.AddComponent<BoxCollider>();
@@ -72,5 +70,32 @@ public class TrafficTests : JobTest
         Assert.False(crossing.audioSource.isPlaying);
         Assert.False(crossing.Light1.activeSelf || crossing.Light2.activeSelf);
         Assert.InRange(train.progress, 55f, 57f);
+    }
+
+    [Fact]
+    public void ParkedCarsFillFreeSpawnPointsOutOfSightAndAreReusedFarAway()
+    {
+        City.Managers();
+        CarPhysics player = TestWorld.SpawnPlayer(Vector3.zero);
+        City.Make<TrafficSpawner>("TrafficSpawner");
+        City.Make<ParkedCars>("ParkedCars", p => p.Cars = new[] { StandIn.Prefab("Hatchback") });
+        City.Make<ParkedCarSpawner>("ParkedCarSpawner", s =>
+        {
+            s.minCars = s.maxCars = 2;
+            // In the 300-400 ring, too near (in sight), too far.
+            foreach (float z in new[] { 350f, 100f, 900f })
+                s.spawnPoints.Add(TestWorld.Child(s.gameObject, "Spot", new Vector3(0, 0, z)).transform);
+        });
+
+        StandIn.RunSeconds(2);
+        GameObject parked = ParkedCarSpawner.AllSpawnedCars.Single();
+        Assert.Equal(350f, parked.transform.position.z);
+
+        // The player drives on: the car left behind is stored and parked again ahead.
+        player.transform.position = new Vector3(0, 0, 1250);
+        StandIn.RunSeconds(0.5f);
+        Assert.Same(parked, ParkedCarSpawner.AllSpawnedCars.Single());
+        Assert.Equal(900f, parked.transform.position.z);
+        Assert.Empty(ParkedCarSpawner.StoredCars);
     }
 }

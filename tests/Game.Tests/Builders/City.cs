@@ -5,6 +5,11 @@ using UnityEngine;
 /// scene file would: the object inactive, its component added and filled, then activated.</summary>
 public static class City
 {
+    static GameObject Child(GameObject parent, string name, Vector3 position = default(Vector3))
+    {
+        return TestWorld.Child(parent, name, position);
+    }
+
     public static T Make<T>(string name, Action<T> fill = null) where T : Component
     {
         var go = new GameObject(name);
@@ -15,38 +20,28 @@ public static class City
         return component;
     }
 
-    public static GameObject Child(GameObject parent, string name, Vector3 position = default(Vector3))
+    /// <summary>The ground, the managers kept from the startup with the effect prefabs that cars
+    /// and lights spawn, and the sun's light that shadows look up by name.</summary>
+    public static void Managers()
     {
-        var child = new GameObject(name);
-        child.transform.SetParent(parent.transform, false);
-        child.transform.localPosition = position;
-        return child;
-    }
-
-    /// <summary>The ground (layer Ground) under the whole map, and the sun's light that shadows
-    /// look up by name.</summary>
-    public static void Ground()
-    {
-        var ground = new GameObject("Ground", typeof(BoxCollider)) { layer = 9 };
-        ground.GetComponent<BoxCollider>().size = new Vector3(2000, 1, 2000);
-        ground.transform.position = new Vector3(0, -0.5f, 0);
+        if (GameObject.Find("Ground") == null) TestWorld.Ground();
+        if (GraphicsManager.instance == null) TestWorld.Managers();
+        GraphicsManager g = GraphicsManager.instance;
+        g.RedFlare = StandIn.Prefab("RedFlare");
+        g.WhiteFlare = StandIn.Prefab("WhiteFlare");
+        g.HeadLight = StandIn.Prefab("HeadLight", h => Child(h, "Light").AddComponent<Light>());
+        g.BlobShadow = Shadow("BlobShadow", true);
+        g.BlobShadowNoScale = Shadow("BlobShadowNoScale", false);
+        g.OcclusionShadow = StandIn.Prefab("OcclusionShadow", s => s.AddComponent<OcclusionShadow>());
         new GameObject("Directional Light", typeof(Light)).transform.forward = Vector3.down;
     }
 
-    /// <summary>The graphics manager kept from the startup, with the effect prefabs cars spawn.</summary>
-    public static GraphicsManager Graphics()
+    static GameObject Shadow(string name, bool scale)
     {
-        return Make<GraphicsManager>("GraphicsManager", g =>
+        return StandIn.Prefab(name, s =>
         {
-            g.RedFlare = StandIn.Prefab("RedFlare");
-            g.WhiteFlare = StandIn.Prefab("WhiteFlare");
-            g.HeadLight = StandIn.Prefab("HeadLight", h => Child(h, "Light").AddComponent<Light>());
-            g.BlobShadowNoScale = StandIn.Prefab("BlobShadow", s =>
-            {
-                s.AddComponent<BlobShadow>().scaleShadow = false;
-                Child(s, "Quad");
-            });
-            g.OcclusionShadow = StandIn.Prefab("OcclusionShadow", s => s.AddComponent<OcclusionShadow>());
+            s.AddComponent<BlobShadow>().scaleShadow = scale;
+            Child(s, "Quad");
         });
     }
 
