@@ -31,13 +31,14 @@ public static class Garage
     }
 
     /// <summary>The persistent managers: StatsManager (money), GraphicsManager (car shaders, neon
-    /// material) and CustomWheels (two custom rim materials, carbon fibre).</summary>
+    /// material; the one kept from the world when there is one) and CustomWheels (two custom rim
+    /// materials, carbon fibre).</summary>
     public static void Managers()
     {
         GameObject managers = new GameObject("Managers");
         managers.SetActive(false);
         managers.AddComponent<StatsManager>();
-        GraphicsManager graphics = managers.AddComponent<GraphicsManager>();
+        GraphicsManager graphics = GraphicsManager.instance ? GraphicsManager.instance : managers.AddComponent<GraphicsManager>();
         graphics.gloss = Shader.Find("Gloss");
         graphics.metallic = Shader.Find("Metallic");
         graphics.bakedMatte = Shader.Find("BakedMatte");

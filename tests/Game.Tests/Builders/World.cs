@@ -37,6 +37,13 @@ public static class TestWorld
         graphics.Dust = StandIn.Prefab("Dust");
         graphics.Skidmarks = StandIn.Prefab("Skidmarks", root => root.AddComponent<SkidMarks>());
         graphics.PlayerSkidmarks = StandIn.Prefab("PlayerSkidmarks", root => root.AddComponent<SkidMarks>());
+        graphics.Neon = StandIn.Prefab("Neon", root =>
+        {
+            root.AddComponent<NeonUnderglow>();
+            GameObject glow = Child(root, "Glow");
+            glow.AddComponent<MeshFilter>();
+            glow.AddComponent<MeshRenderer>();
+        });
         graphics.PowerMeter = new Material(Shader.Find("PowerMeter"));
         graphics.NitroMeter = new Material(Shader.Find("NitroMeter"));
 
@@ -87,43 +94,49 @@ public static class TestWorld
     {
         return StandIn.Prefab(name, root =>
         {
-            root.tag = "Player";
-            root.AddComponent<Rigidbody>().mass = 1000f;
-            AudioSource engine = root.AddComponent<AudioSource>();
-            CarPhysics car = root.AddComponent<CarPhysics>();
-            car.Sound = engine;
-            car.minPitch = 0.5f;
-            car.maxPitch = 2f;
-            car.groundLayers = GroundMask;
-            car.body = Child(root, "Body").transform;
-            BoxCollider box = Child(root, "Collider").AddComponent<BoxCollider>();
-            box.size = new Vector3(1.8f, 1.2f, 4.2f);
-            box.sharedMaterial = new PhysicMaterial("DriveMat");
-            car.brakeLight = Child(root, "BrakeLight");
-            car.reverseLight = Child(root, "ReverseLight");
-            car.skidSound = Child(root, "Skid").AddComponent<AudioSource>();
-            car.DefaultWheelMaterial = new Material(Shader.Find("Standard")) { name = "Wheel" };
-            car.frontWheelDiameter = car.rearWheelDiameter = 0.7f;
-            car.frontWheelWidth = car.rearWheelWidth = 0.25f;
-            car.frontRimSize = car.rearRimSize = 1f;
-            Transform fl = Child(root, "FL", new Vector3(-0.8f, 0.35f, 1.3f)).transform;
-            Transform fr = Child(root, "FR", new Vector3(0.8f, 0.35f, 1.3f)).transform;
-            car.frontWheelParents = new[] { fl, fr };
-            car.wheels = new[]
-            {
-                Child(fl.gameObject, "WheelFL").transform,
-                Child(fr.gameObject, "WheelFR").transform,
-                Child(root, "WheelRL", new Vector3(-0.8f, 0.35f, -1.3f)).transform,
-                Child(root, "WheelRR", new Vector3(0.8f, 0.35f, -1.3f)).transform,
-            };
-            float[] upshift = { 30f, 50f, 75f, 100f, 130f, 160f };
-            car.Gears = new CarPhysics.Gear[upshift.Length];
-            for (int i = 0; i < upshift.Length; i++)
-                car.Gears[i] = new CarPhysics.Gear { upshiftSpeed = upshift[i], downshiftSpeed = i == 0 ? 0f : upshift[i - 1] * 0.7f, torqueMultiplier = 1f };
-            root.AddComponent<PlayerController>();
-            root.AddComponent<ApplyCustomizations>();
+            PlayerCar(root);
             more?.Invoke(root);
         });
+    }
+
+    /// <summary>Fills a prefab's root with the player car's parts (see PlayerCarPrefab).</summary>
+    public static void PlayerCar(GameObject root)
+    {
+        root.tag = "Player";
+        root.AddComponent<Rigidbody>().mass = 1000f;
+        AudioSource engine = root.AddComponent<AudioSource>();
+        CarPhysics car = root.AddComponent<CarPhysics>();
+        car.Sound = engine;
+        car.minPitch = 0.5f;
+        car.maxPitch = 2f;
+        car.groundLayers = GroundMask;
+        car.body = Child(root, "Body").transform;
+        BoxCollider box = Child(root, "Collider").AddComponent<BoxCollider>();
+        box.size = new Vector3(1.8f, 1.2f, 4.2f);
+        box.sharedMaterial = new PhysicMaterial("DriveMat");
+        car.brakeLight = Child(root, "BrakeLight");
+        car.reverseLight = Child(root, "ReverseLight");
+        car.skidSound = Child(root, "Skid").AddComponent<AudioSource>();
+        car.DefaultWheelMaterial = new Material(Shader.Find("Standard")) { name = "Wheel" };
+        car.frontWheelDiameter = car.rearWheelDiameter = 0.7f;
+        car.frontWheelWidth = car.rearWheelWidth = 0.25f;
+        car.frontRimSize = car.rearRimSize = 1f;
+        Transform fl = Child(root, "FL", new Vector3(-0.8f, 0.35f, 1.3f)).transform;
+        Transform fr = Child(root, "FR", new Vector3(0.8f, 0.35f, 1.3f)).transform;
+        car.frontWheelParents = new[] { fl, fr };
+        car.wheels = new[]
+        {
+            Child(fl.gameObject, "WheelFL").transform,
+            Child(fr.gameObject, "WheelFR").transform,
+            Child(root, "WheelRL", new Vector3(-0.8f, 0.35f, -1.3f)).transform,
+            Child(root, "WheelRR", new Vector3(0.8f, 0.35f, -1.3f)).transform,
+        };
+        float[] upshift = { 30f, 50f, 75f, 100f, 130f, 160f };
+        car.Gears = new CarPhysics.Gear[upshift.Length];
+        for (int i = 0; i < upshift.Length; i++)
+            car.Gears[i] = new CarPhysics.Gear { upshiftSpeed = upshift[i], downshiftSpeed = i == 0 ? 0f : upshift[i - 1] * 0.7f, torqueMultiplier = 1f };
+        root.AddComponent<PlayerController>();
+        root.AddComponent<ApplyCustomizations>();
     }
 
     /// <summary>The player's car in the world at a position, facing the yaw in degrees: the ground,
