@@ -87,14 +87,7 @@ namespace UnityEngine
         }
 
         // Replaces the key at index; returns its index after re-sorting, or -1 if another key has that time.
-        public int MoveKey(int index, Keyframe key)
-        {
-            for (int i = 0; i < m_Keys.Count; i++) if (i != index && m_Keys[i].time == key.time) return -1;
-            m_Keys.RemoveAt(index);
-            return AddKey(key);
-        }
 
-        public void RemoveKey(int index) => m_Keys.RemoveAt(index);
 
         // Sets both tangents of a key to the slope between its neighbours (weight kept for signature only).
         public void SmoothTangents(int index, float weight)
@@ -117,9 +110,6 @@ namespace UnityEngine
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, t), new Keyframe(timeEnd, valueEnd, t, 0f));
         }
 
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) =>
-            timeStart == timeEnd ? new AnimationCurve(new Keyframe(timeStart, valueStart))
-                                 : new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
 
         public static AnimationCurve Constant(float timeStart, float timeEnd, float value) => Linear(timeStart, value, timeEnd, value);
 

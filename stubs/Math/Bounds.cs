@@ -35,11 +35,6 @@ namespace UnityEngine
         public void Expand(float amount) { amount *= 0.5f; m_Extents += new Vector3(amount, amount, amount); }
         public void Expand(Vector3 amount) { m_Extents += amount * 0.5f; }
 
-        public bool Intersects(Bounds b)
-        {
-            Vector3 amin = min, amax = max, bmin = b.min, bmax = b.max;
-            return amin.x <= bmax.x && amax.x >= bmin.x && amin.y <= bmax.y && amax.y >= bmin.y && amin.z <= bmax.z && amax.z >= bmin.z;
-        }
 
         public bool Contains(Vector3 p)
         {
@@ -76,7 +71,6 @@ namespace UnityEngine
         }
 
         public Vector3 ClosestPoint(Vector3 point) => Vector3.Min(Vector3.Max(point, min), max);
-        public float SqrDistance(Vector3 point) => (ClosestPoint(point) - point).sqrMagnitude;
 
         public static bool operator ==(Bounds a, Bounds b) => a.m_Center == b.m_Center && a.m_Extents == b.m_Extents;
         public static bool operator !=(Bounds a, Bounds b) => !(a == b);

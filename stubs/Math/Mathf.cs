@@ -93,12 +93,6 @@ namespace UnityEngine
             return current + Sign(target - current) * maxDelta;
         }
 
-        public static float MoveTowardsAngle(float current, float target, float maxDelta)
-        {
-            float delta = DeltaAngle(current, target);
-            if (-maxDelta < delta && delta < maxDelta) return target;
-            return MoveTowards(current, current + delta, maxDelta);
-        }
 
         public static float SmoothStep(float from, float to, float t)
         {
@@ -107,14 +101,6 @@ namespace UnityEngine
             return to * t + from * (1f - t);
         }
 
-        public static float Gamma(float value, float absmax, float gamma)
-        {
-            bool negative = value < 0f;
-            float absval = Abs(value);
-            if (absval > absmax) return negative ? -absval : absval;
-            float result = Pow(absval / absmax, gamma) * absmax;
-            return negative ? -result : result;
-        }
 
         public static bool Approximately(float a, float b) =>
             Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), Epsilon * 8f);
@@ -142,11 +128,6 @@ namespace UnityEngine
             return output;
         }
 
-        public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-        {
-            target = current + DeltaAngle(current, target);
-            return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, deltaTime);
-        }
 
         public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
 
@@ -164,19 +145,12 @@ namespace UnityEngine
             return delta;
         }
 
-        public static bool IsPowerOfTwo(int value) => value > 0 && (value & (value - 1)) == 0;
         public static int NextPowerOfTwo(int value)
         {
             if (value <= 0) return 0;
             value--;
             value |= value >> 1; value |= value >> 2; value |= value >> 4; value |= value >> 8; value |= value >> 16;
             return value + 1;
-        }
-        public static int ClosestPowerOfTwo(int value)
-        {
-            if (value <= 0) return 0;
-            int next = NextPowerOfTwo(value), prev = next >> 1;
-            return value - prev < next - value ? prev : next;
         }
 
         // sRGB transfer curves.
@@ -220,18 +194,5 @@ namespace UnityEngine
             }
         }
 
-        public static float PerlinNoise(float x, float y)
-        {
-            float fx = MathF.Floor(x), fy = MathF.Floor(y);
-            int xi = (int)((long)fx & 255), yi = (int)((long)fy & 255);
-            x -= fx; y -= fy;
-            float u = Fade(x), v = Fade(y);
-            int aa = perm[perm[xi] + yi], ab = perm[perm[xi] + yi + 1];
-            int ba = perm[perm[xi + 1] + yi], bb = perm[perm[xi + 1] + yi + 1];
-            float x1 = LerpUnclamped(Grad(aa, x, y), Grad(ba, x - 1f, y), u);
-            float x2 = LerpUnclamped(Grad(ab, x, y - 1f), Grad(bb, x - 1f, y - 1f), u);
-            float n = LerpUnclamped(x1, x2, v); // about -1..1
-            return Clamp01((n + 1f) * 0.5f);
-        }
     }
 }

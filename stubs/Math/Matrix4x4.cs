@@ -56,12 +56,8 @@ namespace UnityEngine
         public static Matrix4x4 zero => new Matrix4x4();
         public static Matrix4x4 identity => new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f };
 
-        public bool isIdentity => this == identity;
 
         public Vector4 GetColumn(int i) => new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]);
-        public Vector4 GetRow(int i) => new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]);
-        public void SetColumn(int i, Vector4 c) { this[0, i] = c.x; this[1, i] = c.y; this[2, i] = c.z; this[3, i] = c.w; }
-        public void SetRow(int i, Vector4 r) { this[i, 0] = r.x; this[i, 1] = r.y; this[i, 2] = r.z; this[i, 3] = r.w; }
 
         public Vector3 GetPosition() => new Vector3(m03, m13, m23);
 
@@ -136,21 +132,10 @@ namespace UnityEngine
             };
         }
 
-        public static Matrix4x4 Frustum(float left, float right, float bottom, float top, float zNear, float zFar)
-        {
-            return new Matrix4x4
-            {
-                m00 = 2f * zNear / (right - left), m02 = (right + left) / (right - left),
-                m11 = 2f * zNear / (top - bottom), m12 = (top + bottom) / (top - bottom),
-                m22 = -(zFar + zNear) / (zFar - zNear), m23 = -2f * zFar * zNear / (zFar - zNear),
-                m32 = -1f
-            };
-        }
 
         // Object-to-world matrix placed at 'from' and looking at 'to'.
         public static Matrix4x4 LookAt(Vector3 from, Vector3 to, Vector3 up) => TRS(from, Quaternion.LookRotation(to - from, up), Vector3.one);
 
-        public Matrix4x4 transpose => Transpose(this);
         public static Matrix4x4 Transpose(Matrix4x4 m)
         {
             Matrix4x4 r;

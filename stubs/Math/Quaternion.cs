@@ -50,14 +50,6 @@ namespace UnityEngine
             return new Quaternion(axis.x * s, axis.y * s, axis.z * s, MathF.Cos(half));
         }
 
-        public void ToAngleAxis(out float angle, out Vector3 axis)
-        {
-            Quaternion q = Normalize(this);
-            if (q.w < 0f) q = new Quaternion(-q.x, -q.y, -q.z, -q.w);
-            angle = 2f * MathF.Acos(Mathf.Clamp(q.w, -1f, 1f)) * Mathf.Rad2Deg;
-            float s = MathF.Sqrt(MathF.Max(0f, 1f - q.w * q.w));
-            axis = s < 1e-6f ? Vector3.right : new Vector3(q.x / s, q.y / s, q.z / s);
-        }
 
         // Engine order: Z first, then X, then Y (rotation = Y * X * Z). Degrees.
         public static Quaternion Euler(float x, float y, float z)
@@ -166,7 +158,6 @@ namespace UnityEngine
             return Normalize(new Quaternion(c.x, c.y, c.z, 1f + d));
         }
 
-        public void SetFromToRotation(Vector3 fromDirection, Vector3 toDirection) { this = FromToRotation(fromDirection, toDirection); }
 
         public static Quaternion Slerp(Quaternion a, Quaternion b, float t) => SlerpUnclamped(a, b, Mathf.Clamp01(t));
         public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)

@@ -64,7 +64,6 @@ namespace UnityEngine
             }
         }
 
-        public static Vector3 insideUnitSphere => onUnitSphere * MathF.Cbrt(value);
 
         public static Vector2 insideUnitCircle
         {

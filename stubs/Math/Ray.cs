@@ -16,7 +16,6 @@ namespace UnityEngine
         // Always kept normalized, as the engine.
         public Vector3 direction { get => m_Direction; set => m_Direction = value.normalized; }
 
-        public Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
 
         public override string ToString() => ToString(null, null);
         public string ToString(string format) => ToString(format, null);

@@ -43,7 +43,6 @@ namespace UnityEngine
         public void Scale(Vector2 s) { x *= s.x; y *= s.y; }
         public static Vector2 Min(Vector2 a, Vector2 b) => new Vector2(MathF.Min(a.x, b.x), MathF.Min(a.y, b.y));
         public static Vector2 Max(Vector2 a, Vector2 b) => new Vector2(MathF.Max(a.x, b.x), MathF.Max(a.y, b.y));
-        public static Vector2 Perpendicular(Vector2 d) => new Vector2(-d.y, d.x);
         public static Vector2 Reflect(Vector2 dir, Vector2 normal) => dir - 2f * Dot(normal, dir) * normal;
 
         public static Vector2 ClampMagnitude(Vector2 v, float maxLength)

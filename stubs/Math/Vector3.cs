@@ -96,12 +96,6 @@ namespace UnityEngine
             return onNormal * (Dot(v, onNormal) / sq);
         }
 
-        public static Vector3 ProjectOnPlane(Vector3 v, Vector3 planeNormal)
-        {
-            float sq = Dot(planeNormal, planeNormal);
-            if (sq < Mathf.Epsilon) return v;
-            return v - planeNormal * (Dot(v, planeNormal) / sq);
-        }
 
         public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal) => inDirection - 2f * Dot(inNormal, inDirection) * inNormal;
 
