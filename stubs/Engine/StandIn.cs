@@ -1,7 +1,7 @@
 // Engine stand-in: the host's part. The object registry, the frame loop (Start, FixedUpdate and
-// the physics step, Update, Invoke, coroutines, scene loads, LateUpdate, end of frame, deferred
-// destroys), and the calls a start or a test uses to drive it: Reset, Step, Run, scene
-// contents, resources, input. The engine's state is global, as in the engine itself.
+// the physics step, Update, Invoke, coroutines, scene loads, LateUpdate, the cameras' OnPreCull,
+// end of frame, deferred destroys), and the calls a start or a test uses to drive it: Reset,
+// Step, Run, scene contents, resources, input. The engine's state is global, as in the engine itself.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -134,6 +134,7 @@ namespace UnityEngine
             SceneManager.Process();
             Starts();
             CallAll("LateUpdate");
+            Camera.RenderAll();
             Coroutines.Run(Phase.EndOfFrame);
             DestroyDue();
         }

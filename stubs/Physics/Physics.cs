@@ -237,13 +237,9 @@ namespace UnityEngine
             Vector3 n = Vector3.zero, nb = Vector3.zero;
             n[axis] = a.min[axis] + a.max[axis] >= b.min[axis] + b.max[axis] ? 1f : -1f;
             nb[axis] = -n[axis];
-            Vector3 point = (Vector3.Max(a.min, b.min) + Vector3.Min(a.max, b.max)) * 0.5f;
-
             bool dynA = Dynamic(a.body), dynB = Dynamic(b.body);
             Vector3 va = dynA ? a.body.m_Velocity : Vector3.zero;
             Vector3 vb = dynB ? b.body.m_Velocity : Vector3.zero;
-            p.forA = new Collision { m_Collider = b.c, m_Rigidbody = b.body, m_RelativeVelocity = vb - va, m_Contacts = new[] { new ContactPoint { m_Point = point, m_Normal = n, m_This = a.c, m_Other = b.c } } };
-            p.forB = new Collision { m_Collider = a.c, m_Rigidbody = a.body, m_RelativeVelocity = va - vb, m_Contacts = new[] { new ContactPoint { m_Point = point, m_Normal = nb, m_This = b.c, m_Other = a.c } } };
 
             float shareA = dynA ? 1f : 0f, shareB = dynB ? 1f : 0f;
             if (dynA && dynB)
@@ -259,6 +255,11 @@ namespace UnityEngine
                 if (shareA > 0f) Move(a.body, n * (depth * shareA), byBody);
                 if (shareB > 0f) Move(b.body, -n * (depth * shareB), byBody);
             }
+            // The contact lies on the face where the two now touch, amid their overlap across it.
+            Vector3 point = (Vector3.Max(a.min, b.min) + Vector3.Min(a.max, b.max)) * 0.5f;
+            point[axis] = n[axis] > 0f ? a.min[axis] : a.max[axis];
+            p.forA = new Collision { m_Collider = b.c, m_Rigidbody = b.body, m_RelativeVelocity = vb - va, m_Contacts = new[] { new ContactPoint { m_Point = point, m_Normal = n, m_This = a.c, m_Other = b.c } } };
+            p.forB = new Collision { m_Collider = a.c, m_Rigidbody = a.body, m_RelativeVelocity = va - vb, m_Contacts = new[] { new ContactPoint { m_Point = point, m_Normal = nb, m_This = b.c, m_Other = a.c } } };
             float vn = Vector3.Dot(va - vb, n);
             if (vn >= 0f) return;
             if (shareA > 0f && !a.body.m_Sleeping) a.body.m_Velocity -= n * (vn * shareA);

@@ -1,6 +1,6 @@
 // Engine stand-in: UnityEngine.Camera, a property holder with the engine's projection maths
 // (camera looks along +Z of its transform; screen and viewport z are distances along forward).
-// Render and RenderToCubemap draw nothing.
+// Render and RenderToCubemap draw nothing; the frame's render step sends OnPreCull.
 using System.Linq;
 
 namespace UnityEngine
@@ -53,6 +53,20 @@ namespace UnityEngine
         }
         /// <summary>The camera rendering now: none, as nothing renders here.</summary>
         public static Camera current { get; internal set; }
+
+        /// <summary>The frame's render step, after LateUpdate: each enabled camera, lowest depth
+        /// first, is current while the enabled scripts on its object hear OnPreCull (nothing is
+        /// drawn).</summary>
+        internal static void RenderAll()
+        {
+            foreach (Camera c in StandIn.FindAll(typeof(Camera), false).Cast<Camera>().Where(c => c.isActiveAndEnabled).OrderBy(c => c.depth).ToArray())
+            {
+                current = c;
+                foreach (MonoBehaviour mb in c.GetComponents<MonoBehaviour>())
+                    if (mb.isActiveAndEnabled) Messages.Call(mb, "OnPreCull");
+            }
+            current = null;
+        }
 
         public void Render() { }
         public bool RenderToCubemap(Cubemap cubemap) { return RenderToCubemap(cubemap, 63); }

@@ -139,6 +139,162 @@ public static class TestWorld
         return car.GetComponent<CarPhysics>();
     }
 
+    // ---- Damage, the garage entrance, the day's clock, the pause menu, a wanted player ----
+
+    /// <summary>What damage uses from the managers: the spark, chunk, blown-tyre spark and engine
+    /// smoke prefabs, the health meter, the headlight a car's lights make, and the crash and tyre
+    /// sounds.</summary>
+    public static void DamageEffects()
+    {
+        if (GraphicsManager.instance == null) Managers();
+        GraphicsManager g = GraphicsManager.instance;
+        g.Sparks = StandIn.Prefab("Sparks", root => { root.AddComponent<ParticleSystem>(); root.AddComponent<Sparks>(); });
+        g.WreckedChunks = StandIn.Prefab("WreckedChunks", root =>
+        {
+            root.AddComponent<ParticleSystem>();
+            root.AddComponent<ParticleSystemRenderer>();
+            root.AddComponent<WreckedChunks>();
+        });
+        g.BlownSparks = StandIn.Prefab("BlownSparks", root => root.AddComponent<ParticleSystem>());
+        g.EngineSmoke = StandIn.Prefab("EngineSmoke", root => root.AddComponent<ParticleSystem>());
+        g.HeadLight = StandIn.Prefab("HeadLight", root => Child(root, "Light").AddComponent<Light>());
+        g.HealthMeter = new Material(Shader.Find("HealthMeter"));
+        AudioManager audio = AudioManager.instance;
+        audio.SmallCrashSounds = audio.MediumCrashSounds = audio.LargeCrashSounds = new[] { Resources.Load<AudioClip>("Crash") };
+        audio.TirePop = Resources.Load<AudioClip>("TirePop");
+    }
+
+    /// <summary>Parts of a player car that takes damage (PlayerCarPrefab's more): CarDamage with a
+    /// painted front panel that dents, a hood on a hinge that opens as the front loses health
+    /// (DamageParts) and flies off (HoodAnimation), a windscreen that shatters, the engine-smoke
+    /// point and the lights.</summary>
+    public static void Damageable(GameObject root)
+    {
+        GameObject body = root.transform.Find("Body").gameObject;
+        GameObject front = Child(body, "Front", new Vector3(0f, 0f, 2.1f));
+        Mesh panel = new Mesh();
+        panel.vertices = new[] { new Vector3(-0.9f, 0f, 0f), new Vector3(0.9f, 0f, 0f), new Vector3(-0.9f, 1.2f, 0f), new Vector3(0.9f, 1.2f, 0f), new Vector3(0f, 0.6f, 0f) };
+        panel.normals = new[] { Vector3.forward, Vector3.forward, Vector3.forward, Vector3.forward, Vector3.forward };
+        panel.triangles = new[] { 4, 0, 2, 4, 2, 3, 4, 3, 1, 4, 1, 0 };
+        front.AddComponent<MeshFilter>().sharedMesh = panel;
+        MeshRenderer paint = front.AddComponent<MeshRenderer>();
+        paint.sharedMaterial = new Material(Shader.Find("Standard")) { name = "Paint" };
+
+        GameObject hinge = Child(body, "HoodHinge", new Vector3(0f, 0.6f, 0.6f));
+        GameObject hood = Child(hinge, "Hood", new Vector3(0f, 0f, 0.8f));
+        HoodAnimation flies = hood.AddComponent<HoodAnimation>();
+        flies.damageThreshold = 30f;
+        flies.Disable = new Behaviour[0];
+        DamageParts part = hinge.AddComponent<DamageParts>();
+        part.damageThreshold = 30f;
+        part.possibleHinges = new[] { hinge.transform };
+        part.maxXRot = new[] { -40f };
+        part.maxYRot = part.maxZRot = new[] { 0f };
+
+        CarDamage damage = root.AddComponent<CarDamage>();
+        damage.materialRenderer = paint;
+        damage.Smoke = Child(body, "Smoke", new Vector3(0f, 0.6f, 1.5f)).transform;
+        WindowShatter windscreen = Child(body, "Windscreen").AddComponent<WindowShatter>();
+        windscreen.Damage = damage;
+        windscreen.shatterThreshold = 30f;
+        windscreen.windows = new[] { Child(windscreen.gameObject, "Glass Pane") };
+        GameObject glass = Child(windscreen.gameObject, "Broken Glass");
+        windscreen.Glass = new[] { glass.AddComponent<ParticleSystem>() };
+        glass.SetActive(false);
+        windscreen.shatterSound = windscreen.gameObject.AddComponent<AudioSource>();
+
+        CarLights lights = root.AddComponent<CarLights>();
+        lights.RearLights = lights.ReverseLights = lights.FrontLights = new Transform[0];
+        lights.AdditionalLights = new GameObject[0];
+        lights.HeadLight = Child(body, "HeadLight", new Vector3(0f, 0.3f, 2.1f)).transform;
+    }
+
+    /// <summary>The player's car with the parts that take damage (Damageable), in a world with the
+    /// effects damage uses and the day's clock its lights read.</summary>
+    public static CarDamage SpawnDamageable(Vector3 position, float yaw = 0f)
+    {
+        DamageEffects();
+        if (DaylightCycle.instance == null) Daylight();
+        return SpawnPlayer(position, yaw, PlayerCarPrefab(more: Damageable)).GetComponent<CarDamage>();
+    }
+
+    /// <summary>The day's clock (DaylightCycle) held at a time of day, with the sun, its light and
+    /// the sky materials it sets.</summary>
+    public static DaylightCycle Daylight(float time = 300f)
+    {
+        new GameObject("Sun");
+        GameObject go = new GameObject("DaylightCycle");
+        go.SetActive(false);
+        DaylightCycle cycle = go.AddComponent<DaylightCycle>();
+        cycle.Active = false;
+        cycle.time = time;
+        cycle.Light = Child(go, "Sun Light").transform;
+        cycle.Light.gameObject.AddComponent<Light>();
+        cycle.skyMaterial = new Material(Shader.Find("Sky"));
+        cycle.SunBackMaterial = new Material(Shader.Find("SunBack"));
+        cycle.sunMaterial = new Material(Shader.Find("Sun"));
+        go.SetActive(true);
+        StandIn.Step();
+        return cycle;
+    }
+
+    /// <summary>The pause menu's root (PauseMenuHandler), which driving events switch off.</summary>
+    public static PauseMenuHandler PauseMenu()
+    {
+        return new GameObject("PauseMenu").AddComponent<PauseMenuHandler>();
+    }
+
+    /// <summary>A garage entrance (EnterGarage) at a position, facing +z: the drive-in runs from 8 m
+    /// in front of it to 4 m inside, and a car leaving it spawns 10 m in front. The HUD's entry
+    /// prompt (a button calling EnterGarageHelper, its image and text) and the entry canvas with
+    /// its fade-out are made with the first garage.</summary>
+    public static EnterGarage Garage(Vector3 position)
+    {
+        if (GameObjectExtension.Find("Garage Entry Button") == null)
+        {
+            GameObject canvas = GameObject.Find("Canvas") ?? Hud();
+            GameObject prompt = Child(canvas, "Garage Entry Button");
+            prompt.AddComponent<Image>();
+            Child(prompt, "Garage Entry Image").AddComponent<Image>();
+            Child(prompt, "Garage Entry Text").AddComponent<Text>();
+            prompt.AddComponent<Button>().onClick.AddListener(prompt.AddComponent<EnterGarageHelper>().enterGarage);
+            GameObject entry = Child(canvas, "Garage Entry Canvas");
+            Child(entry, "Garage Entry Fadeout").AddComponent<Image>();
+            entry.SetActive(false);
+        }
+        GameObject go = new GameObject("Garage");
+        go.SetActive(false);
+        go.transform.position = position;
+        EnterGarage garage = go.AddComponent<EnterGarage>();
+        garage.GarageLocation = go.transform;
+        garage.camera = Child(go, "Garage Camera", new Vector3(6f, 3f, 8f)).AddComponent<Camera>();
+        garage.PlayerStartLocation = Child(go, "Drive Start", new Vector3(0f, 0f, 8f)).transform;
+        garage.PlayerEndLocation = Child(go, "Drive End", new Vector3(0f, 0f, -4f)).transform;
+        garage.spawnLocation = Child(go, "Spawn", new Vector3(0f, 0f, 10f)).transform;
+        go.SetActive(true);
+        return garage;
+    }
+
+    /// <summary>The player wanted, as when a cop notices: the HUD's chase texts, a ChaseUI on the car,
+    /// then a ChaseManager added to it.</summary>
+    public static ChaseManager Wanted(CarPhysics car)
+    {
+        GameObject canvas = GameObject.Find("Canvas") ?? Hud();
+        GameObject cops = Child(canvas, "Cops");
+        cops.tag = "UI/NumberOfCops";
+        cops.AddComponent<Text>();
+        GameObject escape = Child(canvas, "Escape");
+        escape.tag = "UI/EscapeTimer";
+        escape.AddComponent<Text>();
+        foreach (string name in new[] { "Time Text", "Pursuit Text", "Fine Text" }) Child(canvas, name).AddComponent<Text>();
+        GameObject animation = Child(canvas, "Cop Text Animation");
+        animation.AddComponent<Text>();
+        animation.AddComponent<AnimateText>();
+        Child(canvas, "Cop Image").AddComponent<Image>();
+        car.gameObject.AddComponent<ChaseUI>();
+        return car.gameObject.AddComponent<ChaseManager>();
+    }
+
     public static GameObject Child(GameObject parent, string name, Vector3 localPosition = default(Vector3))
     {
         GameObject child = new GameObject(name);
