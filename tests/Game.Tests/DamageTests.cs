@@ -112,6 +112,7 @@ public class DamageTests : JobTest
         Image flash = white.AddComponent<Image>();
         white.AddComponent<FlashTransition>().image = flash;
         white.SetActive(true);
+        GraphicsManager.instance.Repair = TestWorld.MapIcon("Repair Icon");
         GameObject shop = new GameObject("RepairShop");
         shop.SetActive(false);
         shop.transform.position = new Vector3(0f, 0f, 120f);
@@ -154,9 +155,9 @@ public class DamageTests : JobTest
     public void RecoverPutsTheCarOnTheNearestRoadFacingItsTraffic()
     {
         CarPhysics car = TestWorld.SpawnPlayer(new Vector3(45f, 0f, 5f), 90f);
-        Waypoint(new Vector3(-100f, 0f, 0f));
-        WaypointTraffic ahead = Waypoint(new Vector3(50f, 0f, 30f));
-        WaypointTraffic near = Waypoint(new Vector3(50f, 0f, 0f), ahead);
+        City.Waypoint(new Vector3(-100f, 0f, 0f));
+        WaypointTraffic ahead = City.Waypoint(new Vector3(50f, 0f, 30f));
+        WaypointTraffic near = City.Waypoint(new Vector3(50f, 0f, 0f), true, ahead);
         GameObject recover = TestWorld.Child(GameObject.Find("Canvas"), "Recover");
         recover.AddComponent<Button>().onClick.AddListener(recover.AddComponent<RecoverVehicle>().Recover);
         StandIn.Step();
@@ -164,16 +165,5 @@ public class DamageTests : JobTest
         Assert.Equal(near.transform.position, car.transform.position);
         Assert.Equal(Vector3.forward, car.transform.forward);
         Assert.Equal(Vector3.zero, car.GetComponent<Rigidbody>().velocity);
-    }
-
-    static WaypointTraffic Waypoint(Vector3 position, params WaypointTraffic[] next)
-    {
-        GameObject go = new GameObject("Waypoint");
-        go.SetActive(false);
-        go.transform.position = position;
-        WaypointTraffic waypoint = go.AddComponent<WaypointTraffic>();
-        waypoint.nextWaypoints.AddRange(next);
-        go.SetActive(true);
-        return waypoint;
     }
 }

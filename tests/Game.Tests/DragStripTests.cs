@@ -60,7 +60,8 @@ public class DragStripTests : JobTest
         return go.AddComponent<AnimateText>();
     }
 
-    /// <summary>Starts the run with the throttle held; returns the countdown's texts and the time of Go.</summary>
+    /// <summary>Starts the run in lane 0 with the throttle held, until Go: adds each text the
+    /// countdown shows to the list and returns the seconds until Go.</summary>
     float Start(List<string> countdown)
     {
         ButtonSelector.ControllerEnabled = true;
@@ -68,7 +69,7 @@ public class DragStripTests : JobTest
         strip.StartPlayer(0);
         Text timer = strip.StartTimer.GetComponent<Text>();
         float start = Time.time;
-        while (timer.text != "Go!")
+        for (int i = 0; i < 600 && timer.text != "Go!"; i++)
         {
             StandIn.Step();
             if (timer.text != (countdown.Count > 0 ? countdown[countdown.Count - 1] : ""))

@@ -260,9 +260,10 @@ public static class TestWorld
     /// <summary>A garage entrance (EnterGarage) at a position, facing +z: the drive-in runs from 8 m
     /// in front of it to 4 m inside, and a car leaving it spawns 10 m in front. The HUD's entry
     /// prompt (a button calling EnterGarageHelper, its image and text) and the entry canvas with
-    /// its fade-out are made with the first garage.</summary>
+    /// its fade-out are made with the first garage, with the garages' map icon.</summary>
     public static EnterGarage Garage(Vector3 position)
     {
+        if (GraphicsManager.instance.Garage == null) GraphicsManager.instance.Garage = MapIcon("Garage Icon");
         if (GameObjectExtension.Find("Garage Entry Button") == null)
         {
             GameObject canvas = GameObject.Find("Canvas") ?? Hud();
@@ -286,6 +287,17 @@ public static class TestWorld
         garage.spawnLocation = Child(go, "Spawn", new Vector3(0f, 0f, 10f)).transform;
         go.SetActive(true);
         return garage;
+    }
+
+    /// <summary>A map icon prefab (MiniMapIcons on a mesh), as GraphicsManager holds for garages,
+    /// repair shops and events.</summary>
+    public static GameObject MapIcon(string name)
+    {
+        return StandIn.Prefab(name, root =>
+        {
+            root.AddComponent<MeshFilter>();
+            root.AddComponent<MiniMapIcons>();
+        });
     }
 
     /// <summary>The player wanted, as when a cop notices: the HUD's chase texts, a ChaseUI on the car,
