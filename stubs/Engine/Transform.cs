@@ -184,6 +184,7 @@ namespace UnityEngine
             position = point + q * (position - point);
             rotation = q * rotation;
         }
+        // A missing target leaves the rotation as it is, as in the engine.
         public void LookAt(Transform target) { if (target) LookAt(target.position, Vector3.up); }
         public void LookAt(Transform target, Vector3 worldUp) { if (target) LookAt(target.position, worldUp); }
         public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }

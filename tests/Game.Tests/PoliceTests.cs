@@ -15,12 +15,12 @@ public class PoliceTests : JobTest
     float Distance { get { return (cop.transform.position - player.transform.position).magnitude; } }
     static string Hud(string name) { return GameObject.Find(name).GetComponent<Text>().text; }
 
-    /// <summary>The player's car at z, facing +z on a gamepad, and a patrol car on the road beside it
-    /// coming the other way from ahead (within the 250 m that traffic keeps around the camera).</summary>
-    void Patrol(float z = 0f, float ahead = 240f, bool damageable = false)
+    /// <summary>The player's car at the origin, facing +z on a gamepad, and a patrol car on the road
+    /// beside it coming the other way from 240 m ahead (traffic keeps within 250 m of the camera).</summary>
+    void Patrol(bool damageable = false)
     {
-        player = TestPolice.Player(new Vector3(0f, 0f, z), damageable);
-        WaypointTraffic[] road = TestPolice.Road(new Vector3(6f, 0f, z + ahead), new Vector3(6f, 0f, z + ahead - 500f), 50f, 15f);
+        player = TestPolice.Player(Vector3.zero, damageable);
+        WaypointTraffic[] road = TestPolice.Road(new Vector3(6f, 0f, 240f), new Vector3(6f, 0f, -260f), 50f, 15f);
         cop = TestPolice.Patrol(TestWorld.CopCarPrefab(), road[0]);
     }
 

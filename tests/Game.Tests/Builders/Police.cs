@@ -10,14 +10,15 @@ using UnityEngine.UI;
 /// </summary>
 public static class TestPolice
 {
-    /// <summary>The world with the player's car (ChaseUI; CarDamage and the DaylightCycle its lights
-    /// need when damageable) at a position facing +z, its gamepad connected; runs frames until
-    /// everything has started.</summary>
+    /// <summary>The world (City.Managers, DamageEffects, the chase HUD, radio, backup, RaceProgression)
+    /// with the player's car (ChaseUI; TestWorld.Damageable and the DaylightCycle its lights read when
+    /// damageable) at a position facing +z, its gamepad connected; runs frames until everything has
+    /// started.</summary>
     public static CarPhysics Player(Vector3 position, bool damageable = false)
     {
         TestWorld.Ground(8000f);
-        TestWorld.Managers();
-        TestWorld.CarGraphics();
+        City.Managers();
+        TestWorld.DamageEffects();
         ChaseHud();
         Radio();
         Backup();
@@ -27,7 +28,7 @@ public static class TestPolice
             root.AddComponent<ChaseUI>();
             if (damageable) TestWorld.Damageable(root);
         });
-        if (damageable) Daylight();
+        if (damageable) TestWorld.Daylight();
         CarPhysics car = TestWorld.SpawnPlayer(position, 0f, prefab);
         GameObject camera = TestWorld.Child(car.gameObject, "Primary Camera", new Vector3(0f, 2f, -6f));
         camera.SetActive(false);
@@ -41,18 +42,12 @@ public static class TestPolice
         return car;
     }
 
-    /// <summary>The chase texts, the cop icon, five heat bars and the red and blue siren overlay
-    /// (UISirens) under "Canvas".</summary>
+    /// <summary>The chase texts and cop icon (TestWorld.ChaseHud), five heat bars and the red and
+    /// blue siren overlay (UISirens) under "Canvas".</summary>
     static void ChaseHud()
     {
-        GameObject canvas = GameObject.Find("Canvas") ?? TestWorld.Hud();
-        TestWorld.Child(canvas, "Cops").AddComponent<Text>().gameObject.tag = "UI/NumberOfCops";
-        TestWorld.Child(canvas, "Escape").AddComponent<Text>().gameObject.tag = "UI/EscapeTimer";
-        TestWorld.Child(canvas, "Time Text").AddComponent<Text>();
-        TestWorld.Child(canvas, "Pursuit Text").AddComponent<Text>();
-        TestWorld.Child(canvas, "Fine Text").AddComponent<Text>();
-        TestWorld.Child(canvas, "Cop Text Animation").AddComponent<AnimateText>();
-        TestWorld.Child(canvas, "Cop Image").AddComponent<Image>();
+        TestWorld.ChaseHud();
+        GameObject canvas = GameObject.Find("Canvas");
         for (int i = 0; i < 5; i++) TestWorld.Child(canvas, "Heat" + i);
         GameObject sirens = TestWorld.Child(canvas, "Sirens");
         sirens.SetActive(false);
@@ -119,25 +114,6 @@ public static class TestPolice
         });
     }
 
-    /// <summary>The DaylightCycle with its light, sun and sky materials, and the reflections it
-    /// renders again when the time changes (SetMaterialReflection with its gray cube).</summary>
-    static void Daylight()
-    {
-        GraphicsManager.instance.GrayCube = StandIn.Prefab("GrayCube", root => root.AddComponent<MeshRenderer>());
-        new GameObject("Reflections").AddComponent<SetMaterialReflection>();
-        GameObject daylight = new GameObject("DaylightCycle");
-        daylight.SetActive(false);
-        DaylightCycle cycle = daylight.AddComponent<DaylightCycle>();
-        cycle.Light = TestWorld.Child(daylight, "Light").transform;
-        cycle.Light.gameObject.AddComponent<Light>();
-        new GameObject("Sun");
-        cycle.skyMaterial = new Material(Shader.Find("Sky"));
-        cycle.SunBackMaterial = new Material(Shader.Find("SunBack"));
-        cycle.sunMaterial = new Material(Shader.Find("Sun"));
-        daylight.SetActive(true);
-
-    }
-
     /// <summary>A one-way road of traffic waypoints (triggers on "Ignore Raycast", out of the cars'
     /// rays) from one point to another, one every spacing metres, with a speed limit in m/s; runs a
     /// frame so that they have started.</summary>
@@ -147,18 +123,10 @@ public static class TestPolice
         WaypointTraffic[] road = new WaypointTraffic[count];
         for (int i = count - 1; i >= 0; i--)
         {
-            GameObject point = new GameObject("Waypoint" + i);
-            point.SetActive(false);
-            point.layer = 2;
-            point.transform.position = Vector3.Lerp(from, to, i / (count - 1f)) + Vector3.up;
-            BoxCollider trigger = point.AddComponent<BoxCollider>();
-            trigger.isTrigger = true;
-            trigger.size = new Vector3(8f, 4f, 2f);
-            road[i] = point.AddComponent<WaypointTraffic>();
+            Vector3 position = Vector3.Lerp(from, to, i / (count - 1f)) + Vector3.up;
+            road[i] = i < count - 1 ? City.Waypoint(position, true, road[i + 1]) : City.Waypoint(position);
             road[i].speedLimit = new[] { speedLimit };
-            if (i < count - 1) road[i].nextWaypoints.Add(road[i + 1]);
         }
-        foreach (WaypointTraffic point in road) point.gameObject.SetActive(true);
         StandIn.Step();
         return road;
     }
@@ -174,8 +142,8 @@ public static class TestPolice
 
     /// <summary>What a bust goes through: the EndChase camera, the "Busted Canvas" (BustedEffect,
     /// BustedCash), the HUD's "Blackout", BustedRespawn, SpawnPlayer (loading done), a police
-    /// station at a position and the managers the respawn calls (StatsManager, MusicPlayer, the pause
-    /// menu).</summary>
+    /// station at a position and what the respawn calls (StatsManager, MusicPlayer, the pause menu,
+    /// the reflections that DaylightCycle renders again).</summary>
     public static PoliceStation Station(Vector3 position)
     {
         GameObject canvas = GameObject.Find("Canvas");
@@ -204,7 +172,10 @@ public static class TestPolice
         new GameObject("SpawnPlayer").AddComponent<SpawnPlayer>();
         new GameObject("StatsManager").AddComponent<StatsManager>();
         new GameObject("MusicPlayer").AddComponent<MusicPlayer>();
-        new GameObject("PauseMenu").AddComponent<PauseMenuHandler>();
+        TestWorld.PauseMenu();
+        // The respawn moves the day on, which renders the reflections again.
+        GraphicsManager.instance.GrayCube = StandIn.Prefab("GrayCube", root => root.AddComponent<MeshRenderer>());
+        new GameObject("Reflections").AddComponent<SetMaterialReflection>();
 
         GameObject building = new GameObject("PoliceStation");
         building.SetActive(false);
