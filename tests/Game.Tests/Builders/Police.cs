@@ -2,11 +2,11 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The open world's police part: the player's car with ChaseUI and the camera riding behind it, the
-/// chase HUD (ChaseUI's texts, the CopRadar bars, the UISirens overlay), the radio, SpawnCops with its
-/// cop prefabs, the helicopter and RoadBlockSpawner, RaceProgression (no events), roads of traffic
-/// waypoints and cops on patrol;
-/// for a bust, the EndChase camera, the "Busted Canvas", BustedRespawn and a police station.
+/// The open world's police part: the player's car with ChaseUI and the camera riding behind it (with
+/// CopRadar), the chase HUD (ChaseUI's texts, the radar's bars, the UISirens overlay), the radio,
+/// SpawnCops with its cop prefabs, the helicopter and RoadBlockSpawner, RaceProgression (no events),
+/// roads of traffic waypoints and cops on patrol; for a bust, the EndChase camera, the "Busted
+/// Canvas", BustedRespawn and a police station.
 /// </summary>
 public static class TestPolice
 {
@@ -114,9 +114,8 @@ public static class TestPolice
         });
     }
 
-    /// <summary>A one-way road of traffic waypoints (triggers on "Ignore Raycast", out of the cars'
-    /// rays) from one point to another, one every spacing metres, with a speed limit in m/s; runs a
-    /// frame so that they have started.</summary>
+    /// <summary>A one-way road of City's traffic waypoints from one point to another, one every
+    /// spacing metres, with a speed limit in m/s; runs a frame so that they have started.</summary>
     public static WaypointTraffic[] Road(Vector3 from, Vector3 to, float spacing, float speedLimit)
     {
         int count = Mathf.RoundToInt((to - from).magnitude / spacing) + 1;
