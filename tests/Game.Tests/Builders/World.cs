@@ -99,6 +99,35 @@ public static class TestWorld
         });
     }
 
+    /// <summary>An AI racer's car: the shared car (weaker: torque 6, gears shifting at three
+    /// quarters of the player's speeds) with RaceAI (no nitro) and its RaceProgress, a ColorChooser
+    /// and a RacerCustomizer whose body renderer carries the "Paint" material.</summary>
+    public static GameObject RacerCarPrefab(string name = "RacerCar")
+    {
+        return StandIn.Prefab(name, root =>
+        {
+            CarPhysics car = Car(root);
+            car.MaxTorque = 6f;
+            for (int i = 0; i < car.Gears.Length; i++)
+            {
+                car.Gears[i].upshiftSpeed *= 0.75f;
+                car.Gears[i].downshiftSpeed *= 0.75f;
+            }
+            root.AddComponent<RaceAI>().nV = new NitroVisuals[0];
+            Material paint = new Material(Shader.Find("Standard")) { name = "Paint" };
+            car.body.gameObject.AddComponent<MeshRenderer>().sharedMaterial = paint;
+            root.AddComponent<ColorChooser>().BodyMaterial = paint;
+            RacerCustomizer custom = root.AddComponent<RacerCustomizer>();
+            custom.defaultMat = paint;
+            custom.frontBumpers = custom.rearBumpers = custom.hoods = custom.spoilers = custom.sides = new GameObject[0];
+            custom.isWideBody = new[] { false };
+            custom.WidebodyCollider = Child(root, "WidebodyCollider");
+            custom.Wheels = new Transform[0];
+            custom.negativeMultiplier = new bool[0];
+            custom.body = car.body;
+        });
+    }
+
     /// <summary>Fills a prefab's root with the player car's parts (see PlayerCarPrefab).</summary>
     public static void PlayerCar(GameObject root)
     {
