@@ -180,7 +180,8 @@ public class PlayerController : MonoBehaviour
         // not keep the boosted torque.
         if (defaultForce <= 0)
         {
-			defaultForce = CP.MaxTorque;
+			// Read here, as a repair right after spawning disables this before Start has run.
+			defaultForce = GetComponent<CarPhysics>().MaxTorque;
         }
 
         for (int i = 0; i < nitroVisuals.Count; i++)

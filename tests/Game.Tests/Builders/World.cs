@@ -139,6 +139,178 @@ public static class TestWorld
         return car.GetComponent<CarPhysics>();
     }
 
+    /// <summary>What a damageable car with preset looks reaches beyond Managers: GraphicsManager's
+    /// damage prefabs, health meter, headlight, paint shaders, finish flares and race map icon, and
+    /// CustomWheels with eleven rim materials; kept across loads as the startup keeps them.</summary>
+    public static void MoreManagers()
+    {
+        GraphicsManager graphics = GraphicsManager.instance;
+        graphics.WreckedChunks = StandIn.Prefab("WreckedChunks", root => root.AddComponent<WreckedChunks>());
+        graphics.Sparks = StandIn.Prefab("Sparks", root => root.AddComponent<Sparks>());
+        graphics.HealthMeter = new Material(Shader.Find("HealthMeter"));
+        graphics.HeadLight = StandIn.Prefab("HeadLight", root => Child(root, "Light").AddComponent<Light>());
+        graphics.metallic = Shader.Find("Metallic");
+        graphics.FinishFlares = StandIn.Prefab("FinishFlares");
+        graphics.Race = StandIn.Prefab("RaceIcon", root =>
+        {
+            root.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+            root.AddComponent<MiniMapIcons>();
+        });
+        graphics.BlobShadow = StandIn.Prefab("BlobShadow", root =>
+        {
+            Child(root, "Quad");
+            root.AddComponent<BlobShadow>();
+        });
+        graphics.OcclusionShadow = StandIn.Prefab("OcclusionShadow", root => root.AddComponent<OcclusionShadow>());
+        GameObject wheels = new GameObject("CustomWheels");
+        wheels.SetActive(false);
+        CustomWheels custom = wheels.AddComponent<CustomWheels>();
+        custom.Wheels = new Material[11];
+        for (int i = 0; i < custom.Wheels.Length; i++)
+            custom.Wheels[i] = new Material(Shader.Find("Standard")) { name = "Rim " + i };
+        custom.CarbonFiber = new Material(Shader.Find("Standard")) { name = "carbon fiber" };
+        wheels.SetActive(true);
+        StandIn.Step();
+    }
+
+    /// <summary>Makes a player car prefab damageable and customizable: CarDamage (the body's paint
+    /// renderer, car lights with a headlight) and a RacerCustomizer whose part lists have one part
+    /// per slot ("FrontBumper0" ...) up to the counts given, the body paint, rims and suspension.</summary>
+    public static void Customizable(GameObject root, int frontBumpers, int rearBumpers, int hoods, int spoilers, int sides, int roofScoops)
+    {
+        CarPhysics car = root.GetComponent<CarPhysics>();
+        Material paint = new Material(Shader.Find("Standard")) { name = "Paint" };
+        MeshRenderer body = car.body.gameObject.AddComponent<MeshRenderer>();
+        body.sharedMaterial = paint;
+        car.body.gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+        CarLights lights = Child(root, "Lights").AddComponent<CarLights>();
+        lights.RearLights = lights.ReverseLights = lights.FrontLights = new Transform[0];
+        lights.AdditionalLights = new GameObject[0];
+        lights.HeadLight = Child(lights.gameObject, "HeadLight").transform;
+        root.AddComponent<CarDamage>().materialRenderer = body;
+
+        RacerCustomizer looks = root.AddComponent<RacerCustomizer>();
+        looks.defaultMat = paint;
+        looks.DefaultTexture = new Texture2D(1, 1) { name = "Clean" };
+        looks.BlackedTexture = new Texture2D(1, 1) { name = "Blacked" };
+        looks.frontBumpers = Parts(car, "FrontBumper", frontBumpers, paint);
+        looks.rearBumpers = Parts(car, "RearBumper", rearBumpers, paint);
+        looks.hoods = Parts(car, "Hood", hoods, paint);
+        looks.spoilers = Parts(car, "Spoiler", spoilers, paint);
+        looks.sides = Parts(car, "Side", sides, paint);
+        // Roof scoop 0 is none.
+        looks.RoofScoops = Parts(car, "RoofScoop", roofScoops, paint, 1);
+        looks.isWideBody = new bool[sides];
+        looks.WidebodyCollider = Child(root, "WidebodyCollider");
+        looks.Wheels = car.wheels;
+        looks.negativeMultiplier = new[] { false, true, false, true };
+        looks.body = car.body;
+        looks.minHeight = -0.1f;
+        looks.maxHeight = 0.1f;
+    }
+
+    static GameObject[] Parts(CarPhysics car, string name, int count, Material paint, int first = 0)
+    {
+        GameObject[] parts = new GameObject[count];
+        for (int i = first; i < count; i++)
+        {
+            parts[i] = Child(car.body.gameObject, name + i);
+            parts[i].AddComponent<MeshRenderer>().sharedMaterial = paint;
+            parts[i].SetActive(false);
+        }
+        return parts;
+    }
+
+    /// <summary>The day's clock (DaylightCycle) with its light, sky materials and the "Sun" it
+    /// turns.</summary>
+    public static DaylightCycle Daylight(float time)
+    {
+        new GameObject("Sun");
+        GameObject day = new GameObject("Daylight");
+        day.SetActive(false);
+        DaylightCycle cycle = day.AddComponent<DaylightCycle>();
+        cycle.time = time;
+        cycle.Light = new GameObject("Directional Light", typeof(Light)).transform;
+        cycle.skyMaterial = new Material(Shader.Find("Sky"));
+        cycle.SunBackMaterial = new Material(Shader.Find("SunBack"));
+        cycle.sunMaterial = new Material(Shader.Find("Sun"));
+        day.SetActive(true);
+        return cycle;
+    }
+
+    /// <summary>The pause menu: PauseMenuHandler with its hidden panel holding the quit button
+    /// (QuitButton with its "EndRace" button), "JumpToGarage" and the next-event pointer
+    /// (PointAtNextEvent with its "Arrow").</summary>
+    public static PauseMenuHandler PauseMenu()
+    {
+        GameObject root = new GameObject("PauseMenuCanvas", typeof(Canvas));
+        root.SetActive(false);
+        PauseMenuHandler handler = root.AddComponent<PauseMenuHandler>();
+        handler.PauseMenu = Child(root, "PauseMenu");
+        handler.PauseMenu.SetActive(false);
+        GameObject quit = Child(handler.PauseMenu, "Quit");
+        quit.AddComponent<Button>();
+        quit.AddComponent<QuitButton>().EndRace = Child(handler.PauseMenu, "EndRace");
+        quit.GetComponent<QuitButton>().EndRace.AddComponent<Button>();
+        Child(handler.PauseMenu, "JumpToGarage").AddComponent<Button>();
+        GameObject pointer = Child(handler.PauseMenu, "NextEvent");
+        pointer.AddComponent<PointAtNextEvent>().Pointer = Child(pointer, "Arrow").transform;
+        root.SetActive(true);
+        return handler;
+    }
+
+    /// <summary>The race parts of the world's HUD that RaceInitializer and SpawnPlayer look up: the
+    /// intro's skip canvas ("CutsceneCanvas" with its button), "Race Window" with the time, lap,
+    /// position and time-trial windows, "CountdownAnim", "Wrong Way" and "Blackout".</summary>
+    public static void RaceHud()
+    {
+        GameObject cutscene = new GameObject("CutsceneCanvas", typeof(Canvas));
+        Child(cutscene, "Skip").AddComponent<Button>();
+        cutscene.SetActive(false);
+        GameObject window = new GameObject("Race Window", typeof(Canvas));
+        Child(window, "Race Time").AddComponent<Text>();
+        Child(window, "Lap");
+        Child(window, "LapNum").AddComponent<Text>();
+        Child(window, "Lap animation").AddComponent<Text>().gameObject.AddComponent<AnimateText>();
+        Child(window, "PositionWindow");
+        Child(Child(window, "TimeWindow"), "TimeTarget").AddComponent<Text>();
+        window.SetActive(false);
+        new GameObject("CountdownAnim", typeof(Text)).AddComponent<AnimateText>();
+        new GameObject("Wrong Way").AddComponent<Text>();
+        new GameObject("Blackout").AddComponent<Image>();
+    }
+
+    /// <summary>A race as a race scene holds it: RaceInitializer (a countdown; against the clock
+    /// with the target time given, or against the racers given) over a chain of RaceWaypoints
+    /// through the points, the player's start at start, the route arrows.</summary>
+    public static RaceInitializer Race(Vector3 start, float targetTime, Vector3[] points, RacerProperties[] racers = null, Vector3[] grid = null)
+    {
+        GameObject root = new GameObject("RaceInitializer");
+        root.SetActive(false);
+        RaceInitializer race = root.AddComponent<RaceInitializer>();
+        race.AnimationType = RaceInitializer.animationType.Countdown;
+        race.opponentType = racers == null ? RaceInitializer.OpponentType.Time : RaceInitializer.OpponentType.Car;
+        race.targetTime = targetTime;
+        race.racerProperties = racers ?? new RacerProperties[0];
+        race.VehiclePositions = new Transform[grid == null ? 0 : grid.Length];
+        for (int i = 0; i < race.VehiclePositions.Length; i++)
+            race.VehiclePositions[i] = Child(root, "Grid" + i, grid[i]).transform;
+        race.playerPosition = Child(root, "PlayerStart", start).transform;
+        race.Flares = new Transform[0];
+        race.arrows = Child(root, "Arrows");
+        race.arrowMat = new Material(Shader.Find("Arrows"));
+        RaceWaypoints next = null;
+        for (int i = points.Length - 1; i >= 0; i--)
+        {
+            RaceWaypoints waypoint = Child(root, "Waypoint" + i, points[i]).AddComponent<RaceWaypoints>();
+            waypoint.next = next ? next.transform : null;
+            next = waypoint;
+        }
+        race.firstWaypoint = next.transform;
+        root.SetActive(true);
+        return race;
+    }
+
     public static GameObject Child(GameObject parent, string name, Vector3 localPosition = default(Vector3))
     {
         GameObject child = new GameObject(name);
