@@ -602,9 +602,6 @@ public class PersistentWorld : MonoBehaviour {
 							SpawnCops.SpecialCops.Add(_SpawnedPolice);
 						}
 						
-						_SpawnedPolice.transform.position = ArrayPrefs.GetVector3("Inactive Cop Position_" + i);
-						_SpawnedPolice.transform.eulerAngles = ArrayPrefs.GetVector3("Inactive Cop Rotation_" + i);
-						
 						// Cops that are not chasing are driven as traffic cars, so they get a
 						// waypoint and speed like normal traffic.
 						TrafficCar tCar = _SpawnedPolice.GetComponent<TrafficCar>();
@@ -627,6 +624,9 @@ public class PersistentWorld : MonoBehaviour {
 						}
 						
 						tCar.NewTarget(new WaypointTraffic.Params(null, PlayerPrefs.GetFloat("Inactive Cop SpeedLimit_" + i), waypoint, true));
+						// Placed after NewTarget, which turns the car to face its waypoint, as for traffic above.
+						_SpawnedPolice.transform.position = ArrayPrefs.GetVector3("Inactive Cop Position_" + i);
+						_SpawnedPolice.transform.eulerAngles = ArrayPrefs.GetVector3("Inactive Cop Rotation_" + i);
 						tCar.CurrentSpeed = PlayerPrefs.GetFloat("Inactive Cop Speed_" + i);
 						tCar.isWrecked = ArrayPrefs.GetBool("Inactive Cop Wrecked_" + i);
 						

@@ -1,5 +1,5 @@
-// Engine stand-in: the host's part. The object registry, the frame loop (Start, FixedUpdate and
-// the physics step, Update, Invoke, coroutines, scene loads, LateUpdate, end of frame, deferred
+// Engine stand-in: the host's part. The object registry, the frame loop (scene loads, Start,
+// FixedUpdate and the physics step, Update, Invoke, coroutines, LateUpdate, end of frame, deferred
 // destroys), and the calls a start or a test uses to drive it: Reset, Step, Run, scene
 // contents, resources, input. The engine's state is global, as in the engine itself.
 using System;
@@ -118,6 +118,9 @@ namespace UnityEngine
         {
             Time.BeginFrame(FrameTime);
             Input.BeginFrame();
+            // Loads are integrated early in the frame, as the engine does: a loaded scene's
+            // objects start and update in the frame they arrive.
+            SceneManager.Process();
             Starts();
             while (Time.NextFixedStep())
             {
@@ -131,7 +134,6 @@ namespace UnityEngine
             CallAll("Update");
             Timers.Run();
             Coroutines.Run(Phase.Update);
-            SceneManager.Process();
             Starts();
             CallAll("LateUpdate");
             Coroutines.Run(Phase.EndOfFrame);

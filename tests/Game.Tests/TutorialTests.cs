@@ -76,7 +76,6 @@ public class TutorialTests : JobTest
     public void TheTutorialButtonPlaysTheTutorialInThePresetCar()
     {
         ArrayPrefs.SetBool("OwnsCar0", true);
-        TestWorld.Managers();
         TestWorld.MoreManagers();
         StandIn.AddResource("Player_GTR", TestWorld.PlayerCarPrefab("Player_GTR", car => TestWorld.Customizable(car, 6, 4, 3, 12, 4, 3)));
         Garage();
@@ -148,7 +147,6 @@ public class TutorialTests : JobTest
     [InlineData(5, "RaceUnlock")]
     public void AWaitingTipShowsOnceItsMomentComes(int condition, string key)
     {
-        TestWorld.Managers();
         TestWorld.MoreManagers();
         TestWorld.Daylight(300);
         TestWorld.SpawnPlayer(Vector3.zero, 0, TestWorld.PlayerCarPrefab("Car", car => TestWorld.Customizable(car, 1, 1, 1, 1, 1, 1)));

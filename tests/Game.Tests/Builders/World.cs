@@ -80,14 +80,26 @@ public static class TestWorld
         return canvas;
     }
 
-    /// <summary>A player car: a 1.8 x 1.2 x 4.2 m body box with the "DriveMat" material, four
-    /// wheels (the front ones under steering parents), lights, engine and skid sounds and six
-    /// gears; tagged "Player", with PlayerController and ApplyCustomizations. more adds parts.</summary>
+    /// <summary>A player car: a car (CarPrefab) tagged "Player", with PlayerController and
+    /// ApplyCustomizations. more adds parts.</summary>
     public static GameObject PlayerCarPrefab(string name = "PlayerCar", System.Action<GameObject> more = null)
+    {
+        return CarPrefab(name, root =>
+        {
+            root.tag = "Player";
+            root.AddComponent<PlayerController>();
+            root.AddComponent<ApplyCustomizations>();
+            more?.Invoke(root);
+        });
+    }
+
+    /// <summary>A car: a 1.8 x 1.2 x 4.2 m body box with the "DriveMat" material, four wheels (the
+    /// front ones under steering parents), lights, engine and skid sounds and six gears. more adds
+    /// parts.</summary>
+    public static GameObject CarPrefab(string name, System.Action<GameObject> more = null)
     {
         return StandIn.Prefab(name, root =>
         {
-            root.tag = "Player";
             root.AddComponent<Rigidbody>().mass = 1000f;
             AudioSource engine = root.AddComponent<AudioSource>();
             CarPhysics car = root.AddComponent<CarPhysics>();
@@ -120,8 +132,6 @@ public static class TestWorld
             car.Gears = new CarPhysics.Gear[upshift.Length];
             for (int i = 0; i < upshift.Length; i++)
                 car.Gears[i] = new CarPhysics.Gear { upshiftSpeed = upshift[i], downshiftSpeed = i == 0 ? 0f : upshift[i - 1] * 0.7f, torqueMultiplier = 1f };
-            root.AddComponent<PlayerController>();
-            root.AddComponent<ApplyCustomizations>();
             more?.Invoke(root);
         });
     }
@@ -139,16 +149,17 @@ public static class TestWorld
         return car.GetComponent<CarPhysics>();
     }
 
-    /// <summary>What a damageable car with preset looks reaches beyond Managers: GraphicsManager's
-    /// damage prefabs, health meter, headlight, paint shaders, finish flares and race map icon, and
-    /// CustomWheels with eleven rim materials; kept across loads as the startup keeps them.</summary>
+    /// <summary>What a damageable car with preset looks and a race reach beyond the drive's managers
+    /// and City's: GraphicsManager's damage prefabs, health meter, paint shader, finish flares and
+    /// race map icon, and CustomWheels with eleven rim materials; kept across loads as the startup
+    /// keeps them.</summary>
     public static void MoreManagers()
     {
+        City.Managers();
         GraphicsManager graphics = GraphicsManager.instance;
         graphics.WreckedChunks = StandIn.Prefab("WreckedChunks", root => root.AddComponent<WreckedChunks>());
         graphics.Sparks = StandIn.Prefab("Sparks", root => root.AddComponent<Sparks>());
         graphics.HealthMeter = new Material(Shader.Find("HealthMeter"));
-        graphics.HeadLight = StandIn.Prefab("HeadLight", root => Child(root, "Light").AddComponent<Light>());
         graphics.metallic = Shader.Find("Metallic");
         graphics.FinishFlares = StandIn.Prefab("FinishFlares");
         graphics.Race = StandIn.Prefab("RaceIcon", root =>
@@ -156,12 +167,6 @@ public static class TestWorld
             root.AddComponent<MeshFilter>().sharedMesh = new Mesh();
             root.AddComponent<MiniMapIcons>();
         });
-        graphics.BlobShadow = StandIn.Prefab("BlobShadow", root =>
-        {
-            Child(root, "Quad");
-            root.AddComponent<BlobShadow>();
-        });
-        graphics.OcclusionShadow = StandIn.Prefab("OcclusionShadow", root => root.AddComponent<OcclusionShadow>());
         GameObject wheels = new GameObject("CustomWheels");
         wheels.SetActive(false);
         CustomWheels custom = wheels.AddComponent<CustomWheels>();
@@ -179,16 +184,7 @@ public static class TestWorld
     public static void Customizable(GameObject root, int frontBumpers, int rearBumpers, int hoods, int spoilers, int sides, int roofScoops)
     {
         CarPhysics car = root.GetComponent<CarPhysics>();
-        Material paint = new Material(Shader.Find("Standard")) { name = "Paint" };
-        MeshRenderer body = car.body.gameObject.AddComponent<MeshRenderer>();
-        body.sharedMaterial = paint;
-        car.body.gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh();
-        CarLights lights = Child(root, "Lights").AddComponent<CarLights>();
-        lights.RearLights = lights.ReverseLights = lights.FrontLights = new Transform[0];
-        lights.AdditionalLights = new GameObject[0];
-        lights.HeadLight = Child(lights.gameObject, "HeadLight").transform;
-        root.AddComponent<CarDamage>().materialRenderer = body;
-
+        Material paint = Damageable(root).materialRenderer.sharedMaterial;
         RacerCustomizer looks = root.AddComponent<RacerCustomizer>();
         looks.defaultMat = paint;
         looks.DefaultTexture = new Texture2D(1, 1) { name = "Clean" };
@@ -207,6 +203,23 @@ public static class TestWorld
         looks.body = car.body;
         looks.minHeight = -0.1f;
         looks.maxHeight = 0.1f;
+    }
+
+    /// <summary>Makes a car prefab damageable: CarDamage over the body's "Paint" renderer, and car
+    /// lights with a headlight.</summary>
+    public static CarDamage Damageable(GameObject root)
+    {
+        Transform bodyTransform = root.GetComponent<CarPhysics>().body;
+        MeshRenderer body = bodyTransform.gameObject.AddComponent<MeshRenderer>();
+        body.sharedMaterial = new Material(Shader.Find("Standard")) { name = "Paint" };
+        bodyTransform.gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+        CarLights lights = Child(root, "Lights").AddComponent<CarLights>();
+        lights.RearLights = lights.ReverseLights = lights.FrontLights = new Transform[0];
+        lights.AdditionalLights = new GameObject[0];
+        lights.HeadLight = Child(lights.gameObject, "HeadLight").transform;
+        CarDamage damage = root.AddComponent<CarDamage>();
+        damage.materialRenderer = body;
+        return damage;
     }
 
     static GameObject[] Parts(CarPhysics car, string name, int count, Material paint, int first = 0)
@@ -281,9 +294,10 @@ public static class TestWorld
     }
 
     /// <summary>A race as a race scene holds it: RaceInitializer (a countdown; against the clock
-    /// with the target time given, or against the racers given) over a chain of RaceWaypoints
-    /// through the points, the player's start at start, the route arrows.</summary>
-    public static RaceInitializer Race(Vector3 start, float targetTime, Vector3[] points, RacerProperties[] racers = null, Vector3[] grid = null)
+    /// with the target time given, or against the racers given, from the grid) over a chain of
+    /// RaceWaypoints through the points (the race ends at the progress endRace, when given), the
+    /// player's start at start, the route arrows.</summary>
+    public static RaceInitializer Race(Vector3 start, float targetTime, Vector3[] points, RacerProperties[] racers = null, Vector3[] grid = null, int endRace = 0)
     {
         GameObject root = new GameObject("RaceInitializer");
         root.SetActive(false);
@@ -304,11 +318,84 @@ public static class TestWorld
         {
             RaceWaypoints waypoint = Child(root, "Waypoint" + i, points[i]).AddComponent<RaceWaypoints>();
             waypoint.next = next ? next.transform : null;
+            // Each gate faces along the route.
+            waypoint.transform.rotation = Quaternion.LookRotation(points[Mathf.Min(i + 1, points.Length - 1)] - points[Mathf.Max(i - 1, 0)]);
             next = waypoint;
         }
         race.firstWaypoint = next.transform;
+        race.endRace = endRace;
         root.SetActive(true);
         return race;
+    }
+
+    /// <summary>The chase parts of the world's HUD that ChaseUI looks up: the cop count and escape
+    /// timer (by tag), the chase time, "Pursuit" and fine texts, the cop count's animation and the
+    /// cop icon.</summary>
+    public static void ChaseHud()
+    {
+        GameObject hud = new GameObject("ChaseCanvas", typeof(Canvas));
+        Child(hud, "Cops").AddComponent<Text>().gameObject.tag = "UI/NumberOfCops";
+        Child(hud, "Escape").AddComponent<Text>().gameObject.tag = "UI/EscapeTimer";
+        foreach (string text in new[] { "Time Text", "Pursuit Text", "Fine Text" })
+            Child(hud, text).AddComponent<Text>();
+        Child(hud, "Cop Text Animation").AddComponent<Text>().gameObject.AddComponent<AnimateText>();
+        Child(hud, "Cop Image").AddComponent<Image>();
+    }
+
+    /// <summary>A police car: a damageable car (CarPrefab, Damageable) that drives as traffic
+    /// (TrafficCar with its drive and hit colliders) until TrafficCop hands it to ChaseAI.</summary>
+    public static GameObject CopCarPrefab(string name)
+    {
+        return CarPrefab(name, root =>
+        {
+            CarPhysics car = root.GetComponent<CarPhysics>();
+            TrafficCar traffic = root.AddComponent<TrafficCar>();
+            traffic.Horn = root.AddComponent<AudioSource>();
+            traffic.driveCollider = Child(root, "DriveCollider");
+            traffic.hitCollider = Child(root, "HitCollider");
+            foreach (GameObject collider in new[] { traffic.driveCollider, traffic.hitCollider })
+            {
+                BoxCollider box = collider.AddComponent<BoxCollider>();
+                box.size = new Vector3(1.8f, 1f, 4.2f);
+                box.center = new Vector3(0, 1, 0);
+                box.sharedMaterial = new PhysicMaterial("Body");
+            }
+            traffic.VisualBody = car.body;
+            traffic.MainBody = Child(car.body.gameObject, "MainBody");
+            traffic.Wheels = car.wheels;
+            traffic.castPointLeft = Child(root, "CastLeft", new Vector3(-0.8f, 0.5f, 2)).transform;
+            traffic.castPointRight = Child(root, "CastRight", new Vector3(0.8f, 0.5f, 2)).transform;
+            traffic.groundLayers = GroundMask;
+            traffic.collisionLayers = 1;
+            traffic.height = 0.3f;
+            root.AddComponent<ChaseAI>().RoadWidthLayers = GroundMask;
+            root.AddComponent<TrafficCop>().prefab = root;
+            Damageable(root);
+        });
+    }
+
+    /// <summary>The police radio (PoliceSpeechManager) with one clip for each kind of message.</summary>
+    public static PoliceSpeechManager PoliceRadio()
+    {
+        AudioClip clip = Resources.Load<AudioClip>("Radio");
+        AudioClip[] one = { clip };
+        return City.Make<PoliceSpeechManager>("Police radio", radio =>
+        {
+            radio.BullhornStop = radio.UnitNumbers = radio.HeadQuarterLocations = radio.VehicleType = radio.JoiningPursuit = radio.Escaped = one;
+            radio.InPursuit = radio.VehicleDisabled = radio.Backup = clip;
+        });
+    }
+
+    /// <summary>An AI racer: a damageable, customizable car (CarPrefab, Customizable) driven by RaceAI
+    /// along the race's waypoints, with its RaceProgress.</summary>
+    public static GameObject RacerPrefab(string name)
+    {
+        return CarPrefab(name, root =>
+        {
+            Customizable(root, 2, 2, 2, 2, 2, 2);
+            // A serialized array field is never null: no nitro, no nitro visuals.
+            root.AddComponent<RaceAI>().nV = new NitroVisuals[0];
+        });
     }
 
     public static GameObject Child(GameObject parent, string name, Vector3 localPosition = default(Vector3))
