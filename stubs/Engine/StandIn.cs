@@ -1,7 +1,8 @@
 // Engine stand-in: the host's part. The object registry, the frame loop (scene loads, Start,
-// FixedUpdate and the physics step, Update, Invoke, coroutines, LateUpdate, end of frame, deferred
-// destroys), and the calls a start or a test uses to drive it: Reset, Step, Run, scene
-// contents, resources, input. The engine's state is global, as in the engine itself.
+// FixedUpdate and the physics step, Update, Invoke, coroutines, LateUpdate, the cameras'
+// OnPreCull, end of frame, deferred destroys), and the calls a start or a test uses to drive it:
+// Reset, Step, Run, scene contents, resources, input. The engine's state is global, as in the
+// engine itself.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -136,6 +137,7 @@ namespace UnityEngine
             Coroutines.Run(Phase.Update);
             Starts();
             CallAll("LateUpdate");
+            Camera.RenderAll();
             Coroutines.Run(Phase.EndOfFrame);
             DestroyDue();
         }

@@ -32,8 +32,9 @@ public class TutorialTests : JobTest
         TestWorld.Ground();
         TestWorld.Hud();
         TestWorld.RaceHud();
-        TestWorld.Daylight(300);
-        TestWorld.PauseMenu();
+        TestWorld.Daylight(300, false);
+        new GameObject("Directional Light", typeof(Light));
+        TestWorld.PauseMenuPanel();
         new GameObject("TipsWindowCanvas", typeof(Canvas));
         new GameObject("Exit").AddComponent<ExitGarage>();
         new GameObject("Events").AddComponent<RaceProgression>();
@@ -96,11 +97,13 @@ public class TutorialTests : JobTest
         Assert.Equal("Player_GTR(Clone)", car.name);
         Assert.InRange(Vector3.Distance(new Vector3(-396, 0, -300), car.transform.position), 0f, 0.5f);
         Transform body = car.body;
-        foreach (string part in new[] { "FrontBumper5", "RearBumper3", "Hood2", "Spoiler11", "Side3", "RoofScoop2" })
+        string[] parts = { "FrontBumper5", "RearBumper3", "Hood2", "Spoiler11", "Side3", "RoofScoop2" };
+        foreach (string part in parts)
             Assert.True(body.Find(part).gameObject.activeSelf, part);
-        Assert.Equal(6, body.childCount);
+        char[] digits = "0123456789".ToCharArray();
+        Assert.Equal(parts, body.Cast<Transform>().Select(t => t.name).Where(n => parts.Any(p => p.TrimEnd(digits) == n.TrimEnd(digits))));
         Assert.Equal("carbon fiber", body.Find("Hood2").GetComponent<MeshRenderer>().sharedMaterial.name);
-        Material paint = body.GetComponent<MeshRenderer>().sharedMaterial;
+        Material paint = car.GetComponent<CarDamage>().materialRenderer.sharedMaterial;
         Assert.Equal(new Color(0.9f, 0.6f, 0.05f, MaterialChanger.GetAlpha(1)), paint.GetColor("_AlphaCol"));
         Assert.Equal(GraphicsManager.instance.metallic, paint.shader);
         Assert.Equal("Blacked", paint.mainTexture.name);

@@ -37,6 +37,13 @@ public static class TestWorld
         graphics.Dust = StandIn.Prefab("Dust");
         graphics.Skidmarks = StandIn.Prefab("Skidmarks", root => root.AddComponent<SkidMarks>());
         graphics.PlayerSkidmarks = StandIn.Prefab("PlayerSkidmarks", root => root.AddComponent<SkidMarks>());
+        graphics.Neon = StandIn.Prefab("Neon", root =>
+        {
+            root.AddComponent<NeonUnderglow>();
+            GameObject glow = Child(root, "Glow");
+            glow.AddComponent<MeshFilter>();
+            glow.AddComponent<MeshRenderer>();
+        });
         graphics.PowerMeter = new Material(Shader.Find("PowerMeter"));
         graphics.NitroMeter = new Material(Shader.Find("NitroMeter"));
 
@@ -80,60 +87,73 @@ public static class TestWorld
         return canvas;
     }
 
-    /// <summary>A player car: a car (CarPrefab) tagged "Player", with PlayerController and
-    /// ApplyCustomizations. more adds parts.</summary>
+    /// <summary>A player car: a 1.8 x 1.2 x 4.2 m body box with the "DriveMat" material, four
+    /// wheels (the front ones under steering parents), lights, engine and skid sounds and six
+    /// gears; tagged "Player", with PlayerController and ApplyCustomizations. more adds parts.</summary>
     public static GameObject PlayerCarPrefab(string name = "PlayerCar", System.Action<GameObject> more = null)
     {
-        return CarPrefab(name, root =>
+        return StandIn.Prefab(name, root =>
         {
-            root.tag = "Player";
-            root.AddComponent<PlayerController>();
-            root.AddComponent<ApplyCustomizations>();
+            PlayerCar(root);
             more?.Invoke(root);
         });
     }
 
-    /// <summary>A car: a 1.8 x 1.2 x 4.2 m body box with the "DriveMat" material, four wheels (the
-    /// front ones under steering parents), lights, engine and skid sounds and six gears. more adds
-    /// parts.</summary>
+    /// <summary>Fills a prefab's root with the player car's parts (see PlayerCarPrefab).</summary>
+    public static void PlayerCar(GameObject root)
+    {
+        root.tag = "Player";
+        Car(root);
+        root.AddComponent<PlayerController>();
+        root.AddComponent<ApplyCustomizations>();
+    }
+
+    /// <summary>A car that no player drives (a cop, a racer): the player car's parts but its tag,
+    /// PlayerController and ApplyCustomizations. more adds parts.</summary>
     public static GameObject CarPrefab(string name, System.Action<GameObject> more = null)
     {
         return StandIn.Prefab(name, root =>
         {
-            root.AddComponent<Rigidbody>().mass = 1000f;
-            AudioSource engine = root.AddComponent<AudioSource>();
-            CarPhysics car = root.AddComponent<CarPhysics>();
-            car.Sound = engine;
-            car.minPitch = 0.5f;
-            car.maxPitch = 2f;
-            car.groundLayers = GroundMask;
-            car.body = Child(root, "Body").transform;
-            BoxCollider box = Child(root, "Collider").AddComponent<BoxCollider>();
-            box.size = new Vector3(1.8f, 1.2f, 4.2f);
-            box.sharedMaterial = new PhysicMaterial("DriveMat");
-            car.brakeLight = Child(root, "BrakeLight");
-            car.reverseLight = Child(root, "ReverseLight");
-            car.skidSound = Child(root, "Skid").AddComponent<AudioSource>();
-            car.DefaultWheelMaterial = new Material(Shader.Find("Standard")) { name = "Wheel" };
-            car.frontWheelDiameter = car.rearWheelDiameter = 0.7f;
-            car.frontWheelWidth = car.rearWheelWidth = 0.25f;
-            car.frontRimSize = car.rearRimSize = 1f;
-            Transform fl = Child(root, "FL", new Vector3(-0.8f, 0.35f, 1.3f)).transform;
-            Transform fr = Child(root, "FR", new Vector3(0.8f, 0.35f, 1.3f)).transform;
-            car.frontWheelParents = new[] { fl, fr };
-            car.wheels = new[]
-            {
-                Child(fl.gameObject, "WheelFL").transform,
-                Child(fr.gameObject, "WheelFR").transform,
-                Child(root, "WheelRL", new Vector3(-0.8f, 0.35f, -1.3f)).transform,
-                Child(root, "WheelRR", new Vector3(0.8f, 0.35f, -1.3f)).transform,
-            };
-            float[] upshift = { 30f, 50f, 75f, 100f, 130f, 160f };
-            car.Gears = new CarPhysics.Gear[upshift.Length];
-            for (int i = 0; i < upshift.Length; i++)
-                car.Gears[i] = new CarPhysics.Gear { upshiftSpeed = upshift[i], downshiftSpeed = i == 0 ? 0f : upshift[i - 1] * 0.7f, torqueMultiplier = 1f };
+            Car(root);
             more?.Invoke(root);
         });
+    }
+
+    /// <summary>Fills a prefab's root with a car's body, wheels, lights, sounds and gears.</summary>
+    public static void Car(GameObject root)
+    {
+        root.AddComponent<Rigidbody>().mass = 1000f;
+        AudioSource engine = root.AddComponent<AudioSource>();
+        CarPhysics car = root.AddComponent<CarPhysics>();
+        car.Sound = engine;
+        car.minPitch = 0.5f;
+        car.maxPitch = 2f;
+        car.groundLayers = GroundMask;
+        car.body = Child(root, "Body").transform;
+        BoxCollider box = Child(root, "Collider").AddComponent<BoxCollider>();
+        box.size = new Vector3(1.8f, 1.2f, 4.2f);
+        box.sharedMaterial = new PhysicMaterial("DriveMat");
+        car.brakeLight = Child(root, "BrakeLight");
+        car.reverseLight = Child(root, "ReverseLight");
+        car.skidSound = Child(root, "Skid").AddComponent<AudioSource>();
+        car.DefaultWheelMaterial = new Material(Shader.Find("Standard")) { name = "Wheel" };
+        car.frontWheelDiameter = car.rearWheelDiameter = 0.7f;
+        car.frontWheelWidth = car.rearWheelWidth = 0.25f;
+        car.frontRimSize = car.rearRimSize = 1f;
+        Transform fl = Child(root, "FL", new Vector3(-0.8f, 0.35f, 1.3f)).transform;
+        Transform fr = Child(root, "FR", new Vector3(0.8f, 0.35f, 1.3f)).transform;
+        car.frontWheelParents = new[] { fl, fr };
+        car.wheels = new[]
+        {
+            Child(fl.gameObject, "WheelFL").transform,
+            Child(fr.gameObject, "WheelFR").transform,
+            Child(root, "WheelRL", new Vector3(-0.8f, 0.35f, -1.3f)).transform,
+            Child(root, "WheelRR", new Vector3(0.8f, 0.35f, -1.3f)).transform,
+        };
+        float[] upshift = { 30f, 50f, 75f, 100f, 130f, 160f };
+        car.Gears = new CarPhysics.Gear[upshift.Length];
+        for (int i = 0; i < upshift.Length; i++)
+            car.Gears[i] = new CarPhysics.Gear { upshiftSpeed = upshift[i], downshiftSpeed = i == 0 ? 0f : upshift[i - 1] * 0.7f, torqueMultiplier = 1f };
     }
 
     /// <summary>The player's car in the world at a position, facing the yaw in degrees: the ground,
@@ -149,24 +169,195 @@ public static class TestWorld
         return car.GetComponent<CarPhysics>();
     }
 
-    /// <summary>What a damageable car with preset looks and a race reach beyond the drive's managers
-    /// and City's: GraphicsManager's damage prefabs, health meter, paint shader, finish flares and
-    /// race map icon, and CustomWheels with eleven rim materials; kept across loads as the startup
-    /// keeps them.</summary>
+    // ---- Damage, the garage entrance, the day's clock, the pause menu, a wanted player ----
+
+    /// <summary>What damage uses from the managers: the spark, chunk, blown-tyre spark and engine
+    /// smoke prefabs, the health meter, the headlight a car's lights make, and the crash and tyre
+    /// sounds.</summary>
+    public static void DamageEffects()
+    {
+        if (GraphicsManager.instance == null) Managers();
+        GraphicsManager g = GraphicsManager.instance;
+        g.Sparks = StandIn.Prefab("Sparks", root => { root.AddComponent<ParticleSystem>(); root.AddComponent<Sparks>(); });
+        g.WreckedChunks = StandIn.Prefab("WreckedChunks", root =>
+        {
+            root.AddComponent<ParticleSystem>();
+            root.AddComponent<ParticleSystemRenderer>();
+            root.AddComponent<WreckedChunks>();
+        });
+        g.BlownSparks = StandIn.Prefab("BlownSparks", root => root.AddComponent<ParticleSystem>());
+        g.EngineSmoke = StandIn.Prefab("EngineSmoke", root => root.AddComponent<ParticleSystem>());
+        g.HeadLight = StandIn.Prefab("HeadLight", root => Child(root, "Light").AddComponent<Light>());
+        g.HealthMeter = new Material(Shader.Find("HealthMeter"));
+        AudioManager audio = AudioManager.instance;
+        audio.SmallCrashSounds = audio.MediumCrashSounds = audio.LargeCrashSounds = new[] { Resources.Load<AudioClip>("Crash") };
+        audio.TirePop = Resources.Load<AudioClip>("TirePop");
+    }
+
+    /// <summary>Parts of a player car that takes damage (PlayerCarPrefab's more): CarDamage with a
+    /// painted front panel that dents, a hood on a hinge that opens as the front loses health
+    /// (DamageParts) and flies off (HoodAnimation), a windscreen that shatters, the engine-smoke
+    /// point and the lights.</summary>
+    public static void Damageable(GameObject root)
+    {
+        GameObject body = root.transform.Find("Body").gameObject;
+        GameObject front = Child(body, "Front", new Vector3(0f, 0f, 2.1f));
+        Mesh panel = new Mesh();
+        panel.vertices = new[] { new Vector3(-0.9f, 0f, 0f), new Vector3(0.9f, 0f, 0f), new Vector3(-0.9f, 1.2f, 0f), new Vector3(0.9f, 1.2f, 0f), new Vector3(0f, 0.6f, 0f) };
+        panel.normals = new[] { Vector3.forward, Vector3.forward, Vector3.forward, Vector3.forward, Vector3.forward };
+        panel.triangles = new[] { 4, 0, 2, 4, 2, 3, 4, 3, 1, 4, 1, 0 };
+        front.AddComponent<MeshFilter>().sharedMesh = panel;
+        MeshRenderer paint = front.AddComponent<MeshRenderer>();
+        paint.sharedMaterial = new Material(Shader.Find("Standard")) { name = "Paint" };
+
+        GameObject hinge = Child(body, "HoodHinge", new Vector3(0f, 0.6f, 0.6f));
+        GameObject hood = Child(hinge, "Hood", new Vector3(0f, 0f, 0.8f));
+        HoodAnimation flies = hood.AddComponent<HoodAnimation>();
+        flies.damageThreshold = 30f;
+        flies.Disable = new Behaviour[0];
+        DamageParts part = hinge.AddComponent<DamageParts>();
+        part.damageThreshold = 30f;
+        part.possibleHinges = new[] { hinge.transform };
+        part.maxXRot = new[] { -40f };
+        part.maxYRot = part.maxZRot = new[] { 0f };
+
+        CarDamage damage = root.AddComponent<CarDamage>();
+        damage.materialRenderer = paint;
+        damage.Smoke = Child(body, "Smoke", new Vector3(0f, 0.6f, 1.5f)).transform;
+        WindowShatter windscreen = Child(body, "Windscreen").AddComponent<WindowShatter>();
+        windscreen.Damage = damage;
+        windscreen.shatterThreshold = 30f;
+        windscreen.windows = new[] { Child(windscreen.gameObject, "Glass Pane") };
+        GameObject glass = Child(windscreen.gameObject, "Broken Glass");
+        windscreen.Glass = new[] { glass.AddComponent<ParticleSystem>() };
+        glass.SetActive(false);
+        windscreen.shatterSound = windscreen.gameObject.AddComponent<AudioSource>();
+
+        CarLights lights = root.AddComponent<CarLights>();
+        lights.RearLights = lights.ReverseLights = lights.FrontLights = new Transform[0];
+        lights.AdditionalLights = new GameObject[0];
+        lights.HeadLight = Child(body, "HeadLight", new Vector3(0f, 0.3f, 2.1f)).transform;
+    }
+
+    /// <summary>The player's car with the parts that take damage (Damageable), in a world with the
+    /// effects damage uses and the day's clock its lights read.</summary>
+    public static CarDamage SpawnDamageable(Vector3 position, float yaw = 0f)
+    {
+        DamageEffects();
+        if (DaylightCycle.instance == null) Daylight();
+        return SpawnPlayer(position, yaw, PlayerCarPrefab(more: Damageable)).GetComponent<CarDamage>();
+    }
+
+    /// <summary>The day's clock (DaylightCycle) held at a time of day, with the sun, its light and
+    /// the sky materials it sets; one frame is run so that it starts, unless a scene's builder
+    /// makes it (start false: the load starts it).</summary>
+    public static DaylightCycle Daylight(float time = 300f, bool start = true)
+    {
+        new GameObject("Sun");
+        GameObject go = new GameObject("DaylightCycle");
+        go.SetActive(false);
+        DaylightCycle cycle = go.AddComponent<DaylightCycle>();
+        cycle.Active = false;
+        cycle.time = time;
+        cycle.Light = Child(go, "Sun Light").transform;
+        cycle.Light.gameObject.AddComponent<Light>();
+        cycle.skyMaterial = new Material(Shader.Find("Sky"));
+        cycle.SunBackMaterial = new Material(Shader.Find("SunBack"));
+        cycle.sunMaterial = new Material(Shader.Find("Sun"));
+        go.SetActive(true);
+        if (start) StandIn.Step();
+        return cycle;
+    }
+
+    /// <summary>The pause menu's root (PauseMenuHandler), which driving events switch off.</summary>
+    public static PauseMenuHandler PauseMenu()
+    {
+        return new GameObject("PauseMenu").AddComponent<PauseMenuHandler>();
+    }
+
+    /// <summary>A garage entrance (EnterGarage) at a position, facing +z: the drive-in runs from 8 m
+    /// in front of it to 4 m inside, and a car leaving it spawns 10 m in front. The HUD's entry
+    /// prompt (a button calling EnterGarageHelper, its image and text) and the entry canvas with
+    /// its fade-out are made with the first garage, with the garages' map icon.</summary>
+    public static EnterGarage Garage(Vector3 position)
+    {
+        if (GraphicsManager.instance.Garage == null) GraphicsManager.instance.Garage = MapIcon("Garage Icon");
+        if (GameObjectExtension.Find("Garage Entry Button") == null)
+        {
+            GameObject canvas = GameObject.Find("Canvas") ?? Hud();
+            GameObject prompt = Child(canvas, "Garage Entry Button");
+            prompt.AddComponent<Image>();
+            Child(prompt, "Garage Entry Image").AddComponent<Image>();
+            Child(prompt, "Garage Entry Text").AddComponent<Text>();
+            prompt.AddComponent<Button>().onClick.AddListener(prompt.AddComponent<EnterGarageHelper>().enterGarage);
+            GameObject entry = Child(canvas, "Garage Entry Canvas");
+            Child(entry, "Garage Entry Fadeout").AddComponent<Image>();
+            entry.SetActive(false);
+        }
+        GameObject go = new GameObject("Garage");
+        go.SetActive(false);
+        go.transform.position = position;
+        EnterGarage garage = go.AddComponent<EnterGarage>();
+        garage.GarageLocation = go.transform;
+        garage.camera = Child(go, "Garage Camera", new Vector3(6f, 3f, 8f)).AddComponent<Camera>();
+        garage.PlayerStartLocation = Child(go, "Drive Start", new Vector3(0f, 0f, 8f)).transform;
+        garage.PlayerEndLocation = Child(go, "Drive End", new Vector3(0f, 0f, -4f)).transform;
+        garage.spawnLocation = Child(go, "Spawn", new Vector3(0f, 0f, 10f)).transform;
+        go.SetActive(true);
+        return garage;
+    }
+
+    /// <summary>A map icon prefab (MiniMapIcons on a mesh), as GraphicsManager holds for garages,
+    /// repair shops and events.</summary>
+    public static GameObject MapIcon(string name)
+    {
+        return StandIn.Prefab(name, root =>
+        {
+            root.AddComponent<MeshFilter>();
+            root.AddComponent<MiniMapIcons>();
+        });
+    }
+
+    /// <summary>The player wanted, as when a cop notices: the HUD's chase texts, a ChaseUI on the car,
+    /// then a ChaseManager added to it.</summary>
+    public static ChaseManager Wanted(CarPhysics car)
+    {
+        ChaseHud();
+        car.gameObject.AddComponent<ChaseUI>();
+        return car.gameObject.AddComponent<ChaseManager>();
+    }
+
+    /// <summary>The HUD's chase texts that a ChaseUI looks up (cop count and escape timer by tag,
+    /// time, pursuit and fine texts, the cop count's animation, the cop icon), under "Canvas".</summary>
+    public static void ChaseHud()
+    {
+        GameObject canvas = GameObject.Find("Canvas") ?? Hud();
+        GameObject cops = Child(canvas, "Cops");
+        cops.tag = "UI/NumberOfCops";
+        cops.AddComponent<Text>();
+        GameObject escape = Child(canvas, "Escape");
+        escape.tag = "UI/EscapeTimer";
+        escape.AddComponent<Text>();
+        foreach (string name in new[] { "Time Text", "Pursuit Text", "Fine Text" }) Child(canvas, name).AddComponent<Text>();
+        GameObject animation = Child(canvas, "Cop Text Animation");
+        animation.AddComponent<Text>();
+        animation.AddComponent<AnimateText>();
+        Child(canvas, "Cop Image").AddComponent<Image>();
+    }
+
+    // ---- The tutorial, races, police and the world's save ----
+
+    /// <summary>What a damageable car with preset looks and a race reach beyond the drive's
+    /// managers: City's and the damage effects, the paint shader, finish flares and race map icon,
+    /// and CustomWheels with eleven rim materials; kept across loads as the startup keeps them.</summary>
     public static void MoreManagers()
     {
         City.Managers();
+        DamageEffects();
         GraphicsManager graphics = GraphicsManager.instance;
-        graphics.WreckedChunks = StandIn.Prefab("WreckedChunks", root => root.AddComponent<WreckedChunks>());
-        graphics.Sparks = StandIn.Prefab("Sparks", root => root.AddComponent<Sparks>());
-        graphics.HealthMeter = new Material(Shader.Find("HealthMeter"));
         graphics.metallic = Shader.Find("Metallic");
         graphics.FinishFlares = StandIn.Prefab("FinishFlares");
-        graphics.Race = StandIn.Prefab("RaceIcon", root =>
-        {
-            root.AddComponent<MeshFilter>().sharedMesh = new Mesh();
-            root.AddComponent<MiniMapIcons>();
-        });
+        graphics.Race = MapIcon("Race Icon");
         GameObject wheels = new GameObject("CustomWheels");
         wheels.SetActive(false);
         CustomWheels custom = wheels.AddComponent<CustomWheels>();
@@ -178,13 +369,14 @@ public static class TestWorld
         StandIn.Step();
     }
 
-    /// <summary>Makes a player car prefab damageable and customizable: CarDamage (the body's paint
-    /// renderer, car lights with a headlight) and a RacerCustomizer whose part lists have one part
-    /// per slot ("FrontBumper0" ...) up to the counts given, the body paint, rims and suspension.</summary>
+    /// <summary>Makes a car prefab damageable (Damageable) and customizable: a RacerCustomizer whose
+    /// part lists have one part per slot ("FrontBumper0" ...) up to the counts given, over the
+    /// body paint, rims and suspension.</summary>
     public static void Customizable(GameObject root, int frontBumpers, int rearBumpers, int hoods, int spoilers, int sides, int roofScoops)
     {
         CarPhysics car = root.GetComponent<CarPhysics>();
-        Material paint = Damageable(root).materialRenderer.sharedMaterial;
+        Damageable(root);
+        Material paint = root.GetComponent<CarDamage>().materialRenderer.sharedMaterial;
         RacerCustomizer looks = root.AddComponent<RacerCustomizer>();
         looks.defaultMat = paint;
         looks.DefaultTexture = new Texture2D(1, 1) { name = "Clean" };
@@ -205,23 +397,6 @@ public static class TestWorld
         looks.maxHeight = 0.1f;
     }
 
-    /// <summary>Makes a car prefab damageable: CarDamage over the body's "Paint" renderer, and car
-    /// lights with a headlight.</summary>
-    public static CarDamage Damageable(GameObject root)
-    {
-        Transform bodyTransform = root.GetComponent<CarPhysics>().body;
-        MeshRenderer body = bodyTransform.gameObject.AddComponent<MeshRenderer>();
-        body.sharedMaterial = new Material(Shader.Find("Standard")) { name = "Paint" };
-        bodyTransform.gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh();
-        CarLights lights = Child(root, "Lights").AddComponent<CarLights>();
-        lights.RearLights = lights.ReverseLights = lights.FrontLights = new Transform[0];
-        lights.AdditionalLights = new GameObject[0];
-        lights.HeadLight = Child(lights.gameObject, "HeadLight").transform;
-        CarDamage damage = root.AddComponent<CarDamage>();
-        damage.materialRenderer = body;
-        return damage;
-    }
-
     static GameObject[] Parts(CarPhysics car, string name, int count, Material paint, int first = 0)
     {
         GameObject[] parts = new GameObject[count];
@@ -234,32 +409,13 @@ public static class TestWorld
         return parts;
     }
 
-    /// <summary>The day's clock (DaylightCycle) with its light, sky materials and the "Sun" it
-    /// turns.</summary>
-    public static DaylightCycle Daylight(float time)
-    {
-        new GameObject("Sun");
-        GameObject day = new GameObject("Daylight");
-        day.SetActive(false);
-        DaylightCycle cycle = day.AddComponent<DaylightCycle>();
-        cycle.time = time;
-        cycle.Light = new GameObject("Directional Light", typeof(Light)).transform;
-        cycle.skyMaterial = new Material(Shader.Find("Sky"));
-        cycle.SunBackMaterial = new Material(Shader.Find("SunBack"));
-        cycle.sunMaterial = new Material(Shader.Find("Sun"));
-        day.SetActive(true);
-        return cycle;
-    }
-
-    /// <summary>The pause menu: PauseMenuHandler with its hidden panel holding the quit button
+    /// <summary>The pause menu (PauseMenu) with its hidden panel holding the quit button
     /// (QuitButton with its "EndRace" button), "JumpToGarage" and the next-event pointer
     /// (PointAtNextEvent with its "Arrow").</summary>
-    public static PauseMenuHandler PauseMenu()
+    public static PauseMenuHandler PauseMenuPanel()
     {
-        GameObject root = new GameObject("PauseMenuCanvas", typeof(Canvas));
-        root.SetActive(false);
-        PauseMenuHandler handler = root.AddComponent<PauseMenuHandler>();
-        handler.PauseMenu = Child(root, "PauseMenu");
+        PauseMenuHandler handler = PauseMenu();
+        handler.PauseMenu = Child(handler.gameObject, "Panel");
         handler.PauseMenu.SetActive(false);
         GameObject quit = Child(handler.PauseMenu, "Quit");
         quit.AddComponent<Button>();
@@ -268,7 +424,6 @@ public static class TestWorld
         Child(handler.PauseMenu, "JumpToGarage").AddComponent<Button>();
         GameObject pointer = Child(handler.PauseMenu, "NextEvent");
         pointer.AddComponent<PointAtNextEvent>().Pointer = Child(pointer, "Arrow").transform;
-        root.SetActive(true);
         return handler;
     }
 
@@ -326,20 +481,6 @@ public static class TestWorld
         race.endRace = endRace;
         root.SetActive(true);
         return race;
-    }
-
-    /// <summary>The chase parts of the world's HUD that ChaseUI looks up: the cop count and escape
-    /// timer (by tag), the chase time, "Pursuit" and fine texts, the cop count's animation and the
-    /// cop icon.</summary>
-    public static void ChaseHud()
-    {
-        GameObject hud = new GameObject("ChaseCanvas", typeof(Canvas));
-        Child(hud, "Cops").AddComponent<Text>().gameObject.tag = "UI/NumberOfCops";
-        Child(hud, "Escape").AddComponent<Text>().gameObject.tag = "UI/EscapeTimer";
-        foreach (string text in new[] { "Time Text", "Pursuit Text", "Fine Text" })
-            Child(hud, text).AddComponent<Text>();
-        Child(hud, "Cop Text Animation").AddComponent<Text>().gameObject.AddComponent<AnimateText>();
-        Child(hud, "Cop Image").AddComponent<Image>();
     }
 
     /// <summary>A police car: a damageable car (CarPrefab, Damageable) that drives as traffic
