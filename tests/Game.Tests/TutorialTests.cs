@@ -150,9 +150,8 @@ public class TutorialTests : JobTest
     [InlineData(5, "RaceUnlock")]
     public void AWaitingTipShowsOnceItsMomentComes(int condition, string key)
     {
-        TestWorld.MoreManagers();
-        TestWorld.Daylight(300);
-        TestWorld.SpawnPlayer(Vector3.zero, 0, TestWorld.PlayerCarPrefab("Car", car => TestWorld.Customizable(car, 1, 1, 1, 1, 1, 1)));
+        City.Managers();
+        TestWorld.SpawnDamageable(Vector3.zero);
         StartEventManager.isInEvent = true;
         GameObject tip = new GameObject("Tip trigger");
         tip.SetActive(false);
