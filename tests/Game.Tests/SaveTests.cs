@@ -8,7 +8,7 @@ using Xunit;
 /// through PersistentWorld.LoadDirect ("Menu", then "OpenWorld" rebuilt as saved).</summary>
 public class SaveTests : JobTest
 {
-    readonly GameObject sedan, hatchback, cruiser, cop;
+    readonly GameObject sedan, hatchback, cruiser;
     WaypointTraffic roadStart, roadEnd;
 
     public SaveTests()
@@ -16,7 +16,6 @@ public class SaveTests : JobTest
         sedan = City.TrafficCarPrefab();
         hatchback = Parked("Hatchback");
         cruiser = Parked("Parked cruiser");
-        cop = TestWorld.CopCarPrefab("Cruiser");
         StandIn.SceneContents["OpenWorld"] = OpenWorld;
         StandIn.SceneContents["Race0"] = scene =>
         {
@@ -45,8 +44,8 @@ public class SaveTests : JobTest
     }
 
     /// <summary>What the save and the restore read in the open world: the HUDs, the day, the pause
-    /// menu, the music, the camera, the helicopter, the roadblocks, the traffic pool with its road,
-    /// the parked cars' prefabs and spawners, the police radio and the cops' spawner.</summary>
+    /// menu, the music, the camera, the traffic pool with its road, the parked cars' prefabs and
+    /// spawners, the police radio and backup (the cops' spawner, helicopter, roadblocks).</summary>
     void OpenWorld(Scene scene)
     {
         TestWorld.Ground();
@@ -58,8 +57,6 @@ public class SaveTests : JobTest
         TestWorld.PauseMenu();
         new GameObject("Music", typeof(AudioSource)).AddComponent<MusicPlayer>();
         City.Make<Camera>("Main Camera", c => { c.transform.position = new Vector3(90, 2, 10); c.gameObject.AddComponent<CameraManager>(); });
-        City.Make<Helicopter>("Helicopter", h => h.particles = h.gameObject.AddComponent<ParticleSystem>());
-        City.Make<RoadBlockSpawner>("Roadblocks", r => r.CarObjects = new[] { StandIn.Prefab("Roadblock car", c => c.AddComponent<Rigidbody>()) });
         City.Make<TrafficSpawner>("TrafficSpawner");
         City.Make<TrafficPool>("TrafficPool", p => { p.Prefabs = new[] { sedan }; p.SpawnAmount = new[] { 2 }; });
         roadEnd = City.Waypoint(new Vector3(100, 0, 200), false);
@@ -67,8 +64,8 @@ public class SaveTests : JobTest
         City.Make<ParkedCars>("ParkedCars", p => { p.Cars = new[] { hatchback }; p.Police = new[] { cruiser }; });
         City.Make<ParkedCarSpawner>("Parked", s => s.carType = ParkedCarSpawner.CarType.Standard);
         City.Make<ParkedCarSpawner>("Parked police", s => s.carType = ParkedCarSpawner.CarType.Police);
-        TestWorld.PoliceRadio();
-        City.Make<SpawnCops>("SpawnCops", c => { c.copPrefabs = new[] { cop }; c.specialPrefabs = new GameObject[0]; });
+        TestPolice.Radio();
+        TestPolice.Backup();
     }
 
     /// <summary>The player drives out into the open world at 10 m/s.</summary>
@@ -103,7 +100,7 @@ public class SaveTests : JobTest
         CarDamage.player.currentHealth = 2300;
         TrafficCar car = TrafficPool.Spawn(new Vector3(100, 0, 40), Vector3.zero, false).GetComponent<TrafficCar>();
         car.NewTarget(new WaypointTraffic.Params(null, 15, roadEnd.transform, true));
-        Park(hatchback, new Vector3(80, 0, 30), ParkedCarSpawner.AddSpawnedCar);
+        Park(hatchback, new Vector3(80, 0, 30), ParkedCarSpawner.AddSpawnedCar).GetComponent<ColorChooser>().CurrentColor = 1;
         Park(cruiser, new Vector3(80, 0, 60), ParkedCarSpawner.AddSpawnedPolice);
         // A damaged police car chasing the player, another patrolling.
         TrafficCop chaser = Cop(new Vector3(90, 0, -40), roadStart);
@@ -131,16 +128,19 @@ public class SaveTests : JobTest
 
     /// <summary>What the save writes, as it stands now, in a fixed order: the time; the player's
     /// place, motion and health; each traffic car's type, place, motion, speed and target; each
-    /// parked car's place and colour; the race, its time and the player's progress; each racer's
-    /// place, motion, progress, targets, damage and looks; the chase; each cop.</summary>
+    /// parked car's place (and colour, but for the police's); the race, its time and the player's
+    /// progress; each racer's place, motion, progress, targets, damage and looks; the chase; each
+    /// cop.</summary>
     static List<string> World()
     {
         var world = new List<string> { "time " + DaylightCycle.instance.time };
         world.Add("player " + Motion(CarPhysics.Player.gameObject) + CarDamage.player.currentHealth + " " + CarDamage.player.frontHealth);
         foreach (TrafficCar car in TrafficCar.allCars)
             world.Add("traffic " + car.carType + Motion(car.gameObject) + car.CurrentSpeed + " " + car.speedLimit + " " + car.Target.position);
-        foreach (GameObject parked in ParkedCarSpawner.AllSpawnedCars.Concat(ParkedCarSpawner.AllSpawnedPolice))
-            world.Add("parked " + parked.name + Motion(parked) + parked.GetComponent<ColorChooser>()?.CurrentColor);
+        foreach (GameObject parked in ParkedCarSpawner.AllSpawnedCars)
+            world.Add("parked " + parked.name + Motion(parked) + parked.GetComponent<ColorChooser>().CurrentColor);
+        foreach (GameObject parked in ParkedCarSpawner.AllSpawnedPolice)
+            world.Add("parked police " + parked.name + Motion(parked));
         RaceInitializer race = RaceInitializer.instance;
         if (race)
         {
@@ -201,10 +201,11 @@ public class SaveTests : JobTest
         });
     }
 
-    static void Park(GameObject prefab, Vector3 at, System.Action<GameObject> add)
+    static GameObject Park(GameObject prefab, Vector3 at, System.Action<GameObject> add)
     {
         GameObject parked = Object.Instantiate(prefab, at, Quaternion.identity);
         parked.name = prefab.name;
         add(parked);
+        return parked;
     }
 }

@@ -108,8 +108,7 @@ public static class TestWorld
         root.AddComponent<ApplyCustomizations>();
     }
 
-    /// <summary>A car that no player drives (a cop, a racer): the player car's parts but its tag,
-    /// PlayerController and ApplyCustomizations. more adds parts.</summary>
+    /// <summary>A car that no player drives (a racer): the shared car (Car). more adds parts.</summary>
     public static GameObject CarPrefab(string name, System.Action<GameObject> more = null)
     {
         return StandIn.Prefab(name, root =>
@@ -119,8 +118,9 @@ public static class TestWorld
         });
     }
 
-    /// <summary>Fills a prefab's root with a car's body, wheels, lights, sounds and gears.</summary>
-    public static void Car(GameObject root)
+    /// <summary>The car that the player's and the other drivers' prefabs share: rigidbody, engine
+    /// sound and CarPhysics with its body, collider, lights, wheels and gears.</summary>
+    static CarPhysics Car(GameObject root)
     {
         root.AddComponent<Rigidbody>().mass = 1000f;
         AudioSource engine = root.AddComponent<AudioSource>();
@@ -154,6 +154,57 @@ public static class TestWorld
         car.Gears = new CarPhysics.Gear[upshift.Length];
         for (int i = 0; i < upshift.Length; i++)
             car.Gears[i] = new CarPhysics.Gear { upshiftSpeed = upshift[i], downshiftSpeed = i == 0 ? 0f : upshift[i - 1] * 0.7f, torqueMultiplier = 1f };
+        return car;
+    }
+
+    /// <summary>A police car on the same car: pooled traffic (TrafficCar, which drives on the drive
+    /// collider and is hit on the car's collider) until TrafficCop notices a target and hands it to
+    /// ChaseAI; its sirens (SirenFlash) are off until then. ChaseAI sees cars on the default layer.
+    /// It takes damage (CarDamage with a painted body and the engine-smoke point); what it
+    /// instantiates comes from City.Managers and DamageEffects.</summary>
+    public static GameObject CopCarPrefab(string name = "Cop", int level = 0)
+    {
+        return StandIn.Prefab(name, root =>
+        {
+            CarPhysics car = Car(root);
+            ChaseAI ai = root.AddComponent<ChaseAI>();
+            ai.CopLevel = level;
+            ai.CollisionLayers = 1;
+            // TrafficCop wakes before TrafficCar: it hands it the car's body and brake lights.
+            TrafficCop cop = root.AddComponent<TrafficCop>();
+            TrafficCar traffic = root.AddComponent<TrafficCar>();
+            traffic.Horn = Child(root, "Horn").AddComponent<AudioSource>();
+            traffic.MainBody = Child(root, "MainBody");
+            traffic.hitCollider = car.transform.Find("Collider").gameObject;
+            traffic.driveCollider = Child(root, "DriveCollider");
+            BoxCollider drive = traffic.driveCollider.AddComponent<BoxCollider>();
+            drive.size = new Vector3(1.8f, 1.2f, 4.2f);
+            drive.center = new Vector3(0f, 0.6f, 0f);
+            drive.sharedMaterial = new PhysicMaterial("TrafficMat");
+            traffic.Wheels = car.wheels;
+            traffic.groundLayers = GroundMask;
+            traffic.collisionLayers = 1;
+            traffic.castPointLeft = Child(root, "CastLeft", new Vector3(-0.8f, 0.6f, 2.2f)).transform;
+            traffic.castPointRight = Child(root, "CastRight", new Vector3(0.8f, 0.6f, 2.2f)).transform;
+            cop.prefab = root;
+            cop.sirens = Child(root, "Sirens", new Vector3(0f, 1.4f, 0f));
+            cop.sirens.SetActive(false);
+            SirenFlash flash = cop.sirens.AddComponent<SirenFlash>();
+            flash.Sound = cop.sirens.AddComponent<AudioSource>();
+            flash.Sound.clip = Resources.Load<AudioClip>("Siren");
+            flash.Red = new MeshRenderer[0];
+            flash.Blue = new MeshRenderer[0];
+            flash.RedLights = new Behaviour[0];
+            flash.BlueLights = new Behaviour[0];
+            Mesh mesh = new Mesh();
+            mesh.vertices = new[] { new Vector3(-0.9f, 0.3f, -2f), new Vector3(-0.9f, 0.3f, 2f), new Vector3(0.9f, 0.3f, 2f), new Vector3(0.9f, 0.3f, -2f) };
+            mesh.triangles = new[] { 0, 1, 2, 0, 2, 3 };
+            car.body.gameObject.AddComponent<MeshFilter>().sharedMesh = mesh;
+            CarDamage damage = root.AddComponent<CarDamage>();
+            damage.materialRenderer = car.body.gameObject.AddComponent<MeshRenderer>();
+            damage.materialRenderer.sharedMaterial = new Material(Shader.Find("Standard")) { name = "Paint" };
+            damage.Smoke = Child(root, "Smoke", new Vector3(0f, 0.8f, 1.8f)).transform;
+        });
     }
 
     /// <summary>The player's car in the world at a position, facing the yaw in degrees: the ground,
@@ -327,8 +378,7 @@ public static class TestWorld
         return car.gameObject.AddComponent<ChaseManager>();
     }
 
-    /// <summary>The HUD's chase texts that a ChaseUI looks up (cop count and escape timer by tag,
-    /// time, pursuit and fine texts, the cop count's animation, the cop icon), under "Canvas".</summary>
+    /// <summary>The HUD's chase texts and cop icon, which ChaseUI finds by tag and name.</summary>
     public static void ChaseHud()
     {
         GameObject canvas = GameObject.Find("Canvas") ?? Hud();
@@ -345,7 +395,7 @@ public static class TestWorld
         Child(canvas, "Cop Image").AddComponent<Image>();
     }
 
-    // ---- The tutorial, races, police and the world's save ----
+    // ---- The tutorial, races and the world's save ----
 
     /// <summary>What a damageable car with preset looks and a race reach beyond the drive's
     /// managers: City's and the damage effects, the paint shader, finish flares and race map icon,
@@ -481,50 +531,6 @@ public static class TestWorld
         race.endRace = endRace;
         root.SetActive(true);
         return race;
-    }
-
-    /// <summary>A police car: a damageable car (CarPrefab, Damageable) that drives as traffic
-    /// (TrafficCar with its drive and hit colliders) until TrafficCop hands it to ChaseAI.</summary>
-    public static GameObject CopCarPrefab(string name)
-    {
-        return CarPrefab(name, root =>
-        {
-            CarPhysics car = root.GetComponent<CarPhysics>();
-            TrafficCar traffic = root.AddComponent<TrafficCar>();
-            traffic.Horn = root.AddComponent<AudioSource>();
-            traffic.driveCollider = Child(root, "DriveCollider");
-            traffic.hitCollider = Child(root, "HitCollider");
-            foreach (GameObject collider in new[] { traffic.driveCollider, traffic.hitCollider })
-            {
-                BoxCollider box = collider.AddComponent<BoxCollider>();
-                box.size = new Vector3(1.8f, 1f, 4.2f);
-                box.center = new Vector3(0, 1, 0);
-                box.sharedMaterial = new PhysicMaterial("Body");
-            }
-            traffic.VisualBody = car.body;
-            traffic.MainBody = Child(car.body.gameObject, "MainBody");
-            traffic.Wheels = car.wheels;
-            traffic.castPointLeft = Child(root, "CastLeft", new Vector3(-0.8f, 0.5f, 2)).transform;
-            traffic.castPointRight = Child(root, "CastRight", new Vector3(0.8f, 0.5f, 2)).transform;
-            traffic.groundLayers = GroundMask;
-            traffic.collisionLayers = 1;
-            traffic.height = 0.3f;
-            root.AddComponent<ChaseAI>().RoadWidthLayers = GroundMask;
-            root.AddComponent<TrafficCop>().prefab = root;
-            Damageable(root);
-        });
-    }
-
-    /// <summary>The police radio (PoliceSpeechManager) with one clip for each kind of message.</summary>
-    public static PoliceSpeechManager PoliceRadio()
-    {
-        AudioClip clip = Resources.Load<AudioClip>("Radio");
-        AudioClip[] one = { clip };
-        return City.Make<PoliceSpeechManager>("Police radio", radio =>
-        {
-            radio.BullhornStop = radio.UnitNumbers = radio.HeadQuarterLocations = radio.VehicleType = radio.JoiningPursuit = radio.Escaped = one;
-            radio.InPursuit = radio.VehicleDisabled = radio.Backup = clip;
-        });
     }
 
     /// <summary>An AI racer: a damageable, customizable car (CarPrefab, Customizable) driven by RaceAI
