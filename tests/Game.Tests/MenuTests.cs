@@ -147,7 +147,9 @@ public class MenuTests : JobTest
         Assert.True(StandIn.RunUntil(() => !PersistentWorld.instance.loadDirect, 600));
         Assert.Equal(new[] { "Menu", "OpenWorld" }, loaded.Where(name => !name.StartsWith("zone")));
         Assert.Equal(700, DaylightCycle.instance.time);
-        Assert.Equal(new Vector3(30, 0.5f, -20), CarPhysics.PlayerTransform.position);
+        // At the saved spawn, give or take the physics step of the load's frame (the spawner holds
+        // time from its first Update).
+        Assert.InRange(Vector3.Distance(new Vector3(30, 0.5f, -20), CarPhysics.PlayerTransform.position), 0f, 0.01f);
         Assert.True(PauseMenuHandler.isPaused);
         Assert.Null(GameObject.Find("LoadingScreen(Clone)"));
     }

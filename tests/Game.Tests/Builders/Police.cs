@@ -58,7 +58,7 @@ public static class TestPolice
     }
 
     /// <summary>PoliceSpeechManager with one clip of each kind.</summary>
-    static void Radio()
+    public static void Radio()
     {
         GameObject radio = new GameObject("PoliceSpeechManager");
         radio.SetActive(false);
@@ -72,7 +72,7 @@ public static class TestPolice
     /// <summary>What a chase escalates to: SpawnCops with a standard, a special (the same for every
     /// tier) and a SWAT cop prefab, the helicopter (hidden until requested) and RoadBlockSpawner with
     /// its cars, fences, spike strips and the concrete barrier.</summary>
-    static void Backup()
+    public static void Backup()
     {
         SpawnCops cops = new GameObject("SpawnCops").AddComponent<SpawnCops>();
         cops.copPrefabs = new[] { TestWorld.CopCarPrefab() };

@@ -137,6 +137,16 @@ public static class TestWorld
         root.AddComponent<ApplyCustomizations>();
     }
 
+    /// <summary>A car that no player drives (a racer): the shared car (Car). more adds parts.</summary>
+    public static GameObject CarPrefab(string name, System.Action<GameObject> more = null)
+    {
+        return StandIn.Prefab(name, root =>
+        {
+            Car(root);
+            more?.Invoke(root);
+        });
+    }
+
     /// <summary>The car that the player's and the other drivers' prefabs share: rigidbody, engine
     /// sound and CarPhysics with its body, collider, lights, wheels and gears.</summary>
     static CarPhysics Car(GameObject root)
@@ -319,8 +329,9 @@ public static class TestWorld
     }
 
     /// <summary>The day's clock (DaylightCycle) held at a time of day, with the sun, its light and
-    /// the sky materials it sets.</summary>
-    public static DaylightCycle Daylight(float time = 300f)
+    /// the sky materials it sets; one frame is run so that it starts, unless a scene's builder
+    /// makes it (start false: the load starts it).</summary>
+    public static DaylightCycle Daylight(float time = 300f, bool start = true)
     {
         new GameObject("Sun");
         GameObject go = new GameObject("DaylightCycle");
@@ -334,7 +345,7 @@ public static class TestWorld
         cycle.SunBackMaterial = new Material(Shader.Find("SunBack"));
         cycle.sunMaterial = new Material(Shader.Find("Sun"));
         go.SetActive(true);
-        StandIn.Step();
+        if (start) StandIn.Step();
         return cycle;
     }
 
@@ -411,6 +422,156 @@ public static class TestWorld
         animation.AddComponent<Text>();
         animation.AddComponent<AnimateText>();
         Child(canvas, "Cop Image").AddComponent<Image>();
+    }
+
+    // ---- The tutorial, races and the world's save ----
+
+    /// <summary>What a damageable car with preset looks and a race reach beyond the drive's
+    /// managers: City's and the damage effects, the paint shader, finish flares and race map icon,
+    /// and CustomWheels with eleven rim materials; kept across loads as the startup keeps them.</summary>
+    public static void MoreManagers()
+    {
+        City.Managers();
+        DamageEffects();
+        GraphicsManager graphics = GraphicsManager.instance;
+        graphics.metallic = Shader.Find("Metallic");
+        graphics.FinishFlares = StandIn.Prefab("FinishFlares");
+        graphics.Race = MapIcon("Race Icon");
+        GameObject wheels = new GameObject("CustomWheels");
+        wheels.SetActive(false);
+        CustomWheels custom = wheels.AddComponent<CustomWheels>();
+        custom.Wheels = new Material[11];
+        for (int i = 0; i < custom.Wheels.Length; i++)
+            custom.Wheels[i] = new Material(Shader.Find("Standard")) { name = "Rim " + i };
+        custom.CarbonFiber = new Material(Shader.Find("Standard")) { name = "carbon fiber" };
+        wheels.SetActive(true);
+        StandIn.Step();
+    }
+
+    /// <summary>Makes a car prefab damageable (Damageable) and customizable: a RacerCustomizer whose
+    /// part lists have one part per slot ("FrontBumper0" ...) up to the counts given, over the
+    /// body paint, rims and suspension.</summary>
+    public static void Customizable(GameObject root, int frontBumpers, int rearBumpers, int hoods, int spoilers, int sides, int roofScoops)
+    {
+        CarPhysics car = root.GetComponent<CarPhysics>();
+        Damageable(root);
+        Material paint = root.GetComponent<CarDamage>().materialRenderer.sharedMaterial;
+        RacerCustomizer looks = root.AddComponent<RacerCustomizer>();
+        looks.defaultMat = paint;
+        looks.DefaultTexture = new Texture2D(1, 1) { name = "Clean" };
+        looks.BlackedTexture = new Texture2D(1, 1) { name = "Blacked" };
+        looks.frontBumpers = Parts(car, "FrontBumper", frontBumpers, paint);
+        looks.rearBumpers = Parts(car, "RearBumper", rearBumpers, paint);
+        looks.hoods = Parts(car, "Hood", hoods, paint);
+        looks.spoilers = Parts(car, "Spoiler", spoilers, paint);
+        looks.sides = Parts(car, "Side", sides, paint);
+        // Roof scoop 0 is none.
+        looks.RoofScoops = Parts(car, "RoofScoop", roofScoops, paint, 1);
+        looks.isWideBody = new bool[sides];
+        looks.WidebodyCollider = Child(root, "WidebodyCollider");
+        looks.Wheels = car.wheels;
+        looks.negativeMultiplier = new[] { false, true, false, true };
+        looks.body = car.body;
+        looks.minHeight = -0.1f;
+        looks.maxHeight = 0.1f;
+    }
+
+    static GameObject[] Parts(CarPhysics car, string name, int count, Material paint, int first = 0)
+    {
+        GameObject[] parts = new GameObject[count];
+        for (int i = first; i < count; i++)
+        {
+            parts[i] = Child(car.body.gameObject, name + i);
+            parts[i].AddComponent<MeshRenderer>().sharedMaterial = paint;
+            parts[i].SetActive(false);
+        }
+        return parts;
+    }
+
+    /// <summary>The pause menu (PauseMenu) with its hidden panel holding the quit button
+    /// (QuitButton with its "EndRace" button), "JumpToGarage" and the next-event pointer
+    /// (PointAtNextEvent with its "Arrow").</summary>
+    public static PauseMenuHandler PauseMenuPanel()
+    {
+        PauseMenuHandler handler = PauseMenu();
+        handler.PauseMenu = Child(handler.gameObject, "Panel");
+        handler.PauseMenu.SetActive(false);
+        GameObject quit = Child(handler.PauseMenu, "Quit");
+        quit.AddComponent<Button>();
+        quit.AddComponent<QuitButton>().EndRace = Child(handler.PauseMenu, "EndRace");
+        quit.GetComponent<QuitButton>().EndRace.AddComponent<Button>();
+        Child(handler.PauseMenu, "JumpToGarage").AddComponent<Button>();
+        GameObject pointer = Child(handler.PauseMenu, "NextEvent");
+        pointer.AddComponent<PointAtNextEvent>().Pointer = Child(pointer, "Arrow").transform;
+        return handler;
+    }
+
+    /// <summary>The race parts of the world's HUD that RaceInitializer and SpawnPlayer look up: the
+    /// intro's skip canvas ("CutsceneCanvas" with its button), "Race Window" with the time, lap,
+    /// position and time-trial windows, "CountdownAnim", "Wrong Way" and "Blackout".</summary>
+    public static void RaceHud()
+    {
+        GameObject cutscene = new GameObject("CutsceneCanvas", typeof(Canvas));
+        Child(cutscene, "Skip").AddComponent<Button>();
+        cutscene.SetActive(false);
+        GameObject window = new GameObject("Race Window", typeof(Canvas));
+        Child(window, "Race Time").AddComponent<Text>();
+        Child(window, "Lap");
+        Child(window, "LapNum").AddComponent<Text>();
+        Child(window, "Lap animation").AddComponent<Text>().gameObject.AddComponent<AnimateText>();
+        Child(window, "PositionWindow");
+        Child(Child(window, "TimeWindow"), "TimeTarget").AddComponent<Text>();
+        window.SetActive(false);
+        new GameObject("CountdownAnim", typeof(Text)).AddComponent<AnimateText>();
+        new GameObject("Wrong Way").AddComponent<Text>();
+        new GameObject("Blackout").AddComponent<Image>();
+    }
+
+    /// <summary>A race as a race scene holds it: RaceInitializer (a countdown; against the clock
+    /// with the target time given, or against the racers given, from the grid) over a chain of
+    /// RaceWaypoints through the points (the race ends at the progress endRace, when given), the
+    /// player's start at start, the route arrows.</summary>
+    public static RaceInitializer Race(Vector3 start, float targetTime, Vector3[] points, RacerProperties[] racers = null, Vector3[] grid = null, int endRace = 0)
+    {
+        GameObject root = new GameObject("RaceInitializer");
+        root.SetActive(false);
+        RaceInitializer race = root.AddComponent<RaceInitializer>();
+        race.AnimationType = RaceInitializer.animationType.Countdown;
+        race.opponentType = racers == null ? RaceInitializer.OpponentType.Time : RaceInitializer.OpponentType.Car;
+        race.targetTime = targetTime;
+        race.racerProperties = racers ?? new RacerProperties[0];
+        race.VehiclePositions = new Transform[grid == null ? 0 : grid.Length];
+        for (int i = 0; i < race.VehiclePositions.Length; i++)
+            race.VehiclePositions[i] = Child(root, "Grid" + i, grid[i]).transform;
+        race.playerPosition = Child(root, "PlayerStart", start).transform;
+        race.Flares = new Transform[0];
+        race.arrows = Child(root, "Arrows");
+        race.arrowMat = new Material(Shader.Find("Arrows"));
+        RaceWaypoints next = null;
+        for (int i = points.Length - 1; i >= 0; i--)
+        {
+            RaceWaypoints waypoint = Child(root, "Waypoint" + i, points[i]).AddComponent<RaceWaypoints>();
+            waypoint.next = next ? next.transform : null;
+            // Each gate faces along the route.
+            waypoint.transform.rotation = Quaternion.LookRotation(points[Mathf.Min(i + 1, points.Length - 1)] - points[Mathf.Max(i - 1, 0)]);
+            next = waypoint;
+        }
+        race.firstWaypoint = next.transform;
+        race.endRace = endRace;
+        root.SetActive(true);
+        return race;
+    }
+
+    /// <summary>An AI racer: a damageable, customizable car (CarPrefab, Customizable) driven by RaceAI
+    /// along the race's waypoints, with its RaceProgress.</summary>
+    public static GameObject RacerPrefab(string name)
+    {
+        return CarPrefab(name, root =>
+        {
+            Customizable(root, 2, 2, 2, 2, 2, 2);
+            // A serialized array field is never null: no nitro, no nitro visuals.
+            root.AddComponent<RaceAI>().nV = new NitroVisuals[0];
+        });
     }
 
     public static GameObject Child(GameObject parent, string name, Vector3 localPosition = default(Vector3))
