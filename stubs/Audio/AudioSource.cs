@@ -6,7 +6,7 @@ using UnityEngine.Audio;
 
 namespace UnityEngine
 {
-    public enum AudioRolloffMode { Logarithmic = 0, Linear = 1, Custom = 2 }
+    public enum AudioRolloffMode { Logarithmic = 0 }
     public enum AudioVelocityUpdateMode { Auto = 0, Fixed = 1, Dynamic = 2 }
 
     public sealed class AudioClip : Object
@@ -15,7 +15,6 @@ namespace UnityEngine
         public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
         public int samples { get; internal set; }
         public int frequency { get; internal set; }
-        public int channels { get; internal set; }
     }
 
     public class AudioListener : Behaviour
@@ -86,12 +85,6 @@ namespace UnityEngine
             if (!isPlaying) return;
             Rebase();
             m_Paused = true;
-        }
-        public void UnPause()
-        {
-            if (!m_Paused) return;
-            m_Paused = false;
-            m_StartClock = Clock;
         }
 
         float Clock { get { return ignoreListenerPause ? Time.unscaledTime : AudioListener.Clock; } }

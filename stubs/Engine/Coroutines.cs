@@ -23,34 +23,6 @@ namespace UnityEngine
         public bool MoveNext() { return keepWaiting; }
         public virtual void Reset() { }
     }
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        float m_Until = -1;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (m_Until < 0) m_Until = Time.realtimeSinceStartup + waitTime;
-                if (Time.realtimeSinceStartup < m_Until) return true;
-                m_Until = -1;
-                return false;
-            }
-        }
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting { get { return !m_Predicate(); } }
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting { get { return m_Predicate(); } }
-    }
 
     public sealed class Coroutine : YieldInstruction
     {
@@ -88,12 +60,6 @@ namespace UnityEngine
             return co;
         }
 
-        public static void Stop(MonoBehaviour owner, object what)
-        {
-            foreach (Coroutine co in s_All)
-                if (co.m_Owner == (object)owner && (co == what || co.m_Routine == what || (what is string s && co.m_Method == s)))
-                    co.m_Done = true;
-        }
         public static void StopAll(MonoBehaviour owner)
         {
             foreach (Coroutine co in s_All) if (ReferenceEquals(co.m_Owner, owner)) co.m_Done = true;
@@ -170,10 +136,6 @@ namespace UnityEngine
         {
             foreach (Timer t in s_All) if (ReferenceEquals(t.Owner, owner) && (method == null || t.Method == method)) t.Cancelled = true;
             s_All.RemoveAll(t => t.Cancelled);
-        }
-        public static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return s_All.Any(t => !t.Cancelled && ReferenceEquals(t.Owner, owner) && (method == null || t.Method == method));
         }
         public static void Run()
         {

@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+    public enum LogType { Error = 0, Warning = 2, Log = 3, Exception = 4 }
 
     public class Logger
     {
@@ -13,7 +13,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static Logger logger { get; private set; } = new Logger();
-        public static Logger unityLogger { get { return logger; } }
         internal static void Reset() { logger = new Logger(); }
 
         static void Write(LogType type, object message)
@@ -26,16 +25,8 @@ namespace UnityEngine
         public static void Log(object message) { Write(LogType.Log, message); }
         public static void Log(object message, Object context) { Write(LogType.Log, message); }
         public static void LogWarning(object message) { Write(LogType.Warning, message); }
-        public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
         public static void LogError(object message) { Write(LogType.Error, message); }
         public static void LogError(object message, Object context) { Write(LogType.Error, message); }
         public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
-        public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
     }
 }

@@ -41,7 +41,6 @@ namespace UnityEngine
         public int layer { get; set; }
         public bool isStatic { get; set; }
         public string tag { get { return m_Tag; } set { m_Tag = value; } }
-        public bool CompareTag(string tag) { return m_Tag == tag; }
         public Scene scene { get { return transform.root.gameObject.m_Scene; } }
         internal void MoveToScene(Scene s) { m_Scene = s; }
 
@@ -55,7 +54,6 @@ namespace UnityEngine
                 return p == null || p.gameObject.activeInHierarchy;
             }
         }
-        public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 
         public void SetActive(bool value)
         {
@@ -104,21 +102,14 @@ namespace UnityEngine
             return null;
         }
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-        public Component[] GetComponents(Type type) { return Comps(type).ToArray(); }
         public T[] GetComponents<T>() { return Comps(typeof(T)).Cast<T>().ToArray(); }
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(Comps(typeof(T)).Cast<T>()); }
         internal IEnumerable<Component> Comps(Type type) { return m_Components.Where(c => !c.m_Destroyed && type.IsInstanceOfType(c)).ToList(); }
 
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
         public Component GetComponentInChildren(Type type, bool includeInactive) { return InChildren(type, includeInactive).FirstOrDefault(); }
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-        public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return InChildren(type, includeInactive).ToArray(); }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return InChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
-        public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(InChildren(typeof(T), includeInactive).Cast<T>()); }
         internal IEnumerable<Component> InChildren(Type type, bool includeInactive)
         {
             var list = new List<Component>();
@@ -130,13 +121,9 @@ namespace UnityEngine
             return list;
         }
 
-        public Component GetComponentInParent(Type type) { return GetComponentInParent(type, false); }
         public Component GetComponentInParent(Type type, bool includeInactive) { return InParent(type, includeInactive).FirstOrDefault(); }
         public T GetComponentInParent<T>() { return GetComponentInParent<T>(false); }
         public T GetComponentInParent<T>(bool includeInactive) { return (T)(object)GetComponentInParent(typeof(T), includeInactive); }
-        public Component[] GetComponentsInParent(Type type, bool includeInactive = false) { return InParent(type, includeInactive).ToArray(); }
-        public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-        public T[] GetComponentsInParent<T>(bool includeInactive) { return InParent(typeof(T), includeInactive).Cast<T>().ToArray(); }
         internal IEnumerable<Component> InParent(Type type, bool includeInactive)
         {
             var list = new List<Component>();
@@ -154,8 +141,6 @@ namespace UnityEngine
         public void SendMessage(string methodName, SendMessageOptions options) { Messages.Send(this, methodName, null, false, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options) { Messages.Send(this, methodName, value, true, options); }
         public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, false, SendMessageOptions.RequireReceiver); }
-        public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, true, SendMessageOptions.RequireReceiver); }
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, false, options); }
         public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { SendMessageUpwards(methodName, value, true, options); }
         void SendMessageUpwards(string methodName, object value, bool hasValue, SendMessageOptions options)
         {
@@ -167,7 +152,6 @@ namespace UnityEngine
         public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, false, SendMessageOptions.RequireReceiver); }
         public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, true, SendMessageOptions.RequireReceiver); }
         public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, false, options); }
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { BroadcastMessage(methodName, parameter, true, options); }
         void BroadcastMessage(string methodName, object value, bool hasValue, SendMessageOptions options)
         {
             bool any = false;
@@ -198,7 +182,6 @@ namespace UnityEngine
         }
         public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
         public static GameObject FindGameObjectWithTag(string tag) { return StandIn.LiveGameObjects().FirstOrDefault(g => g.m_Tag == tag && g.activeInHierarchy); }
-        public static GameObject[] FindGameObjectsWithTag(string tag) { return StandIn.LiveGameObjects().Where(g => g.m_Tag == tag && g.activeInHierarchy).ToArray(); }
 
         internal override void DestroyNow()
         {

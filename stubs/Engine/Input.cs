@@ -4,15 +4,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
-
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     public static class Input
@@ -45,23 +39,15 @@ namespace UnityEngine
         static bool Now(string kind, object id) { return s_Current.TryGetValue((kind, id), out bool v) && v; }
         static bool Before(string kind, object id) { return s_Previous.TryGetValue((kind, id), out bool v) && v; }
 
-        public static float GetAxis(string axisName) { return GetAxisRaw(axisName); }
         public static float GetAxisRaw(string axisName) { return s_Axes.TryGetValue(axisName, out float v) ? v : 0f; }
         public static bool GetButton(string buttonName) { return Now("b", buttonName); }
-        public static bool GetButtonDown(string buttonName) { return Now("b", buttonName) && !Before("b", buttonName); }
-        public static bool GetButtonUp(string buttonName) { return !Now("b", buttonName) && Before("b", buttonName); }
         public static bool GetKey(KeyCode key) { return Now("k", key); }
         public static bool GetKeyDown(KeyCode key) { return Now("k", key) && !Before("k", key); }
         public static bool GetKeyUp(KeyCode key) { return !Now("k", key) && Before("k", key); }
-        public static bool GetMouseButton(int button) { return Now("m", button); }
-        public static bool GetMouseButtonDown(int button) { return Now("m", button) && !Before("m", button); }
         public static bool GetMouseButtonUp(int button) { return !Now("m", button) && Before("m", button); }
-        public static Vector3 mousePosition { get { return s_MousePosition; } }
         public static int touchCount { get { return s_Touches.Length; } }
-        public static Touch[] touches { get { return (Touch[])s_Touches.Clone(); } }
         public static Touch GetTouch(int index) { return s_Touches[index]; }
         public static Vector3 acceleration { get { return s_Acceleration; } }
         public static string[] GetJoystickNames() { return (string[])s_Joysticks.Clone(); }
-        public static bool multiTouchEnabled { get; set; } = true;
     }
 }

@@ -112,8 +112,6 @@ namespace UnityEngine
             return found;
         }
 
-        public static bool Has(Object target, string name) { return Find(target.GetType(), name).Length > 0; }
-
         static MethodInfo Pick(MethodInfo[] methods, object value, bool hasValue)
         {
             if (hasValue)
@@ -130,16 +128,6 @@ namespace UnityEngine
                     if (ps[0].HasDefaultValue) return m;
                 }
             return null;
-        }
-
-        /// <summary>Calls a method by name on one script; an IEnumerator result is returned, not run.</summary>
-        public static object Invoke(Object target, string name, object value, bool hasValue)
-        {
-            MethodInfo m = Pick(Find(target.GetType(), name), value, hasValue);
-            if (m == null) return null;
-            object[] args = m.GetParameters().Length == 0 ? null : new[] { hasValue ? value : m.GetParameters()[0].DefaultValue };
-            try { return m.Invoke(target, args); }
-            catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }
         }
 
         /// <summary>Sends a message to one script, as the engine does: an IEnumerator result runs

@@ -51,7 +51,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue) { return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { Values.Remove(key); }
-        public static void DeleteAll() { Values.Clear(); }
         public static void Save()
         {
             File.WriteAllLines(FilePath, Values.OrderBy(kv => kv.Key, StringComparer.Ordinal).Select(kv =>

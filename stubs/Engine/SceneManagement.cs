@@ -12,12 +12,10 @@ namespace UnityEngine
     {
         internal int m_FramesLeft;
         internal int m_Frames;
-        internal Action m_Activate;
         internal bool m_Done;
         public bool isDone { get { return m_Done; } }
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
         internal void Finish()
         {
@@ -36,13 +34,9 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         internal int m_Handle;
-        public int handle { get { return m_Handle; } }
         public string name { get { return SceneManager.Info(this)?.Name; } }
-        public string path { get { return "Assets/Scenes/" + name + ".unity"; } }
         public int buildIndex { get { return SceneManager.Info(this)?.BuildIndex ?? -1; } }
         public bool isLoaded { get { return SceneManager.Info(this)?.Loaded ?? false; } }
-        public bool IsValid() { return SceneManager.Info(this) != null; }
-        public int rootCount { get { return GetRootGameObjects().Length; } }
         public GameObject[] GetRootGameObjects()
         {
             Scene self = this;
@@ -87,7 +81,6 @@ namespace UnityEngine.SceneManagement
                 return s_Build;
             }
         }
-        public static int sceneCountInBuildSettings { get { return Build.Count; } }
         internal static int BuildIndexOf(string name)
         {
             int i = Build.IndexOf(name);
@@ -131,17 +124,13 @@ namespace UnityEngine.SceneManagement
             return true;
         }
         public static Scene GetSceneByName(string name) { return s_Loaded.FirstOrDefault(s => Info(s).Name == name); }
-        public static Scene GetSceneByBuildIndex(int index) { return s_Loaded.FirstOrDefault(s => Info(s).BuildIndex == index); }
-        public static void MoveGameObjectToScene(GameObject go, Scene scene) { go.transform.root.gameObject.MoveToScene(scene); }
 
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
         public static void LoadScene(int sceneBuildIndex) { LoadScene(sceneBuildIndex, LoadSceneMode.Single); }
         public static void LoadScene(string sceneName, LoadSceneMode mode) { Queue(BuildIndexOf(sceneName), sceneName, mode, 0); }
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { Queue(sceneBuildIndex, null, mode, 0); }
         public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single); }
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return Queue(BuildIndexOf(sceneName), sceneName, mode, 3); }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) { return Queue(sceneBuildIndex, null, mode, 3); }
 
         static AsyncOperation Queue(int index, string asked, LoadSceneMode mode, int frames)
         {
@@ -157,7 +146,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public static AsyncOperation UnloadSceneAsync(string sceneName) { return Unload(GetSceneByName(sceneName)); }
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) { return Unload(GetSceneByBuildIndex(sceneBuildIndex)); }
         public static AsyncOperation UnloadSceneAsync(Scene scene) { return Unload(scene); }
         static AsyncOperation Unload(Scene scene)
         {

@@ -68,14 +68,6 @@ namespace UnityEngine
         internal static void ScheduleDestroy(Object o, float t) { s_Destroys.Add((o, Time.time + t)); }
 
         // ---- the loop ----
-        /// <summary>Runs frames until the game quits or maxFrames have run.</summary>
-        public static int Run(int maxFrames)
-        {
-            int n = 0;
-            while (!QuitRequested && n < maxFrames) { Frame(); n++; }
-            return n;
-        }
-
         /// <summary>Runs the given number of frames.</summary>
         public static void Step(int frames = 1) { for (int i = 0; i < frames; i++) Frame(); }
 
@@ -226,7 +218,6 @@ namespace UnityEngine
         public static void SetButton(string button, bool pressed) { Input.Set(Input.s_Buttons, button, pressed); }
         public static void SetKey(KeyCode key, bool pressed) { Input.Set(Input.s_Keys, key, pressed); }
         public static void SetMouseButton(int button, bool pressed) { Input.Set(Input.s_Mouse, button, pressed); }
-        public static void SetMousePosition(Vector3 position) { Input.s_MousePosition = position; }
         public static void SetTouches(params Touch[] touches) { Input.s_Touches = touches; }
         public static void SetAcceleration(Vector3 acceleration) { Input.s_Acceleration = acceleration; }
         public static void SetJoystickNames(params string[] names) { Input.s_Joysticks = names; }

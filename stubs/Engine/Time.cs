@@ -13,12 +13,9 @@ namespace UnityEngine
         public static float unscaledTime { get { return s_Unscaled; } }
         public static float unscaledDeltaTime { get { return s_UnscaledDelta; } }
         public static float realtimeSinceStartup { get { return s_Unscaled; } }
-        public static float timeSinceLevelLoad { get { return s_Time - SceneManagement.SceneManager.s_LoadTime; } }
         public static float fixedTime { get { return s_FixedTime; } }
-        public static float fixedUnscaledTime { get { return s_FixedTime; } }
         public static float fixedDeltaTime { get { return s_FixedDeltaTime; } set { s_FixedDeltaTime = Mathf.Max(value, 0.0001f); } }
         public static float maximumDeltaTime { get; set; } = 0.3333333f;
-        public static float smoothDeltaTime { get { return deltaTime; } }
         public static float timeScale { get { return s_TimeScale; } set { s_TimeScale = Mathf.Max(0, value); } }
         public static int frameCount { get; private set; }
 

@@ -53,7 +53,6 @@ namespace UnityEngine
         public int childCount { get { return m_Children.Count; } }
         public Transform GetChild(int index) { return m_Children[index]; }
         public IEnumerator GetEnumerator() { return Children().GetEnumerator(); }
-        public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == m_Parent) return;
@@ -80,17 +79,12 @@ namespace UnityEngine
             if (p != null) p.m_Children.Add(this);
         }
         internal void RemoveChild(Transform t) { m_Children.Remove(t); t.m_Parent = null; }
-        public void DetachChildren() { foreach (Transform c in Children()) c.SetParent(null); }
-        public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_Parent) if (t == p) return true; return false; }
-        public int GetSiblingIndex() { return m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this); }
         public void SetSiblingIndex(int index)
         {
             if (m_Parent == null) return;
             m_Parent.m_Children.Remove(this);
             m_Parent.m_Children.Insert(Mathf.Clamp(index, 0, m_Parent.m_Children.Count), this);
         }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
         public Transform Find(string n)
         {
             Transform t = this;
@@ -149,20 +143,14 @@ namespace UnityEngine
         public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint3x4(p); }
         public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
         public Vector3 InverseTransformPoint(Vector3 p) { return worldToLocalMatrix.MultiplyPoint3x4(p); }
-        public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
         public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
         public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-        public Vector3 InverseTransformDirection(float x, float y, float z) { return InverseTransformDirection(new Vector3(x, y, z)); }
         public Vector3 TransformVector(Vector3 v) { return localToWorldMatrix.MultiplyVector(v); }
         public Vector3 InverseTransformVector(Vector3 v) { return worldToLocalMatrix.MultiplyVector(v); }
 
         // ---- movement ----
-        public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
         public void Translate(Vector3 translation, Space relativeTo) { position += relativeTo == Space.World ? translation : TransformDirection(translation); }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-        public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
-        public void Translate(Vector3 translation, Transform relativeTo) { position += relativeTo != null ? relativeTo.TransformDirection(translation) : translation; }
         public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
         public void Rotate(Vector3 eulers, Space relativeTo)
         {
@@ -178,12 +166,6 @@ namespace UnityEngine
             if (relativeTo == Space.Self) localRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis);
             else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
         }
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
         // A missing target leaves the rotation as it is, as in the engine.
         public void LookAt(Transform target) { if (target) LookAt(target.position, Vector3.up); }
         public void LookAt(Transform target, Vector3 worldUp) { if (target) LookAt(target.position, worldUp); }
@@ -193,7 +175,5 @@ namespace UnityEngine
             Vector3 d = worldPosition - position;
             if (d.sqrMagnitude > 0) rotation = Quaternion.LookRotation(d, worldUp);
         }
-
-        public bool hasChanged { get; set; }
     }
 }

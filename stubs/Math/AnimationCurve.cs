@@ -27,9 +27,6 @@ namespace UnityEngine
             }
         }
 
-        public int length => m_Keys.Count;
-        public Keyframe this[int index] => m_Keys[index];
-
         public float Evaluate(float time)
         {
             int n = m_Keys.Count;
@@ -68,50 +65,12 @@ namespace UnityEngine
             return (2f * u3 - 3f * u2 + 1f) * k0.value + (u3 - 2f * u2 + u) * m0 + (-2f * u3 + 3f * u2) * k1.value + (u3 - u2) * m1;
         }
 
-        // Returns the new key's index, or -1 if a key already sits at that time.
-        public int AddKey(Keyframe key)
-        {
-            for (int i = 0; i < m_Keys.Count; i++) if (m_Keys[i].time == key.time) return -1;
-            int idx = 0;
-            while (idx < m_Keys.Count && m_Keys[idx].time < key.time) idx++;
-            m_Keys.Insert(idx, key);
-            return idx;
-        }
-
-        // Adds a key with smooth tangents taken from its neighbours.
-        public int AddKey(float time, float value)
-        {
-            int idx = AddKey(new Keyframe(time, value));
-            if (idx >= 0) SmoothTangents(idx, 0f);
-            return idx;
-        }
-
         // Replaces the key at index; returns its index after re-sorting, or -1 if another key has that time.
-
-
-        // Sets both tangents of a key to the slope between its neighbours (weight kept for signature only).
-        public void SmoothTangents(int index, float weight)
-        {
-            Keyframe k = m_Keys[index];
-            float slope = 0f;
-            if (m_Keys.Count > 1)
-            {
-                Keyframe prev = m_Keys[Math.Max(0, index - 1)], next = m_Keys[Math.Min(m_Keys.Count - 1, index + 1)];
-                float dt = next.time - prev.time;
-                if (dt > 0f) slope = (next.value - prev.value) / dt;
-            }
-            k.inTangent = slope; k.outTangent = slope;
-            m_Keys[index] = k;
-        }
-
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
             float t = timeStart == timeEnd ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, t), new Keyframe(timeEnd, valueEnd, t, 0f));
         }
-
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value) => Linear(timeStart, value, timeEnd, value);
 
         public override bool Equals(object o) => o is AnimationCurve c && Equals(c);
         public bool Equals(AnimationCurve other)

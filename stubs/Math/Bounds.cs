@@ -31,56 +31,19 @@ namespace UnityEngine
             Encapsulate(bounds.m_Center + bounds.m_Extents);
         }
 
-        // Grows the size by amount (the extents by half of it).
-        public void Expand(float amount) { amount *= 0.5f; m_Extents += new Vector3(amount, amount, amount); }
-        public void Expand(Vector3 amount) { m_Extents += amount * 0.5f; }
-
-
         public bool Contains(Vector3 p)
         {
             Vector3 lo = min, hi = max;
             return p.x >= lo.x && p.x <= hi.x && p.y >= lo.y && p.y <= hi.y && p.z >= lo.z && p.z <= hi.z;
         }
 
-        public bool IntersectRay(Ray ray) => IntersectRay(ray, out _);
-
-        // Slab test; distance is along the ray to the entry point (negative when the ray starts inside).
-        public bool IntersectRay(Ray ray, out float distance)
-        {
-            Vector3 o = ray.origin, d = ray.direction, lo = min, hi = max;
-            float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
-            for (int i = 0; i < 3; i++)
-            {
-                if (MathF.Abs(d[i]) < 1e-12f)
-                {
-                    if (o[i] < lo[i] || o[i] > hi[i]) { distance = 0f; return false; }
-                }
-                else
-                {
-                    float inv = 1f / d[i];
-                    float t1 = (lo[i] - o[i]) * inv, t2 = (hi[i] - o[i]) * inv;
-                    if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
-                    if (t1 > tmin) tmin = t1;
-                    if (t2 < tmax) tmax = t2;
-                    if (tmin > tmax) { distance = 0f; return false; }
-                }
-            }
-            if (tmax < 0f) { distance = 0f; return false; }
-            distance = tmin;
-            return true;
-        }
-
         public Vector3 ClosestPoint(Vector3 point) => Vector3.Min(Vector3.Max(point, min), max);
-
-        public static bool operator ==(Bounds a, Bounds b) => a.m_Center == b.m_Center && a.m_Extents == b.m_Extents;
-        public static bool operator !=(Bounds a, Bounds b) => !(a == b);
 
         public override bool Equals(object other) => other is Bounds b && Equals(b);
         public bool Equals(Bounds o) => m_Center.Equals(o.m_Center) && m_Extents.Equals(o.m_Extents);
         public override int GetHashCode() => m_Center.GetHashCode() ^ (m_Extents.GetHashCode() << 2);
 
         public override string ToString() => ToString(null, null);
-        public string ToString(string format) => ToString(format, null);
         public string ToString(string format, IFormatProvider p)
         {
             if (string.IsNullOrEmpty(format)) format = "F1";

@@ -7,52 +7,21 @@ namespace UnityEngine
     {
         public const float PI = 3.14159274f;
         public const float Infinity = float.PositiveInfinity;
-        public const float NegativeInfinity = float.NegativeInfinity;
         public const float Deg2Rad = PI * 2f / 360f;
         public const float Rad2Deg = 360f / (PI * 2f);
         public static readonly float Epsilon = float.Epsilon;
 
         public static float Sin(float f) => MathF.Sin(f);
         public static float Cos(float f) => MathF.Cos(f);
-        public static float Tan(float f) => MathF.Tan(f);
-        public static float Asin(float f) => MathF.Asin(f);
-        public static float Acos(float f) => MathF.Acos(f);
-        public static float Atan(float f) => MathF.Atan(f);
         public static float Atan2(float y, float x) => MathF.Atan2(y, x);
         public static float Sqrt(float f) => MathF.Sqrt(f);
         public static float Abs(float f) => MathF.Abs(f);
         public static int Abs(int value) => Math.Abs(value);
-        public static float Pow(float f, float p) => MathF.Pow(f, p);
-        public static float Exp(float power) => MathF.Exp(power);
-        public static float Log(float f, float p) => MathF.Log(f, p);
-        public static float Log(float f) => MathF.Log(f);
-        public static float Log10(float f) => MathF.Log10(f);
 
         public static float Min(float a, float b) => a < b ? a : b;
         public static int Min(int a, int b) => a < b ? a : b;
-        public static float Min(params float[] values)
-        {
-            if (values.Length == 0) return 0f;
-            float m = values[0];
-            for (int i = 1; i < values.Length; i++) if (values[i] < m) m = values[i];
-            return m;
-        }
-        public static int Min(params int[] values)
-        {
-            if (values.Length == 0) return 0;
-            int m = values[0];
-            for (int i = 1; i < values.Length; i++) if (values[i] < m) m = values[i];
-            return m;
-        }
         public static float Max(float a, float b) => a > b ? a : b;
         public static int Max(int a, int b) => a > b ? a : b;
-        public static float Max(params float[] values)
-        {
-            if (values.Length == 0) return 0f;
-            float m = values[0];
-            for (int i = 1; i < values.Length; i++) if (values[i] > m) m = values[i];
-            return m;
-        }
         public static int Max(params int[] values)
         {
             if (values.Length == 0) return 0;
@@ -101,34 +70,6 @@ namespace UnityEngine
             return to * t + from * (1f - t);
         }
 
-
-        public static bool Approximately(float a, float b) =>
-            Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), Epsilon * 8f);
-
-        // The engine's default deltaTime/maxSpeed overloads need Time and are left to the core.
-        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-        {
-            smoothTime = Max(0.0001f, smoothTime);
-            float omega = 2f / smoothTime;
-            float x = omega * deltaTime;
-            float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-            float change = current - target;
-            float originalTo = target;
-            float maxChange = maxSpeed * smoothTime;
-            change = Clamp(change, -maxChange, maxChange);
-            target = current - change;
-            float temp = (currentVelocity + omega * change) * deltaTime;
-            currentVelocity = (currentVelocity - omega * temp) * exp;
-            float output = target + (change + temp) * exp;
-            if (originalTo - current > 0f == output > originalTo)
-            {
-                output = originalTo;
-                currentVelocity = deltaTime > 0f ? (output - originalTo) / deltaTime : 0f;
-            }
-            return output;
-        }
-
-
         public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
 
         public static float PingPong(float t, float length)
@@ -136,63 +77,5 @@ namespace UnityEngine
             t = Repeat(t, length * 2f);
             return length - Abs(t - length);
         }
-
-        // Shortest difference between two angles in degrees, -180..180.
-        public static float DeltaAngle(float current, float target)
-        {
-            float delta = Repeat(target - current, 360f);
-            if (delta > 180f) delta -= 360f;
-            return delta;
-        }
-
-        public static int NextPowerOfTwo(int value)
-        {
-            if (value <= 0) return 0;
-            value--;
-            value |= value >> 1; value |= value >> 2; value |= value >> 4; value |= value >> 8; value |= value >> 16;
-            return value + 1;
-        }
-
-        // sRGB transfer curves.
-        public static float GammaToLinearSpace(float value) =>
-            value <= 0.04045f ? value / 12.92f : MathF.Pow((value + 0.055f) / 1.055f, 2.4f);
-        public static float LinearToGammaSpace(float value) =>
-            value <= 0.0031308f ? value * 12.92f : 1.055f * MathF.Pow(value, 1f / 2.4f) - 0.055f;
-
-        // 2D gradient (Perlin) noise on a fixed permutation, mapped to 0..1.
-        static readonly int[] perm = MakePermutation();
-
-        static int[] MakePermutation()
-        {
-            var p = new int[512];
-            for (int i = 0; i < 256; i++) p[i] = i;
-            uint s = 0x9E3779B9u;
-            for (int i = 255; i > 0; i--)
-            {
-                s ^= s << 13; s ^= s >> 17; s ^= s << 5;
-                int j = (int)(s % (uint)(i + 1));
-                (p[i], p[j]) = (p[j], p[i]);
-            }
-            for (int i = 0; i < 256; i++) p[256 + i] = p[i];
-            return p;
-        }
-
-        static float Fade(float t) => t * t * t * (t * (t * 6f - 15f) + 10f);
-
-        static float Grad(int hash, float x, float y)
-        {
-            switch (hash & 7)
-            {
-                case 0: return x + y;
-                case 1: return -x + y;
-                case 2: return x - y;
-                case 3: return -x - y;
-                case 4: return x;
-                case 5: return -x;
-                case 6: return y;
-                default: return -y;
-            }
-        }
-
     }
 }

@@ -12,14 +12,6 @@ namespace UnityEngine
         public float m02, m12, m22, m32;
         public float m03, m13, m23, m33;
 
-        public Matrix4x4(Vector4 column0, Vector4 column1, Vector4 column2, Vector4 column3)
-        {
-            m00 = column0.x; m10 = column0.y; m20 = column0.z; m30 = column0.w;
-            m01 = column1.x; m11 = column1.y; m21 = column1.z; m31 = column1.w;
-            m02 = column2.x; m12 = column2.y; m22 = column2.z; m32 = column2.w;
-            m03 = column3.x; m13 = column3.y; m23 = column3.z; m33 = column3.w;
-        }
-
         public float this[int row, int column]
         {
             get => this[row + column * 4];
@@ -54,12 +46,8 @@ namespace UnityEngine
         }
 
         public static Matrix4x4 zero => new Matrix4x4();
-        public static Matrix4x4 identity => new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f };
-
 
         public Vector4 GetColumn(int i) => new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]);
-
-        public Vector3 GetPosition() => new Vector3(m03, m13, m23);
 
         public Vector3 MultiplyPoint(Vector3 p)
         {
@@ -80,17 +68,6 @@ namespace UnityEngine
             m00 * v.x + m01 * v.y + m02 * v.z,
             m10 * v.x + m11 * v.y + m12 * v.z,
             m20 * v.x + m21 * v.y + m22 * v.z);
-
-        public static Matrix4x4 Translate(Vector3 v)
-        {
-            Matrix4x4 m = identity;
-            m.m03 = v.x; m.m13 = v.y; m.m23 = v.z;
-            return m;
-        }
-
-        public static Matrix4x4 Scale(Vector3 v) => new Matrix4x4 { m00 = v.x, m11 = v.y, m22 = v.z, m33 = 1f };
-
-        public static Matrix4x4 Rotate(Quaternion q) => TRS(Vector3.zero, q, Vector3.one);
 
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
         {
@@ -132,30 +109,6 @@ namespace UnityEngine
             };
         }
 
-
-        // Object-to-world matrix placed at 'from' and looking at 'to'.
-        public static Matrix4x4 LookAt(Vector3 from, Vector3 to, Vector3 up) => TRS(from, Quaternion.LookRotation(to - from, up), Vector3.one);
-
-        public static Matrix4x4 Transpose(Matrix4x4 m)
-        {
-            Matrix4x4 r;
-            r.m00 = m.m00; r.m01 = m.m10; r.m02 = m.m20; r.m03 = m.m30;
-            r.m10 = m.m01; r.m11 = m.m11; r.m12 = m.m21; r.m13 = m.m31;
-            r.m20 = m.m02; r.m21 = m.m12; r.m22 = m.m22; r.m23 = m.m32;
-            r.m30 = m.m03; r.m31 = m.m13; r.m32 = m.m23; r.m33 = m.m33;
-            return r;
-        }
-
-        public float determinant => Determinant(this);
-        public static float Determinant(Matrix4x4 m)
-        {
-            float s0 = m.m00 * m.m11 - m.m10 * m.m01, s1 = m.m00 * m.m12 - m.m10 * m.m02, s2 = m.m00 * m.m13 - m.m10 * m.m03;
-            float s3 = m.m01 * m.m12 - m.m11 * m.m02, s4 = m.m01 * m.m13 - m.m11 * m.m03, s5 = m.m02 * m.m13 - m.m12 * m.m03;
-            float c5 = m.m22 * m.m33 - m.m32 * m.m23, c4 = m.m21 * m.m33 - m.m31 * m.m23, c3 = m.m21 * m.m32 - m.m31 * m.m22;
-            float c2 = m.m20 * m.m33 - m.m30 * m.m23, c1 = m.m20 * m.m32 - m.m30 * m.m22, c0 = m.m20 * m.m31 - m.m30 * m.m21;
-            return s0 * c5 - s1 * c4 + s2 * c3 + s3 * c2 - s4 * c1 + s5 * c0;
-        }
-
         // General inverse; a singular matrix gives the zero matrix, as the engine.
         public Matrix4x4 inverse => Inverse(this);
         public static Matrix4x4 Inverse(Matrix4x4 m)
@@ -187,21 +140,6 @@ namespace UnityEngine
             return r;
         }
 
-        // Rotation part, assuming no skew.
-        public Quaternion rotation
-        {
-            get
-            {
-                Vector3 f = new Vector3(m02, m12, m22), u = new Vector3(m01, m11, m21);
-                if (f == Vector3.zero || u == Vector3.zero) return Quaternion.identity;
-                return Quaternion.LookRotation(f, u);
-            }
-        }
-
-        // Column lengths (sign of a mirroring is not recovered).
-        public Vector3 lossyScale => new Vector3(
-            new Vector3(m00, m10, m20).magnitude, new Vector3(m01, m11, m21).magnitude, new Vector3(m02, m12, m22).magnitude);
-
         public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
         {
             Matrix4x4 r;
@@ -230,16 +168,11 @@ namespace UnityEngine
             m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
             m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
 
-        public static bool operator ==(Matrix4x4 a, Matrix4x4 b) =>
-            a.GetColumn(0) == b.GetColumn(0) && a.GetColumn(1) == b.GetColumn(1) && a.GetColumn(2) == b.GetColumn(2) && a.GetColumn(3) == b.GetColumn(3);
-        public static bool operator !=(Matrix4x4 a, Matrix4x4 b) => !(a == b);
-
         public override bool Equals(object other) => other is Matrix4x4 m && Equals(m);
         public bool Equals(Matrix4x4 o) => GetColumn(0).Equals(o.GetColumn(0)) && GetColumn(1).Equals(o.GetColumn(1)) && GetColumn(2).Equals(o.GetColumn(2)) && GetColumn(3).Equals(o.GetColumn(3));
         public override int GetHashCode() => GetColumn(0).GetHashCode() ^ (GetColumn(1).GetHashCode() << 2) ^ (GetColumn(2).GetHashCode() >> 2) ^ (GetColumn(3).GetHashCode() >> 1);
 
         public override string ToString() => ToString(null, null);
-        public string ToString(string format) => ToString(format, null);
         public string ToString(string format, IFormatProvider p)
         {
             if (string.IsNullOrEmpty(format)) format = "F5";

@@ -7,24 +7,12 @@ namespace UnityEngine
     [Serializable]
     public partial struct Quaternion : IEquatable<Quaternion>, IFormattable
     {
-        public const float kEpsilon = 1e-6f;
-
         public float x, y, z, w;
 
         public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 
-        public float this[int index]
-        {
-            get { switch (index) { case 0: return x; case 1: return y; case 2: return z; case 3: return w; default: throw new IndexOutOfRangeException("Invalid Quaternion index!"); } }
-            set { switch (index) { case 0: x = value; break; case 1: y = value; break; case 2: z = value; break; case 3: w = value; break; default: throw new IndexOutOfRangeException("Invalid Quaternion index!"); } }
-        }
-
-        public void Set(float newX, float newY, float newZ, float newW) { x = newX; y = newY; z = newZ; w = newW; }
-
         public static Quaternion identity => new Quaternion(0f, 0f, 0f, 1f);
 
-        public Quaternion normalized => Normalize(this);
-        public void Normalize() { this = Normalize(this); }
         public static Quaternion Normalize(Quaternion q)
         {
             float mag = MathF.Sqrt(Dot(q, q));
@@ -144,9 +132,6 @@ namespace UnityEngine
             return FromMatrix(r.x, u.x, f.x, r.y, u.y, f.y, r.z, u.z, f.z);
         }
 
-        public void SetLookRotation(Vector3 view) { this = LookRotation(view); }
-        public void SetLookRotation(Vector3 view, Vector3 up) { this = LookRotation(view, up); }
-
         public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
         {
             Vector3 a = Vector3.Normalize(fromDirection), b = Vector3.Normalize(toDirection);
@@ -183,20 +168,6 @@ namespace UnityEngine
             return Normalize(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
         }
 
-        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-        {
-            float angle = Angle(from, to);
-            if (angle == 0f) return to;
-            return SlerpUnclamped(from, to, MathF.Min(1f, maxDegreesDelta / angle));
-        }
-
-        // Angle in degrees between two rotations, 0..180.
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float d = MathF.Min(MathF.Abs(Dot(a, b)), 1f);
-            return d > 1f - kEpsilon ? 0f : MathF.Acos(d) * 2f * Mathf.Rad2Deg;
-        }
-
         public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
             a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
             a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
@@ -215,16 +186,11 @@ namespace UnityEngine
                 v.z + q.w * tz + (q.x * ty - q.y * tx));
         }
 
-        // Approximate equality, as the engine: dot product above 1 - 1e-6.
-        public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 1f - kEpsilon;
-        public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
-
         public override bool Equals(object other) => other is Quaternion q && Equals(q);
         public bool Equals(Quaternion o) => x == o.x && y == o.y && z == o.z && w == o.w;
         public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
 
         public override string ToString() => ToString(null, null);
-        public string ToString(string format) => ToString(format, null);
         public string ToString(string format, IFormatProvider p)
         {
             if (string.IsNullOrEmpty(format)) format = "F1";

@@ -29,8 +29,6 @@ namespace UnityEngine
             if ((s.s0 | s.s1 | s.s2 | s.s3) == 0) s.s3 = 1u;
         }
 
-        public static State state { get => s; set => s = value; }
-
         static uint NextUInt()
         {
             uint t = s.s0 ^ (s.s0 << 11);
@@ -51,57 +49,6 @@ namespace UnityEngine
             if (minInclusive < maxExclusive) return (int)(minInclusive + (long)(NextUInt() % (uint)((long)maxExclusive - minInclusive)));
             if (minInclusive > maxExclusive) return (int)(minInclusive - (long)(NextUInt() % (uint)((long)minInclusive - maxExclusive)));
             return minInclusive;
-        }
-
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                float z = Range(-1f, 1f);
-                float a = Range(0f, 2f * MathF.PI);
-                float r = MathF.Sqrt(MathF.Max(0f, 1f - z * z));
-                return new Vector3(r * MathF.Cos(a), r * MathF.Sin(a), z);
-            }
-        }
-
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                float a = Range(0f, 2f * MathF.PI);
-                float r = MathF.Sqrt(value);
-                return new Vector2(r * MathF.Cos(a), r * MathF.Sin(a));
-            }
-        }
-
-        // Uniformly distributed rotation.
-        public static Quaternion rotationUniform
-        {
-            get
-            {
-                float u1 = value, u2 = Range(0f, 2f * MathF.PI), u3 = Range(0f, 2f * MathF.PI);
-                float a = MathF.Sqrt(1f - u1), b = MathF.Sqrt(u1);
-                return new Quaternion(a * MathF.Sin(u2), a * MathF.Cos(u2), b * MathF.Sin(u3), b * MathF.Cos(u3));
-            }
-        }
-
-        public static Quaternion rotation => rotationUniform;
-
-        public static Color ColorHSV() => ColorHSV(0f, 1f, 0f, 1f, 0f, 1f, 1f, 1f);
-        public static Color ColorHSV(float hueMin, float hueMax) => ColorHSV(hueMin, hueMax, 0f, 1f, 0f, 1f, 1f, 1f);
-        public static Color ColorHSV(float hueMin, float hueMax, float saturationMin, float saturationMax) =>
-            ColorHSV(hueMin, hueMax, saturationMin, saturationMax, 0f, 1f, 1f, 1f);
-        public static Color ColorHSV(float hueMin, float hueMax, float saturationMin, float saturationMax, float valueMin, float valueMax) =>
-            ColorHSV(hueMin, hueMax, saturationMin, saturationMax, valueMin, valueMax, 1f, 1f);
-        public static Color ColorHSV(float hueMin, float hueMax, float saturationMin, float saturationMax, float valueMin, float valueMax, float alphaMin, float alphaMax)
-        {
-            float h = Mathf.Lerp(hueMin, hueMax, value);
-            float sat = Mathf.Lerp(saturationMin, saturationMax, value);
-            float v = Mathf.Lerp(valueMin, valueMax, value);
-            Color c = Color.HSVToRGB(h, sat, v, true);
-            c.a = Mathf.Lerp(alphaMin, alphaMax, value);
-            return c;
         }
     }
 }

@@ -18,7 +18,6 @@ namespace UnityEngine
 
 
         public override string ToString() => ToString(null, null);
-        public string ToString(string format) => ToString(format, null);
         public string ToString(string format, IFormatProvider p)
         {
             if (string.IsNullOrEmpty(format)) format = "F1";

@@ -10,12 +10,6 @@ namespace UnityEngine
         float m_XMin, m_YMin, m_Width, m_Height;
 
         public Rect(float x, float y, float width, float height) { m_XMin = x; m_YMin = y; m_Width = width; m_Height = height; }
-        public Rect(Vector2 position, Vector2 size) { m_XMin = position.x; m_YMin = position.y; m_Width = size.x; m_Height = size.y; }
-        public Rect(Rect source) { m_XMin = source.m_XMin; m_YMin = source.m_YMin; m_Width = source.m_Width; m_Height = source.m_Height; }
-
-        public static Rect zero => new Rect(0f, 0f, 0f, 0f);
-
-        public void Set(float x, float y, float width, float height) { m_XMin = x; m_YMin = y; m_Width = width; m_Height = height; }
 
         public float x { get => m_XMin; set => m_XMin = value; }
         public float y { get => m_YMin; set => m_YMin = value; }
@@ -36,41 +30,11 @@ namespace UnityEngine
         public float xMax { get => m_Width + m_XMin; set => m_Width = value - m_XMin; }
         public float yMax { get => m_Height + m_YMin; set => m_Height = value - m_YMin; }
 
-        public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-        public bool Contains(Vector3 point) => Contains(new Vector2(point.x, point.y));
-        public bool Contains(Vector3 point, bool allowInverse)
-        {
-            if (!allowInverse) return Contains(point);
-            bool xIn = width < 0f ? point.x <= xMin && point.x > xMax : point.x >= xMin && point.x < xMax;
-            bool yIn = height < 0f ? point.y <= yMin && point.y > yMax : point.y >= yMin && point.y < yMax;
-            return xIn && yIn;
-        }
-
-        static Rect OrderMinMax(Rect r)
-        {
-            if (r.xMin > r.xMax) { float t = r.xMin; r.xMin = r.xMax; r.xMax = t; }
-            if (r.yMin > r.yMax) { float t = r.yMin; r.yMin = r.yMax; r.yMax = t; }
-            return r;
-        }
-
-        public bool Overlaps(Rect other) => other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
-        public bool Overlaps(Rect other, bool allowInverse)
-        {
-            Rect self = this;
-            if (allowInverse) { self = OrderMinMax(self); other = OrderMinMax(other); }
-            return self.Overlaps(other);
-        }
-
-
-        public static bool operator ==(Rect a, Rect b) => a.m_XMin == b.m_XMin && a.m_YMin == b.m_YMin && a.m_Width == b.m_Width && a.m_Height == b.m_Height;
-        public static bool operator !=(Rect a, Rect b) => !(a == b);
-
         public override bool Equals(object other) => other is Rect r && Equals(r);
         public bool Equals(Rect o) => m_XMin.Equals(o.m_XMin) && m_YMin.Equals(o.m_YMin) && m_Width.Equals(o.m_Width) && m_Height.Equals(o.m_Height);
         public override int GetHashCode() => m_XMin.GetHashCode() ^ (m_Width.GetHashCode() << 2) ^ (m_YMin.GetHashCode() >> 2) ^ (m_Height.GetHashCode() >> 1);
 
         public override string ToString() => ToString(null, null);
-        public string ToString(string format) => ToString(format, null);
         public string ToString(string format, IFormatProvider p)
         {
             if (string.IsNullOrEmpty(format)) format = "F2";

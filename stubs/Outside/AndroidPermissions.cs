@@ -15,8 +15,6 @@ public class AndroidPermissionCallback
     }
 
     public virtual void OnPermissionGranted(string permissionName) { m_OnGranted?.Invoke(permissionName); }
-    public virtual void OnPermissionDenied(string permissionName) { m_OnDenied?.Invoke(permissionName); }
-    public virtual void OnPermissionDeniedAndDontAskAgain(string permissionName) { (m_OnDeniedAndDontAskAgain ?? m_OnDenied)?.Invoke(permissionName); }
 }
 
 public class AndroidPermissionsManager

@@ -7,10 +7,10 @@ using System.Linq;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable = 0, NonConsumable = 1, Subscription = 2 }
+    public enum ProductType { Consumable = 0 }
     public enum PurchaseProcessingResult { Complete = 0, Pending = 1 }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+    public enum PurchaseFailureReason { PurchasingUnavailable = 0, ExistingPurchasePending = 1, PaymentDeclined = 5 }
+    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable }
 
     public interface IStoreListener
     {
@@ -24,15 +24,11 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
-        void InitiatePurchase(string productId);
-        void InitiatePurchase(Product product, string payload);
-        void InitiatePurchase(string productId, string payload);
-        void ConfirmPendingPurchase(Product product);
     }
 
     public interface IStoreExtension { }
-    public interface IExtensionProvider { T GetExtension<T>() where T : IStoreExtension; }
-    public interface IAppleExtensions : IStoreExtension { void RestoreTransactions(Action<bool> callback); }
+    public interface IExtensionProvider { }
+    public interface IAppleExtensions : IStoreExtension { }
     public interface IPurchasingModule { }
 
     public class StandardPurchasingModule : IPurchasingModule
@@ -84,7 +80,6 @@ namespace UnityEngine.Purchasing
         public ProductMetadata metadata { get; private set; }
         public bool availableToPurchase { get { return true; } }
         public string transactionID { get; internal set; }
-        public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
         public string receipt { get; internal set; }
     }
 
@@ -92,7 +87,6 @@ namespace UnityEngine.Purchasing
     {
         readonly Product[] m_Products;
         internal ProductCollection(Product[] products) { m_Products = products; }
-        public Product[] all { get { return (Product[])m_Products.Clone(); } }
         public Product WithID(string id) { return m_Products.FirstOrDefault(p => p.definition.id == id); }
     }
 
@@ -146,13 +140,6 @@ namespace UnityEngine.Purchasing
 
             public ProductCollection products { get; private set; }
             public void InitiatePurchase(Product product) { InitiatePurchase(product, ""); }
-            public void InitiatePurchase(string productId) { InitiatePurchase(productId, ""); }
-            public void InitiatePurchase(string productId, string payload)
-            {
-                Product p = products.WithID(productId);
-                if (p == null) { Debug.LogError("Unable to purchase unknown product with id: " + productId); return; }
-                InitiatePurchase(p, payload);
-            }
             public void InitiatePurchase(Product product, string payload)
             {
                 if (product == null) { Debug.LogError("Trying to purchase null Product"); return; }
@@ -162,10 +149,6 @@ namespace UnityEngine.Purchasing
                 product.receipt = "{\"Store\":\"fake\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"" + payload + "\"}";
                 if (m_Listener.ProcessPurchase(new PurchaseEventArgs(product)) == PurchaseProcessingResult.Pending) m_Pending.Add(product);
             }
-            public void ConfirmPendingPurchase(Product product) { m_Pending.Remove(product); }
-
-            public T GetExtension<T>() where T : IStoreExtension { return this is T t ? t : default(T); }
-            public void RestoreTransactions(Action<bool> callback) { callback?.Invoke(true); }
         }
     }
 }

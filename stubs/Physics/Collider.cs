@@ -122,8 +122,6 @@ namespace UnityEngine
     {
         internal Mesh m_SharedMesh;
 
-        public Mesh sharedMesh { get { return m_SharedMesh; } set { m_SharedMesh = value; } }
-
         internal override bool LocalBox(out Vector3 center, out Vector3 size)
         {
             if (m_SharedMesh == null) { center = size = Vector3.zero; return false; }

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
+    public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1 }
 
     public struct RaycastHit
     {
@@ -17,7 +17,6 @@ namespace UnityEngine
         public Vector3 point { get { return m_Point; } }
         public Vector3 normal { get { return m_Normal; } }
         public float distance { get { return m_Distance; } }
-        public Collider collider { get { return m_Collider; } }
         public Rigidbody rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
         public Transform transform
         {
@@ -37,7 +36,6 @@ namespace UnityEngine
         public Vector3 point { get { return m_Point; } }
         /// <summary>Points from the other collider towards this one.</summary>
         public Vector3 normal { get { return m_Normal; } }
-        public Collider thisCollider { get { return m_This; } }
         public Collider otherCollider { get { return m_Other; } }
     }
 
@@ -51,10 +49,6 @@ namespace UnityEngine
 
         public Vector3 relativeVelocity { get { return m_RelativeVelocity; } }
         public ContactPoint[] contacts { get { return m_Contacts; } }
-        public Collider collider { get { return m_Collider; } }
-        public Rigidbody rigidbody { get { return m_Rigidbody; } }
-        public GameObject gameObject { get { return m_Rigidbody != null ? m_Rigidbody.gameObject : m_Collider != null ? m_Collider.gameObject : null; } }
-        public Transform transform { get { return m_Rigidbody != null ? m_Rigidbody.transform : m_Collider != null ? m_Collider.transform : null; } }
     }
 
     public static class Physics
@@ -132,18 +126,6 @@ namespace UnityEngine
         {
             int x = a.GetInstanceID(), y = b.GetInstanceID();
             return x < y ? ((long)x << 32) | (uint)y : ((long)y << 32) | (uint)x;
-        }
-
-        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)
-        {
-            if (ignore) s_IgnoredPairs.Add(Key(collider1, collider2));
-            else s_IgnoredPairs.Remove(Key(collider1, collider2));
-        }
-
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-        {
-            if (ignore) { s_IgnoredLayers[layer1] |= 1u << layer2; s_IgnoredLayers[layer2] |= 1u << layer1; }
-            else { s_IgnoredLayers[layer1] &= ~(1u << layer2); s_IgnoredLayers[layer2] &= ~(1u << layer1); }
         }
 
         static bool Ignored(Collider a, Collider b)

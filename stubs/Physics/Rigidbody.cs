@@ -6,7 +6,7 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-    public enum RigidbodyInterpolation { None = 0, Interpolate = 1, Extrapolate = 2 }
+    public enum RigidbodyInterpolation { None = 0, Interpolate = 1 }
 
     public class Rigidbody : Component
     {
@@ -27,7 +27,6 @@ namespace UnityEngine
         public float mass { get { return m_Mass; } set { m_Mass = Mathf.Max(value, 1e-7f); } }
         public float drag { get { return m_Drag; } set { m_Drag = Mathf.Max(value, 0f); } }
         public float angularDrag { get { return m_AngularDrag; } set { m_AngularDrag = Mathf.Max(value, 0f); } }
-        public float maxAngularVelocity { get { return m_MaxAngularVelocity; } set { m_MaxAngularVelocity = Mathf.Max(value, 0f); } }
         public bool useGravity { get { return m_UseGravity; } set { m_UseGravity = value; } }
         public bool isKinematic { get { return m_IsKinematic; } set { m_IsKinematic = value; } }
         public RigidbodyInterpolation interpolation { get { return m_Interpolation; } set { m_Interpolation = value; } }
@@ -63,21 +62,6 @@ namespace UnityEngine
             if (force != Vector3.zero) m_Sleeping = false;
         }
 
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
-        {
-            if (m_IsKinematic) return;
-            switch (mode)
-            {
-                case ForceMode.Force: m_AngularAccel += ByInverseInertia(torque); break;
-                case ForceMode.Acceleration: m_AngularAccel += torque; break;
-                case ForceMode.Impulse: m_DeltaW += ByInverseInertia(torque); break;
-                default: m_DeltaW += torque; break;
-            }
-            if (torque != Vector3.zero) m_Sleeping = false;
-        }
-
-        public Vector3 GetPointVelocity(Vector3 worldPoint) { return m_Velocity + Vector3.Cross(m_AngularVelocity, worldPoint - worldCenterOfMass); }
-
         public void MovePosition(Vector3 position) { m_MovePosition = position; m_HasMovePosition = true; m_Sleeping = false; }
         public void MoveRotation(Quaternion rot) { m_MoveRotation = rot; m_HasMoveRotation = true; m_Sleeping = false; }
 
@@ -94,14 +78,6 @@ namespace UnityEngine
         internal override void OnEngineDisable() { Physics.RemoveBody(this); }
 
         void ClearPending() { m_Accel = m_DeltaV = m_AngularAccel = m_DeltaW = Vector3.zero; }
-
-        Vector3 ByInverseInertia(Vector3 worldTorque)
-        {
-            Vector3 it = inertiaTensor;
-            Quaternion r = transform.rotation;
-            Vector3 l = Quaternion.Inverse(r) * worldTorque;
-            return r * new Vector3(it.x > 0 ? l.x / it.x : 0f, it.y > 0 ? l.y / it.y : 0f, it.z > 0 ? l.z / it.z : 0f);
-        }
 
         /// <summary>One fixed step: pending moves, then forces, gravity and drag, then the transform moves.</summary>
         internal void Integrate(float dt, Vector3 gravity)

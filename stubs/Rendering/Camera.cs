@@ -5,8 +5,8 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-    public enum RenderingPath { UsePlayerSettings = -1, VertexLit = 0, Forward = 1, DeferredLighting = 2, DeferredShading = 3 }
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2 }
+    public enum RenderingPath { UsePlayerSettings = -1, VertexLit = 0 }
 
     public sealed class Camera : Behaviour
     {
@@ -23,7 +23,6 @@ namespace UnityEngine
         public RenderingPath renderingPath { get; set; } = RenderingPath.UsePlayerSettings;
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         public float[] layerCullDistances { get; set; } = new float[32];
-        public bool layerCullSpherical { get; set; }
         internal Shader m_ReplacementShader;
         internal string m_ReplacementTag;
 
@@ -43,14 +42,6 @@ namespace UnityEngine
         public int pixelWidth { get { return (int)pixelRect.width; } }
         public int pixelHeight { get { return (int)pixelRect.height; } }
 
-        public static Camera main
-        {
-            get
-            {
-                return StandIn.FindAll(typeof(Camera), false).Cast<Camera>()
-                    .FirstOrDefault(c => c.isActiveAndEnabled && c.gameObject.CompareTag("MainCamera"));
-            }
-        }
         /// <summary>The camera rendering now: none, as nothing renders here.</summary>
         public static Camera current { get; internal set; }
 
@@ -69,8 +60,6 @@ namespace UnityEngine
         }
 
         public void Render() { }
-        public bool RenderToCubemap(Cubemap cubemap) { return RenderToCubemap(cubemap, 63); }
-        public bool RenderToCubemap(Cubemap cubemap, int faceMask) { return cubemap != null; }
         public bool RenderToCubemap(RenderTexture cubemap) { return RenderToCubemap(cubemap, 63); }
         public bool RenderToCubemap(RenderTexture cubemap, int faceMask) { return cubemap != null; }
         public void SetReplacementShader(Shader shader, string replacementTag) { m_ReplacementShader = shader; m_ReplacementTag = replacementTag; }
@@ -121,8 +110,6 @@ namespace UnityEngine
             float t = (d + n.z) / (n.z - f.z);
             return cameraToWorldMatrix.MultiplyPoint3x4(n + (f - n) * t);
         }
-        public Vector3 ViewportToWorldPoint(Vector3 position) { return ViewportAtDepth(position, position.z); }
-        public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
 
         public Ray ViewportPointToRay(Vector3 position)
         {

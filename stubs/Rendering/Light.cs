@@ -4,9 +4,8 @@ using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
-    public enum LightType { Spot = 0, Directional = 1, Point = 2, Area = 3 }
-    public enum LightShadows { None = 0, Hard = 1, Soft = 2 }
-    public enum LightRenderMode { Auto = 0, ForcePixel = 1, ForceVertex = 2 }
+    public enum LightType { Spot = 0, Directional = 1, Point = 2 }
+    public enum LightShadows { None = 0, Soft = 2 }
 
     public sealed class Light : Behaviour
     {
@@ -15,16 +14,12 @@ namespace UnityEngine
         public Color color { get; set; } = Color.white;
         public float intensity { get; set; } = 1f;
         public float range { get; set; } = 10f;
-        public float spotAngle { get; set; } = 30f;
         public LightShadows shadows { get; set; }
         public float shadowStrength { get; set; } = 1f;
         public LightShadowResolution shadowResolution { get; set; } = LightShadowResolution.FromQualitySettings;
         public float shadowBias { get; set; } = 0.05f;
         public float shadowNormalBias { get; set; } = 0.4f;
         public float shadowNearPlane { get; set; } = 0.2f;
-        public LightRenderMode renderMode { get; set; }
-        public int cullingMask { get; set; } = -1;
-        public float bounceIntensity { get; set; } = 1f;
     }
 
     public struct LOD

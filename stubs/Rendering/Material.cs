@@ -23,38 +23,21 @@ namespace UnityEngine
         internal override void OnCloned(Object original) { CopyPropertiesFromMaterial((Material)original); }
 
         public Shader shader { get; set; }
-        public int renderQueue { get { return m_RenderQueue >= 0 ? m_RenderQueue : shader != null ? shader.renderQueue : 2000; } set { m_RenderQueue = value; } }
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-        public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 
         public void SetColor(string name, Color value) { m_Colors[name] = value; }
         public Color GetColor(string name) { return m_Colors.TryGetValue(name, out Color v) ? v : default(Color); }
         public void SetFloat(string name, float value) { m_Floats[name] = value; }
         public float GetFloat(string name) { return m_Floats.TryGetValue(name, out float v) ? v : 0f; }
-        public void SetInt(string name, int value) { m_Floats[name] = value; }
-        public int GetInt(string name) { return (int)GetFloat(name); }
         public void SetVector(string name, Vector4 value) { m_Vectors[name] = value; }
         public Vector4 GetVector(string name) { return m_Vectors.TryGetValue(name, out Vector4 v) ? v : m_Colors.TryGetValue(name, out Color c) ? (Vector4)c : Vector4.zero; }
         public void SetTexture(string name, Texture value) { m_Textures[name] = value; }
         public Texture GetTexture(string name) { return m_Textures.TryGetValue(name, out Texture v) ? v : null; }
         public void SetTextureOffset(string name, Vector2 value) { m_Offsets[name] = value; }
         public Vector2 GetTextureOffset(string name) { return m_Offsets.TryGetValue(name, out Vector2 v) ? v : Vector2.zero; }
-        public void SetTextureScale(string name, Vector2 value) { m_Scales[name] = value; }
-        public Vector2 GetTextureScale(string name) { return m_Scales.TryGetValue(name, out Vector2 v) ? v : Vector2.one; }
-
-        /// <summary>True once the property was set on this material.</summary>
-        public bool HasProperty(string name)
-        {
-            return m_Colors.ContainsKey(name) || m_Floats.ContainsKey(name) || m_Vectors.ContainsKey(name)
-                || m_Textures.ContainsKey(name) || m_Offsets.ContainsKey(name) || m_Scales.ContainsKey(name);
-        }
-
-        public void EnableKeyword(string keyword) { m_Keywords.Add(keyword); }
-        public void DisableKeyword(string keyword) { m_Keywords.Remove(keyword); }
-        public bool IsKeywordEnabled(string keyword) { return m_Keywords.Contains(keyword); }
 
         /// <summary>The material's override of a shader tag; the shaders' own tags are not known here.</summary>
         public void SetOverrideTag(string tag, string val) { m_Tags[tag] = val; }
@@ -81,7 +64,6 @@ namespace UnityEngine
 
         internal Shader() { }
 
-        public int renderQueue { get; internal set; } = 2000;
         public static int globalMaximumLOD { get; set; } = int.MaxValue;
 
         /// <summary>The shader of that name; one object per name (the shaders themselves are not written).</summary>
@@ -95,13 +77,8 @@ namespace UnityEngine
         public static void SetGlobalTexture(string name, Texture value) { s_Globals[name] = value; }
         public static void SetGlobalFloat(string name, float value) { s_Globals[name] = value; }
         public static void SetGlobalColor(string name, Color value) { s_Globals[name] = value; }
-        public static void SetGlobalVector(string name, Vector4 value) { s_Globals[name] = value; }
         public static void SetGlobalMatrix(string name, Matrix4x4 value) { s_Globals[name] = value; }
         public static Texture GetGlobalTexture(string name) { return s_Globals.TryGetValue(name, out object v) ? v as Texture : null; }
-        public static float GetGlobalFloat(string name) { return s_Globals.TryGetValue(name, out object v) && v is float f ? f : 0f; }
-        public static Color GetGlobalColor(string name) { return s_Globals.TryGetValue(name, out object v) && v is Color c ? c : default(Color); }
-        public static Vector4 GetGlobalVector(string name) { return s_Globals.TryGetValue(name, out object v) && v is Vector4 c ? c : Vector4.zero; }
-        public static Matrix4x4 GetGlobalMatrix(string name) { return s_Globals.TryGetValue(name, out object v) && v is Matrix4x4 m ? m : Matrix4x4.identity; }
 
         internal static void Reset()
         {

@@ -23,7 +23,6 @@ namespace UnityEngine
 
         public Vector3[] vertices { get { return Copy(m_Vertices); } set { m_Vertices = Copy(value); RecalculateBounds(); } }
         public Vector3[] normals { get { return Copy(m_Normals); } set { m_Normals = Copy(value); } }
-        public Vector4[] tangents { get { return Copy(m_Tangents); } set { m_Tangents = Copy(value); } }
         public Vector2[] uv { get { return Copy(m_UV); } set { m_UV = Copy(value); } }
         public Vector2[] uv2 { get { return Copy(m_UV2); } set { m_UV2 = Copy(value); } }
         public Color[] colors { get { return Copy(m_Colors); } set { m_Colors = Copy(value); } }
@@ -33,7 +32,6 @@ namespace UnityEngine
             set { m_Colors = value == null ? new Color[0] : Array.ConvertAll(value, c => (Color)c); }
         }
         public int vertexCount { get { return m_Vertices.Length; } }
-        public bool isReadable { get { return true; } }
         public Bounds bounds { get { return m_Bounds; } set { m_Bounds = value; } }
 
         public int subMeshCount
@@ -62,7 +60,6 @@ namespace UnityEngine
             m_SubMeshes[submesh] = Copy(triangles);
         }
 
-        public void Clear() { Clear(true); }
         public void Clear(bool keepVertexLayout)
         {
             m_Vertices = new Vector3[0]; m_Normals = new Vector3[0]; m_Tangents = new Vector4[0];

@@ -1,5 +1,5 @@
 // Engine stand-in: UnityEngine.ParticleSystem. The modules are views whose values are kept on the
-// system; Play/Stop/Pause/Clear/Emit keep the playing state and count emitted particles (none
+// system; Play/Stop/Clear/Emit keep the playing state and count emitted particles (none
 // are simulated). The system's clock runs on game time from Play.
 using System;
 
@@ -26,10 +26,7 @@ namespace UnityEngine
             readonly ParticleSystem m_System;
             internal MainModule(ParticleSystem system) { m_System = system; }
             public float duration { get { return m_System.m_Duration; } set { m_System.m_Duration = value; } }
-            public bool loop { get { return m_System.m_Loop; } set { m_System.m_Loop = value; } }
             public bool prewarm { get { return m_System.m_Prewarm; } set { m_System.m_Prewarm = value; } }
-            public bool playOnAwake { get { return m_System.m_PlayOnAwake; } set { m_System.m_PlayOnAwake = value; } }
-            public MinMaxCurve startLifetime { get { return m_System.m_StartLifetime; } set { m_System.m_StartLifetime = value; } }
             public MinMaxGradient startColor { get { return m_System.m_StartColor; } set { m_System.m_StartColor = value; } }
         }
 
@@ -38,7 +35,6 @@ namespace UnityEngine
             readonly ParticleSystem m_System;
             internal EmissionModule(ParticleSystem system) { m_System = system; }
             public bool enabled { get { return m_System.m_EmissionEnabled; } set { m_System.m_EmissionEnabled = value; } }
-            public MinMaxCurve rateOverTime { get { return m_System.m_Rate; } set { m_System.m_Rate = value; } }
             [Obsolete("rate property is deprecated. Use rateOverTime or rateOverDistance instead.")]
             public MinMaxCurve rate { get { return m_System.m_Rate; } set { m_System.m_Rate = value; } }
         }
@@ -69,8 +65,6 @@ namespace UnityEngine
         bool Ended { get { return !m_Loop && Elapsed >= m_Duration + m_StartLifetime.constant; } }
 
         public bool isPlaying { get { return m_Playing && !m_Paused && !Ended; } }
-        public bool isStopped { get { return !m_Playing || Ended; } }
-        public bool isEmitting { get { return isPlaying && m_EmissionEnabled && (m_Loop || Elapsed < m_Duration); } }
         public int particleCount { get { return m_Count; } }
 
         public void Play() { Play(true); }
@@ -81,12 +75,6 @@ namespace UnityEngine
             m_Playing = true;
             if (withChildren) foreach (ParticleSystem p in Children()) p.Play(false);
         }
-        public void Pause() { Pause(true); }
-        public void Pause(bool withChildren)
-        {
-            if (m_Playing && !m_Paused) { m_Time = Elapsed; m_Paused = true; }
-            if (withChildren) foreach (ParticleSystem p in Children()) p.Pause(false);
-        }
         public void Stop() { Stop(true); }
         public void Stop(bool withChildren)
         {
@@ -95,7 +83,6 @@ namespace UnityEngine
             m_Time = 0f;
             if (withChildren) foreach (ParticleSystem p in Children()) p.Stop(false);
         }
-        public void Clear() { Clear(true); }
         public void Clear(bool withChildren)
         {
             m_Count = 0;

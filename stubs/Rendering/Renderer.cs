@@ -26,11 +26,9 @@ namespace UnityEngine
             }
         }
         internal override bool IsLive { get { return m_Enabled && base.IsLive; } }
-        public bool isVisible { get { return false; } }
 
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
         public bool receiveShadows { get; set; } = true;
-        public int sortingOrder { get; set; }
 
         public Material sharedMaterial
         {

@@ -9,7 +9,6 @@ namespace UnityEngine
         const int DefaultLevel = 5;
         static int s_Level = DefaultLevel;
 
-        public static string[] names { get { return (string[])s_Names.Clone(); } }
         public static float lodBias { get; set; } = s_LodBias[DefaultLevel];
 
         public static int GetQualityLevel() { return s_Level; }

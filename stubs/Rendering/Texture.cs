@@ -9,8 +9,8 @@ namespace UnityEngine
 {
     public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
     public enum RenderTextureFormat { ARGB32 = 0, ARGB1555 = 6, Default = 7, ARGBFloat = 11 }
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-    public enum TextureWrapMode { Repeat = 0, Clamp = 1, Mirror = 2, MirrorOnce = 3 }
+    public enum FilterMode { Point = 0, Bilinear = 1 }
+    public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 
     public class Texture : Object
     {
@@ -55,14 +55,7 @@ namespace UnityEngine
             return y * width + x;
         }
 
-        public Color GetPixel(int x, int y) { return m_Pixels.Length == 0 ? Color.clear : m_Pixels[Index(x, y)]; }
         public void SetPixel(int x, int y, Color color) { if (m_Pixels.Length > 0) m_Pixels[Index(x, y)] = color; }
-        public Color[] GetPixels() { return (Color[])m_Pixels.Clone(); }
-        public void SetPixels(Color[] colors)
-        {
-            if (colors == null || colors.Length != m_Pixels.Length) throw new ArgumentException("Texture2D.SetPixels: array size does not match the texture");
-            Array.Copy(colors, m_Pixels, colors.Length);
-        }
 
         /// <summary>Reads the active render target (or the screen) into the texture: nothing is
         /// drawn here, so the read pixels are black.</summary>
@@ -76,9 +69,6 @@ namespace UnityEngine
                     if (px >= 0 && px < width && py >= 0 && py < height) m_Pixels[py * width + px] = Color.black;
                 }
         }
-
-        public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
 
         /// <summary>The pixels as a PNG file: 8-bit RGBA (RGB for RGB24), top row first.</summary>
         public byte[] EncodeToPNG()
@@ -169,10 +159,7 @@ namespace UnityEngine
 
         public bool Create() { m_Created = true; return true; }
         public void Release() { m_Created = false; }
-        public bool IsCreated() { return m_Created; }
 
-        public static RenderTexture GetTemporary(int width, int height) { return GetTemporary(width, height, 0, RenderTextureFormat.Default); }
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return GetTemporary(width, height, depthBuffer, RenderTextureFormat.Default); }
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format)
         {
             var rt = new RenderTexture(width, height, depthBuffer, format) { name = "TempBuffer" };
@@ -198,7 +185,5 @@ namespace UnityEngine
     public sealed class Sprite : Object
     {
         internal Sprite() { }
-        public Texture2D texture { get; internal set; }
-        public Rect rect { get; internal set; }
     }
 }

@@ -1,9 +1,9 @@
-// Engine stand-in: UnityEngine.Canvas (render mode, camera, scale, sorting; a root overlay canvas
-// spans the screen in pixels), CanvasGroup and RenderMode.
+// Engine stand-in: UnityEngine.Canvas (camera, sorting; a root overlay canvas spans the screen
+// in pixels), CanvasGroup and RenderMode.
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
+    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1 }
 
     [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : Behaviour
@@ -12,15 +12,11 @@ namespace UnityEngine
         Camera m_Camera;
         float m_ScaleFactor = 1f;
         int m_SortingOrder;
-        bool m_OverrideSorting;
 
         internal Canvas() { }
 
-        public RenderMode renderMode { get { return m_RenderMode; } set { m_RenderMode = value; Drive(); } }
         public Camera worldCamera { get { return m_Camera; } set { m_Camera = value; Drive(); } }
-        public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = value > 0f ? value : m_ScaleFactor; Drive(); } }
         public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
-        public bool overrideSorting { get { return m_OverrideSorting; } set { m_OverrideSorting = value; } }
         public bool isRootCanvas { get { return Parent() == null; } }
         public Canvas rootCanvas { get { Canvas c = this; for (Canvas p = Parent(); p != null; p = p.Parent()) c = p; return c; } }
 
@@ -51,8 +47,6 @@ namespace UnityEngine
 
     public sealed class CanvasGroup : Behaviour
     {
-        float m_Alpha = 1f;
-        public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
         public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
 

@@ -1,6 +1,6 @@
 // Engine stand-in: UnityEngine.EventSystems: UIBehaviour, the EventSystem (current system, the
-// selected object, raycasts over the enabled raycasters), the event data, RaycastResult,
-// BaseRaycaster, the handler interfaces and ExecuteEvents, which calls them on a target's components.
+// selected object), the event data, RaycastResult, BaseRaycaster, the handler interfaces and
+// ExecuteEvents, which calls them on a target's components.
 using System;
 using System.Collections.Generic;
 
@@ -37,7 +37,7 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+        public enum InputButton { Left = 0 }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
@@ -67,7 +67,6 @@ namespace UnityEngine.EventSystems
 
         public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
         public abstract Camera eventCamera { get; }
-        public virtual int sortOrderPriority { get { return int.MinValue; } }
         protected override void OnEnable() { base.OnEnable(); if (!s_Raycasters.Contains(this)) s_Raycasters.Add(this); }
         protected override void OnDisable() { s_Raycasters.Remove(this); base.OnDisable(); }
     }
@@ -76,8 +75,6 @@ namespace UnityEngine.EventSystems
     {
         static readonly List<EventSystem> s_Systems = new List<EventSystem>();
 
-        [SerializeField] GameObject m_FirstSelected;
-        [SerializeField] bool m_sendNavigationEvents = true;
         [NonSerialized] GameObject m_CurrentSelected;
         [NonSerialized] bool m_SelectionGuard;
 
@@ -95,8 +92,6 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public GameObject firstSelectedGameObject { get { return m_FirstSelected; } set { m_FirstSelected = value; } }
-        public bool sendNavigationEvents { get { return m_sendNavigationEvents; } set { m_sendNavigationEvents = value; } }
         public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
         public bool alreadySelecting { get { return m_SelectionGuard; } }
 
@@ -112,29 +107,6 @@ namespace UnityEngine.EventSystems
                 ExecuteEvents.Execute(m_CurrentSelected, pointer, ExecuteEvents.selectHandler);
             }
             m_SelectionGuard = false;
-        }
-
-        /// <summary>Every enabled raycaster's hits, topmost first.</summary>
-        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
-        {
-            raycastResults.Clear();
-            foreach (BaseRaycaster r in BaseRaycaster.s_Raycasters.ToArray())
-                if (r != null && r.IsActive()) r.Raycast(eventData, raycastResults);
-            var order = new List<RaycastResult>(raycastResults);
-            order.Sort((a, b) =>
-            {
-                if (a.module != b.module)
-                {
-                    int p = b.module.sortOrderPriority.CompareTo(a.module.sortOrderPriority);
-                    if (p != 0) return p;
-                }
-                if (a.sortingOrder != b.sortingOrder) return b.sortingOrder.CompareTo(a.sortingOrder);
-                if (a.module == b.module && a.depth != b.depth) return b.depth.CompareTo(a.depth);
-                if (a.distance != b.distance) return a.distance.CompareTo(b.distance);
-                return a.index.CompareTo(b.index);
-            });
-            raycastResults.Clear();
-            raycastResults.AddRange(order);
         }
 
         protected override void OnEnable() { base.OnEnable(); s_Systems.Add(this); }
@@ -178,12 +150,8 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, d) => h.OnPointerDown(ValidateEventData<PointerEventData>(d));
         public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, d) => h.OnPointerUp(ValidateEventData<PointerEventData>(d));
         public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, d) => h.OnPointerClick(ValidateEventData<PointerEventData>(d));
-        public static EventFunction<IBeginDragHandler> beginDragHandler { get; } = (h, d) => h.OnBeginDrag(ValidateEventData<PointerEventData>(d));
-        public static EventFunction<IDragHandler> dragHandler { get; } = (h, d) => h.OnDrag(ValidateEventData<PointerEventData>(d));
-        public static EventFunction<IEndDragHandler> endDragHandler { get; } = (h, d) => h.OnEndDrag(ValidateEventData<PointerEventData>(d));
         public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);
         public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);
-        public static EventFunction<IMoveHandler> moveHandler { get; } = (h, d) => h.OnMove(ValidateEventData<AxisEventData>(d));
         public static EventFunction<ISubmitHandler> submitHandler { get; } = (h, d) => h.OnSubmit(d);
 
         /// <summary>Calls the handler on every enabled component of the target that implements T;

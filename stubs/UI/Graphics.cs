@@ -1,13 +1,8 @@
 // Engine stand-in: UnityEngine.UI's graphics (Graphic, MaskableGraphic, Text, Image, RawImage:
-// their values are kept, nothing is drawn), TextAnchor, and GraphicRaycaster, which hit-tests
-// the graphics of its canvas by their rects on the screen.
+// their values are kept, nothing is drawn) and GraphicRaycaster, which hit-tests the graphics of
+// its canvas by their rects on the screen.
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
-
-namespace UnityEngine
-{
-    public enum TextAnchor { UpperLeft = 0, UpperCenter = 1, UpperRight = 2, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5, LowerLeft = 6, LowerCenter = 7, LowerRight = 8 }
-}
 
 namespace UnityEngine.UI
 {
@@ -40,37 +35,22 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         [SerializeField] protected string m_Text = string.Empty;
-        [SerializeField] int m_FontSize = 14;
-        [SerializeField] TextAnchor m_Alignment = TextAnchor.UpperLeft;
         public virtual string text { get { return m_Text; } set { m_Text = value ?? string.Empty; } }
-        public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
-        public TextAnchor alignment { get { return m_Alignment; } set { m_Alignment = value; } }
     }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
-        public enum FillMethod { Horizontal = 0, Vertical = 1, Radial90 = 2, Radial180 = 3, Radial360 = 4 }
-
         [SerializeField] Sprite m_Sprite;
-        [SerializeField] Type m_Type = Type.Simple;
-        [SerializeField] bool m_PreserveAspect;
-        [SerializeField] FillMethod m_FillMethod = FillMethod.Radial360;
         [SerializeField] float m_FillAmount = 1f;
 
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
-        public Type type { get { return m_Type; } set { m_Type = value; } }
-        public bool preserveAspect { get { return m_PreserveAspect; } set { m_PreserveAspect = value; } }
-        public FillMethod fillMethod { get { return m_FillMethod; } set { m_FillMethod = value; } }
         public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
     }
 
     public class RawImage : MaskableGraphic
     {
         [SerializeField] Texture m_Texture;
-        [SerializeField] Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
         public Texture texture { get { return m_Texture; } set { m_Texture = value; } }
-        public Rect uvRect { get { return m_UVRect; } set { m_UVRect = value; } }
     }
 
     [RequireComponent(typeof(Canvas))]
@@ -80,10 +60,8 @@ namespace UnityEngine.UI
 
         protected GraphicRaycaster() { }
 
-        public bool ignoreReversedGraphics { get { return m_IgnoreReversedGraphics; } set { m_IgnoreReversedGraphics = value; } }
         Canvas canvas { get { return GetComponent<Canvas>(); } }
         public override Camera eventCamera { get { Canvas c = canvas; return c == null || c.IsOverlay ? null : c.worldCamera; } }
-        public override int sortOrderPriority { get { Canvas c = canvas; return c != null && c.IsOverlay ? c.sortingOrder : base.sortOrderPriority; } }
 
         /// <summary>Appends the canvas's active raycast-target graphics under the pointer, topmost
         /// (drawn last: later in hierarchy order) first. An overlay canvas maps world corners

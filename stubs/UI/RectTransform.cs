@@ -11,8 +11,6 @@ namespace UnityEngine
     // children's localPosition (the engine would keep their anchoredPosition).
     public sealed class RectTransform : Transform
     {
-        public enum Axis { Horizontal = 0, Vertical = 1 }
-
         Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
         Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
         Vector2 m_SizeDelta = new Vector2(100f, 100f);
@@ -46,33 +44,6 @@ namespace UnityEngine
         public Vector2 anchorMax { get { return m_AnchorMax; } set { Vector2 a = anchoredPosition; m_AnchorMax = value; anchoredPosition = a; } }
         public Vector2 pivot { get { return m_Pivot; } set { Vector2 a = anchoredPosition; m_Pivot = value; anchoredPosition = a; } }
         public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
-        public Vector2 offsetMin
-        {
-            get { return anchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot); }
-            set
-            {
-                Vector2 d = value - offsetMin;
-                m_SizeDelta -= d;
-                anchoredPosition += Vector2.Scale(d, Vector2.one - m_Pivot);
-            }
-        }
-        public Vector2 offsetMax
-        {
-            get { return anchoredPosition + Vector2.Scale(m_SizeDelta, Vector2.one - m_Pivot); }
-            set
-            {
-                Vector2 d = value - offsetMax;
-                m_SizeDelta += d;
-                anchoredPosition += Vector2.Scale(d, m_Pivot);
-            }
-        }
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            int i = (int)axis;
-            Vector2 s = m_SizeDelta;
-            s[i] = size - ParentSize()[i] * (m_AnchorMax[i] - m_AnchorMin[i]);
-            m_SizeDelta = s;
-        }
 
         /// <summary>Corners in order bottom-left, top-left, top-right, bottom-right.</summary>
         public void GetLocalCorners(Vector3[] fourCornersArray)

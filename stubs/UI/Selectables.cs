@@ -1,6 +1,6 @@
 // Engine stand-in: UnityEngine.UI's selectables: Selectable (interactable, navigation, selection,
 // the pointer/select/move handlers), Navigation, ColorBlock, SpriteState, Button (onClick from a
-// click or submit), Slider (clamped value, onValueChanged), Toggle and ScrollRect.
+// click or submit), Slider (clamped value, onValueChanged) and ScrollRect.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -47,14 +47,11 @@ namespace UnityEngine.UI
     public struct SpriteState
     {
         public Sprite highlightedSprite { get; set; }
-        public Sprite pressedSprite { get; set; }
-        public Sprite selectedSprite { get; set; }
-        public Sprite disabledSprite { get; set; }
     }
 
     public class Selectable : UIBehaviour, IMoveHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
     {
-        public enum Transition { None = 0, ColorTint = 1, SpriteSwap = 2, Animation = 3 }
+        public enum Transition { None = 0, ColorTint = 1, SpriteSwap = 2 }
 
         internal static readonly List<Selectable> s_Selectables = new List<Selectable>();
 
@@ -207,13 +204,7 @@ namespace UnityEngine.UI
         public Direction direction { get { return m_Direction; } set { m_Direction = value; } }
         public float minValue { get { return m_MinValue; } set { if (m_MinValue == value) return; m_MinValue = value; Set(m_Value, true); } }
         public float maxValue { get { return m_MaxValue; } set { if (m_MaxValue == value) return; m_MaxValue = value; Set(m_Value, true); } }
-        public bool wholeNumbers { get { return m_WholeNumbers; } set { if (m_WholeNumbers == value) return; m_WholeNumbers = value; Set(m_Value, true); } }
         public virtual float value { get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; } set { Set(value, true); } }
-        public float normalizedValue
-        {
-            get { return Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value); }
-            set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
-        }
         public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
         float ClampValue(float input)
@@ -252,38 +243,6 @@ namespace UnityEngine.UI
     }
 
     [RequireComponent(typeof(RectTransform))]
-    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
-    {
-        public class ToggleEvent : UnityEvent<bool> { }
-
-        [SerializeField] bool m_IsOn;
-        [NonSerialized] ToggleEvent m_OnValueChanged = new ToggleEvent();
-
-        protected Toggle() { }
-
-        public bool isOn { get { return m_IsOn; } set { Set(value, true); } }
-        public ToggleEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-
-        void Set(bool value, bool sendCallback)
-        {
-            if (m_IsOn == value) return;
-            m_IsOn = value;
-            if (sendCallback) m_OnValueChanged.Invoke(value);
-        }
-        void InternalToggle()
-        {
-            if (!IsActive() || !IsInteractable()) return;
-            isOn = !isOn;
-        }
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData.button != PointerEventData.InputButton.Left) return;
-            InternalToggle();
-        }
-        public virtual void OnSubmit(BaseEventData eventData) { InternalToggle(); }
-    }
-
-    [RequireComponent(typeof(RectTransform))]
     public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         public class ScrollRectEvent : UnityEvent<Vector2> { }
@@ -299,21 +258,10 @@ namespace UnityEngine.UI
 
         protected ScrollRect() { }
 
-        public RectTransform content { get { return m_Content; } set { m_Content = value; } }
-        public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
         public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
         public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
-        public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
-        public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-        public Vector2 normalizedPosition
-        {
-            get { return m_NormalizedPosition; }
-            set { SetNormalizedPosition(value.x, 0); SetNormalizedPosition(value.y, 1); }
-        }
         public float horizontalNormalizedPosition { get { return m_NormalizedPosition.x; } set { SetNormalizedPosition(value, 0); } }
         public float verticalNormalizedPosition { get { return m_NormalizedPosition.y; } set { SetNormalizedPosition(value, 1); } }
-
-        public void StopMovement() { m_Velocity = Vector2.zero; }
 
         RectTransform ViewRect { get { return m_Viewport != null ? m_Viewport : transform as RectTransform; } }
 
