@@ -16,14 +16,6 @@ namespace UnityEngine
     public sealed class WaitForEndOfFrame : YieldInstruction { }
     public sealed class WaitForFixedUpdate : YieldInstruction { }
 
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public virtual void Reset() { }
-    }
-
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour m_Owner;
@@ -82,7 +74,7 @@ namespace UnityEngine
                     continue;
                 }
                 object y = top.Current;
-                if (y is IEnumerator nested && !(y is CustomYieldInstruction)) { co.m_Stack.Push(nested); continue; }
+                if (y is IEnumerator nested) { co.m_Stack.Push(nested); continue; }
                 co.m_Wait = y;
                 if (y is WaitForSeconds w) co.m_ResumeAt = Time.time + w.m_Seconds;
                 co.m_WaitFrame = Time.frameCount;
@@ -103,7 +95,6 @@ namespace UnityEngine
             {
                 case null: return true;
                 case WaitForSeconds _: return Time.time >= co.m_ResumeAt;
-                case CustomYieldInstruction c: return !c.keepWaiting;
                 case AsyncOperation op: return op.isDone;
                 case Coroutine other: return other.m_Done;
                 default: return true;
