@@ -13,9 +13,9 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.All)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.All)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
+    public class HeaderAttribute : PropertyAttribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Field)]
-    public sealed class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
+    public sealed class RangeAttribute : PropertyAttribute { public RangeAttribute(float min, float max) { } }
     public abstract class PropertyAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ExecuteInEditMode : Attribute { }

@@ -1,8 +1,6 @@
 // Engine stand-in: UnityEngine.Component, Behaviour and MonoBehaviour: the component model, the
 // script messages' state (awake, enabled, started), coroutines and Invoke.
-using System;
 using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -70,7 +68,7 @@ namespace UnityEngine
     {
         internal bool m_Started;
 
-        public Coroutine StartCoroutine(IEnumerator routine) { return Coroutines.Start(this, routine, null); }
+        public Coroutine StartCoroutine(IEnumerator routine) { return Coroutines.Start(this, routine); }
         public void StopAllCoroutines() { Coroutines.StopAll(this); }
 
         public void Invoke(string methodName, float time) { Timers.Add(this, methodName, time, -1); }

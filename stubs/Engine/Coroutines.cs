@@ -20,8 +20,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour m_Owner;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
-        internal IEnumerator m_Routine;
-        internal string m_Method;
         internal object m_Wait;
         internal float m_ResumeAt;
         internal bool m_Done;
@@ -37,7 +35,7 @@ namespace UnityEngine
 
         public static void Reset() { s_All = new List<Coroutine>(); }
 
-        public static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string method)
+        public static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) return null;
             if (Object.IsNull(owner) || !owner.gameObject.activeInHierarchy)
@@ -45,7 +43,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + (owner ? owner.name : "null") + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine { m_Owner = owner, m_Routine = routine, m_Method = method };
+            var co = new Coroutine { m_Owner = owner };
             co.m_Stack.Push(routine);
             s_All.Add(co);
             Step(co);

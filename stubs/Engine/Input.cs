@@ -14,14 +14,14 @@ namespace UnityEngine
         internal static Dictionary<string, float> s_Axes = new Dictionary<string, float>();
         internal static Dictionary<object, bool> s_Buttons = new Dictionary<object, bool>(), s_Keys = new Dictionary<object, bool>(), s_Mouse = new Dictionary<object, bool>();
         static Dictionary<object, bool> s_Previous = new Dictionary<object, bool>(), s_Current = new Dictionary<object, bool>();
-        internal static Vector3 s_MousePosition, s_Acceleration;
+        internal static Vector3 s_Acceleration;
         internal static Touch[] s_Touches = new Touch[0];
         internal static string[] s_Joysticks = new string[0];
 
         internal static void Reset()
         {
             s_Axes.Clear(); s_Buttons.Clear(); s_Keys.Clear(); s_Mouse.Clear(); s_Previous.Clear(); s_Current.Clear();
-            s_MousePosition = s_Acceleration = Vector3.zero;
+            s_Acceleration = Vector3.zero;
             s_Touches = new Touch[0];
             s_Joysticks = new string[0];
         }

@@ -140,7 +140,7 @@ namespace UnityEngine
             object r;
             try { r = m.Invoke(target, args); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return true; }
-            if (r is IEnumerator routine && target is MonoBehaviour mb) Coroutines.Start(mb, routine, null);
+            if (r is IEnumerator routine && target is MonoBehaviour mb) Coroutines.Start(mb, routine);
             return true;
         }
 

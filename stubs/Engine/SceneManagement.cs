@@ -61,7 +61,6 @@ namespace UnityEngine.SceneManagement
         static readonly List<(AsyncOperation op, Action run)> s_Queue = new List<(AsyncOperation, Action)>();
         static Scene s_Active;
         static int s_NextHandle;
-        internal static float s_LoadTime;
         static List<string> s_Build;
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
@@ -98,7 +97,6 @@ namespace UnityEngine.SceneManagement
         {
             s_Scenes.Clear(); s_Loaded.Clear(); s_Queue.Clear();
             sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null;
-            s_LoadTime = 0;
             s_Active = NewScene("", -1);
             StandIn.SceneForNewObjects = s_Active;
         }
@@ -177,7 +175,6 @@ namespace UnityEngine.SceneManagement
                 foreach (Scene s in old) { Info(s).Loaded = false; sceneUnloaded?.Invoke(s); }
                 Scene previous = s_Active;
                 s_Active = NewScene(name, index);
-                s_LoadTime = Time.time;
                 StandIn.SceneForNewObjects = s_Active;
                 activeSceneChanged?.Invoke(previous, s_Active);
                 Debug.Log("Loaded scene \"" + name + "\" (" + index + ")");

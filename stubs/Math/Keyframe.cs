@@ -11,17 +11,11 @@ namespace UnityEngine
         // Slopes (value per unit time) entering and leaving the key; an infinite slope makes a step.
         public float inTangent;
         public float outTangent;
-        // Kept as values only: evaluation ignores weights.
-        public float inWeight;
-        public float outWeight;
 
         public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
         public Keyframe(float time, float value, float inTangent, float outTangent)
-            : this(time, value, inTangent, outTangent, 1f / 3f, 1f / 3f) { }
-        public Keyframe(float time, float value, float inTangent, float outTangent, float inWeight, float outWeight)
         {
             this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent;
-            this.inWeight = inWeight; this.outWeight = outWeight;
         }
     }
 }

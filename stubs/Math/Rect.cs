@@ -17,11 +17,6 @@ namespace UnityEngine
         public float height { get => m_Height; set => m_Height = value; }
         public Vector2 position { get => new Vector2(m_XMin, m_YMin); set { m_XMin = value.x; m_YMin = value.y; } }
         public Vector2 size { get => new Vector2(m_Width, m_Height); set { m_Width = value.x; m_Height = value.y; } }
-        public Vector2 center
-        {
-            get => new Vector2(m_XMin + m_Width / 2f, m_YMin + m_Height / 2f);
-            set { m_XMin = value.x - m_Width / 2f; m_YMin = value.y - m_Height / 2f; }
-        }
         public Vector2 min { get => new Vector2(xMin, yMin); set { xMin = value.x; yMin = value.y; } }
         public Vector2 max { get => new Vector2(xMax, yMax); set { xMax = value.x; yMax = value.y; } }
         // Setting a min or max edge keeps the opposite edge where it is.

@@ -7,8 +7,6 @@ namespace UnityEngine
     [Serializable]
     public partial struct Vector2 : IEquatable<Vector2>, IFormattable
     {
-        public const float kEpsilon = 1e-5f;
-
         public float x, y;
 
         public Vector2(float x, float y) { this.x = x; this.y = y; }
@@ -32,12 +30,6 @@ namespace UnityEngine
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
         public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
         public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
-        public static bool operator ==(Vector2 a, Vector2 b)
-        {
-            float dx = a.x - b.x, dy = a.y - b.y;
-            return dx * dx + dy * dy < kEpsilon * kEpsilon;
-        }
-        public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
 
         public override bool Equals(object other) => other is Vector2 v && Equals(v);
         public bool Equals(Vector2 other) => x == other.x && y == other.y;

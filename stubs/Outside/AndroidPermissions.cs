@@ -5,13 +5,11 @@ using System.Collections.Generic;
 
 public class AndroidPermissionCallback
 {
-    readonly Action<string> m_OnGranted, m_OnDenied, m_OnDeniedAndDontAskAgain;
+    readonly Action<string> m_OnGranted;
 
     public AndroidPermissionCallback(Action<string> onGrantedCallback, Action<string> onDeniedCallback, Action<string> onDeniedAndDontAskAgainCallback = null)
     {
         m_OnGranted = onGrantedCallback;
-        m_OnDenied = onDeniedCallback;
-        m_OnDeniedAndDontAskAgain = onDeniedAndDontAskAgainCallback;
     }
 
     public virtual void OnPermissionGranted(string permissionName) { m_OnGranted?.Invoke(permissionName); }

@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.Purchasing (the in-app store): a store that answers unpaid. Every
 // purchase fails with PaymentDeclined unless a test sets StandInStore.Pays; prices come from the
 // catalogue handed to StandInStore.SetCatalogue before UnityPurchasing.Initialize.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -26,9 +25,7 @@ namespace UnityEngine.Purchasing
         void InitiatePurchase(Product product);
     }
 
-    public interface IStoreExtension { }
     public interface IExtensionProvider { }
-    public interface IAppleExtensions : IStoreExtension { }
     public interface IPurchasingModule { }
 
     public class StandardPurchasingModule : IPurchasingModule
@@ -132,7 +129,7 @@ namespace UnityEngine.Purchasing
 
         internal static void Reset() { Pays = false; s_Catalogue = new Dictionary<string, ProductMetadata>(); s_Transactions = 0; }
 
-        internal class Controller : IStoreController, IExtensionProvider, IAppleExtensions
+        internal class Controller : IStoreController, IExtensionProvider
         {
             readonly IStoreListener m_Listener;
             readonly HashSet<Product> m_Pending = new HashSet<Product>();

@@ -31,7 +31,7 @@ namespace UnityEngine
     public struct ContactPoint
     {
         internal Vector3 m_Point, m_Normal;
-        internal Collider m_This, m_Other;
+        internal Collider m_Other;
 
         public Vector3 point { get { return m_Point; } }
         /// <summary>Points from the other collider towards this one.</summary>
@@ -39,11 +39,9 @@ namespace UnityEngine
         public Collider otherCollider { get { return m_Other; } }
     }
 
-    /// <summary>What the receiver hit: the other collider and body, and the other's velocity relative to the receiver's.</summary>
+    /// <summary>What the receiver hit: the contacts with the other collider, and the other's velocity relative to the receiver's.</summary>
     public class Collision
     {
-        internal Collider m_Collider;
-        internal Rigidbody m_Rigidbody;
         internal Vector3 m_RelativeVelocity;
         internal ContactPoint[] m_Contacts = new ContactPoint[0];
 
@@ -245,8 +243,8 @@ namespace UnityEngine
             // The contact lies on the face where the two now touch, amid their overlap across it.
             Vector3 point = (Vector3.Max(a.min, b.min) + Vector3.Min(a.max, b.max)) * 0.5f;
             point[axis] = n[axis] > 0f ? a.min[axis] : a.max[axis];
-            p.forA = new Collision { m_Collider = b.c, m_Rigidbody = b.body, m_RelativeVelocity = vb - va, m_Contacts = new[] { new ContactPoint { m_Point = point, m_Normal = n, m_This = a.c, m_Other = b.c } } };
-            p.forB = new Collision { m_Collider = a.c, m_Rigidbody = a.body, m_RelativeVelocity = va - vb, m_Contacts = new[] { new ContactPoint { m_Point = point, m_Normal = nb, m_This = b.c, m_Other = a.c } } };
+            p.forA = new Collision { m_RelativeVelocity = vb - va, m_Contacts = new[] { new ContactPoint { m_Point = point, m_Normal = n, m_Other = b.c } } };
+            p.forB = new Collision { m_RelativeVelocity = va - vb, m_Contacts = new[] { new ContactPoint { m_Point = point, m_Normal = nb, m_Other = a.c } } };
             float vn = Vector3.Dot(va - vb, n);
             if (vn >= 0f) return;
             if (shareA > 0f && !a.body.m_Sleeping) a.body.m_Velocity -= n * (vn * shareA);

@@ -23,8 +23,6 @@ namespace UnityEngine
         public RenderingPath renderingPath { get; set; } = RenderingPath.UsePlayerSettings;
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         public float[] layerCullDistances { get; set; } = new float[32];
-        internal Shader m_ReplacementShader;
-        internal string m_ReplacementTag;
 
         float? m_Aspect;
         public float aspect
@@ -62,7 +60,7 @@ namespace UnityEngine
         public void Render() { }
         public bool RenderToCubemap(RenderTexture cubemap) { return RenderToCubemap(cubemap, 63); }
         public bool RenderToCubemap(RenderTexture cubemap, int faceMask) { return cubemap != null; }
-        public void SetReplacementShader(Shader shader, string replacementTag) { m_ReplacementShader = shader; m_ReplacementTag = replacementTag; }
+        public void SetReplacementShader(Shader shader, string replacementTag) { }
 
         // ---- projection maths ----
         public Matrix4x4 worldToCameraMatrix

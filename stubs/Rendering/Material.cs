@@ -1,4 +1,4 @@
-// Engine stand-in: UnityEngine.Material (properties kept by name, keywords, shader) and
+// Engine stand-in: UnityEngine.Material (properties kept by name, shader) and
 // UnityEngine.Shader (Find gives one named shader object per name; globals kept by name).
 using System.Collections.Generic;
 
@@ -11,8 +11,6 @@ namespace UnityEngine
         Dictionary<string, Vector4> m_Vectors = new Dictionary<string, Vector4>();
         Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
         Dictionary<string, Vector2> m_Offsets = new Dictionary<string, Vector2>();
-        Dictionary<string, Vector2> m_Scales = new Dictionary<string, Vector2>();
-        HashSet<string> m_Keywords = new HashSet<string>();
         Dictionary<string, string> m_Tags = new Dictionary<string, string>();
         int m_RenderQueue = -1;
 
@@ -51,8 +49,6 @@ namespace UnityEngine
             m_Vectors = new Dictionary<string, Vector4>(mat.m_Vectors);
             m_Textures = new Dictionary<string, Texture>(mat.m_Textures);
             m_Offsets = new Dictionary<string, Vector2>(mat.m_Offsets);
-            m_Scales = new Dictionary<string, Vector2>(mat.m_Scales);
-            m_Keywords = new HashSet<string>(mat.m_Keywords);
             m_Tags = new Dictionary<string, string>(mat.m_Tags);
         }
     }

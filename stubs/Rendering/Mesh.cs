@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         Vector3[] m_Vertices = new Vector3[0];
         Vector3[] m_Normals = new Vector3[0];
-        Vector4[] m_Tangents = new Vector4[0];
         Vector2[] m_UV = new Vector2[0], m_UV2 = new Vector2[0];
         Color[] m_Colors = new Color[0];
         List<int[]> m_SubMeshes = new List<int[]> { new int[0] };
@@ -62,7 +61,7 @@ namespace UnityEngine
 
         public void Clear(bool keepVertexLayout)
         {
-            m_Vertices = new Vector3[0]; m_Normals = new Vector3[0]; m_Tangents = new Vector4[0];
+            m_Vertices = new Vector3[0]; m_Normals = new Vector3[0];
             m_UV = new Vector2[0]; m_UV2 = new Vector2[0]; m_Colors = new Color[0];
             m_SubMeshes = new List<int[]> { new int[0] };
             m_Bounds = default(Bounds);

@@ -139,8 +139,6 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
-        [NonSerialized] bool m_Created;
-
         internal RenderTexture() : this(256, 256, 0) { }
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
@@ -157,8 +155,8 @@ namespace UnityEngine
         public bool isPowerOfTwo { get; set; }
         public bool isCubemap { get { return dimension == TextureDimension.Cube; } set { dimension = value ? TextureDimension.Cube : TextureDimension.Tex2D; } }
 
-        public bool Create() { m_Created = true; return true; }
-        public void Release() { m_Created = false; }
+        public bool Create() { return true; }
+        public void Release() { }
 
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format)
         {

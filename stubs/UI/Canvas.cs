@@ -1,5 +1,5 @@
-// Engine stand-in: UnityEngine.Canvas (camera, sorting; a root overlay canvas spans the screen
-// in pixels), CanvasGroup and RenderMode.
+// Engine stand-in: UnityEngine.Canvas (camera; a root overlay canvas spans the screen in pixels),
+// CanvasGroup and RenderMode.
 
 namespace UnityEngine
 {
@@ -11,12 +11,10 @@ namespace UnityEngine
         RenderMode m_RenderMode = RenderMode.ScreenSpaceOverlay;
         Camera m_Camera;
         float m_ScaleFactor = 1f;
-        int m_SortingOrder;
 
         internal Canvas() { }
 
         public Camera worldCamera { get { return m_Camera; } set { m_Camera = value; Drive(); } }
-        public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
         public bool isRootCanvas { get { return Parent() == null; } }
         public Canvas rootCanvas { get { Canvas c = this; for (Canvas p = Parent(); p != null; p = p.Parent()) c = p; return c; } }
 

@@ -15,24 +15,14 @@ namespace UnityEngine.EventSystems
         public virtual bool IsActive() { return isActiveAndEnabled; }
     }
 
-    public enum MoveDirection { Left = 0, Up = 1, Right = 2, Down = 3, None = 4 }
-
     public class BaseEventData
     {
-        readonly EventSystem m_EventSystem;
-        public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
-        public GameObject selectedObject
-        {
-            get { return m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null; }
-            set { if (m_EventSystem != null) m_EventSystem.SetSelectedGameObject(value, this); }
-        }
+        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public class AxisEventData : BaseEventData
     {
-        public Vector2 moveVector { get; set; }
-        public MoveDirection moveDir { get; set; }
-        public AxisEventData(EventSystem eventSystem) : base(eventSystem) { moveVector = Vector2.zero; moveDir = MoveDirection.None; }
+        public AxisEventData(EventSystem eventSystem) : base(eventSystem) { }
     }
 
     public class PointerEventData : BaseEventData
@@ -42,33 +32,20 @@ namespace UnityEngine.EventSystems
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
         public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
         public InputButton button { get; set; }
     }
 
     public struct RaycastResult
     {
         GameObject m_GameObject;
-        public BaseRaycaster module;
-        public float distance;
-        public float index;
-        public int depth;
-        public int sortingOrder;
-        public Vector3 worldPosition;
-        public Vector3 worldNormal;
-        public Vector2 screenPosition;
 
         public GameObject gameObject { get { return m_GameObject; } set { m_GameObject = value; } }
     }
 
     public abstract class BaseRaycaster : UIBehaviour
     {
-        internal static readonly List<BaseRaycaster> s_Raycasters = new List<BaseRaycaster>();
-
         public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
         public abstract Camera eventCamera { get; }
-        protected override void OnEnable() { base.OnEnable(); if (!s_Raycasters.Contains(this)) s_Raycasters.Add(this); }
-        protected override void OnDisable() { s_Raycasters.Remove(this); base.OnDisable(); }
     }
 
     public class EventSystem : UIBehaviour
@@ -112,12 +89,10 @@ namespace UnityEngine.EventSystems
         protected override void OnEnable() { base.OnEnable(); s_Systems.Add(this); }
         protected override void OnDisable() { s_Systems.Remove(this); base.OnDisable(); }
 
-        /// <summary>Stand-in reset: forgets the event systems and raycasters of the last run.</summary>
+        /// <summary>Stand-in reset: forgets the event systems of the last run.</summary>
         internal static void Reset()
         {
             s_Systems.Clear();
-            BaseRaycaster.s_Raycasters.Clear();
-            UI.Selectable.s_Selectables.Clear();
         }
     }
 

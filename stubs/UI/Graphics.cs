@@ -84,27 +84,19 @@ namespace UnityEngine.UI
                 if (g.Raycast(pos, cam)) hits.Add((g, d));
             }
             hits.Sort((a, b) => b.depth.CompareTo(a.depth));
-            foreach (var (g, d) in hits)
+            foreach (var (g, _) in hits)
             {
                 Transform t = g.transform;
                 Vector3 forward = t.rotation * Vector3.forward;
                 if (m_IgnoreReversedGraphics && Vector3.Dot(cam == null ? Vector3.forward : cam.transform.rotation * Vector3.forward, forward) <= 0f) continue;
-                float distance = 0f;
-                Vector3 world = t.position;
                 if (cam != null)
                 {
                     Ray ray = cam.ScreenPointToRay(pos);
                     float den = Vector3.Dot(forward, ray.direction);
-                    distance = den == 0f ? 0f : Vector3.Dot(forward, t.position - ray.origin) / den;
+                    float distance = den == 0f ? 0f : Vector3.Dot(forward, t.position - ray.origin) / den;
                     if (distance < 0f) continue;
-                    world = ray.origin + ray.direction * distance;
                 }
-                resultAppendList.Add(new RaycastResult
-                {
-                    gameObject = g.gameObject, module = this, distance = distance, screenPosition = pos,
-                    index = resultAppendList.Count, depth = d, sortingOrder = c.sortingOrder,
-                    worldPosition = world, worldNormal = -forward,
-                });
+                resultAppendList.Add(new RaycastResult { gameObject = g.gameObject });
             }
         }
     }

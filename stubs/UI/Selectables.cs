@@ -1,8 +1,7 @@
 // Engine stand-in: UnityEngine.UI's selectables: Selectable (interactable, navigation, selection,
-// the pointer/select/move handlers), Navigation, ColorBlock, SpriteState, Button (onClick from a
+// the pointer/select handlers), Navigation, ColorBlock, SpriteState, Button (onClick from a
 // click or submit), Slider (clamped value, onValueChanged) and ScrollRect.
 using System;
-using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -11,13 +10,11 @@ namespace UnityEngine.UI
     public struct Navigation
     {
         [Flags]
-        public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
+        public enum Mode { None = 0, Automatic = 3, Explicit = 4 }
 
         public Mode mode { get; set; }
         public Selectable selectOnUp { get; set; }
         public Selectable selectOnDown { get; set; }
-        public Selectable selectOnLeft { get; set; }
-        public Selectable selectOnRight { get; set; }
         public static Navigation defaultNavigation { get { return new Navigation { mode = Mode.Automatic }; } }
     }
 
@@ -49,11 +46,9 @@ namespace UnityEngine.UI
         public Sprite highlightedSprite { get; set; }
     }
 
-    public class Selectable : UIBehaviour, IMoveHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
     {
         public enum Transition { None = 0, ColorTint = 1, SpriteSwap = 2 }
-
-        internal static readonly List<Selectable> s_Selectables = new List<Selectable>();
 
         [SerializeField] Navigation m_Navigation = Navigation.defaultNavigation;
         [SerializeField] Transition m_Transition = Transition.ColorTint;
@@ -84,69 +79,11 @@ namespace UnityEngine.UI
         public virtual bool IsInteractable() { return m_Interactable && CanvasGroup.Allow(transform, true); }
 
         protected override void Awake() { if (m_TargetGraphic == null) m_TargetGraphic = GetComponent<Graphic>(); }
-        protected override void OnEnable() { base.OnEnable(); s_Selectables.Add(this); }
-        protected override void OnDisable() { s_Selectables.Remove(this); base.OnDisable(); }
 
         public virtual void Select()
         {
             if (EventSystem.current == null || EventSystem.current.alreadySelecting) return;
             EventSystem.current.SetSelectedGameObject(gameObject);
-        }
-
-        /// <summary>The best interactable selectable in a world direction, from this one's rect
-        /// edge: the nearest well-aligned rect centre.</summary>
-        public Selectable FindSelectable(Vector3 dir)
-        {
-            dir = dir.normalized;
-            Vector3 localDir = Quaternion.Inverse(transform.rotation) * dir;
-            Vector3 pos = transform.TransformPoint(EdgePoint(transform as RectTransform, localDir));
-            float best = float.NegativeInfinity;
-            Selectable found = null;
-            foreach (Selectable sel in s_Selectables)
-            {
-                if (sel == this || sel == null || !sel.IsInteractable() || sel.navigation.mode == Navigation.Mode.None) continue;
-                var rt = sel.transform as RectTransform;
-                Vector3 center = rt != null ? (Vector3)rt.rect.center : Vector3.zero;
-                Vector3 v = sel.transform.TransformPoint(center) - pos;
-                float dot = Vector3.Dot(dir, v);
-                if (dot <= 0f) continue;
-                float score = dot / v.sqrMagnitude;
-                if (score > best) { best = score; found = sel; }
-            }
-            return found;
-        }
-        static Vector3 EdgePoint(RectTransform rect, Vector2 dir)
-        {
-            if (rect == null) return Vector3.zero;
-            if (dir != Vector2.zero) dir /= Mathf.Max(Mathf.Abs(dir.x), Mathf.Abs(dir.y));
-            Rect r = rect.rect;
-            return r.center + Vector2.Scale(r.size, dir * 0.5f);
-        }
-
-        Selectable Find(Selectable explicitTarget, Navigation.Mode axis, Vector3 dir)
-        {
-            if (m_Navigation.mode == Navigation.Mode.Explicit) return explicitTarget;
-            if ((m_Navigation.mode & axis) != 0) return FindSelectable(transform.rotation * dir);
-            return null;
-        }
-        public virtual Selectable FindSelectableOnLeft() { return Find(m_Navigation.selectOnLeft, Navigation.Mode.Horizontal, Vector3.left); }
-        public virtual Selectable FindSelectableOnRight() { return Find(m_Navigation.selectOnRight, Navigation.Mode.Horizontal, Vector3.right); }
-        public virtual Selectable FindSelectableOnUp() { return Find(m_Navigation.selectOnUp, Navigation.Mode.Vertical, Vector3.up); }
-        public virtual Selectable FindSelectableOnDown() { return Find(m_Navigation.selectOnDown, Navigation.Mode.Vertical, Vector3.down); }
-
-        void Navigate(AxisEventData eventData, Selectable sel)
-        {
-            if (sel != null && sel.IsActive()) eventData.selectedObject = sel.gameObject;
-        }
-        public virtual void OnMove(AxisEventData eventData)
-        {
-            switch (eventData.moveDir)
-            {
-                case MoveDirection.Right: Navigate(eventData, FindSelectableOnRight()); break;
-                case MoveDirection.Up: Navigate(eventData, FindSelectableOnUp()); break;
-                case MoveDirection.Left: Navigate(eventData, FindSelectableOnLeft()); break;
-                case MoveDirection.Down: Navigate(eventData, FindSelectableOnDown()); break;
-            }
         }
 
         public virtual void OnPointerDown(PointerEventData eventData)
@@ -219,31 +156,10 @@ namespace UnityEngine.UI
             m_Value = v;
             if (sendCallback) m_OnValueChanged.Invoke(v);
         }
-
-        bool Horizontal { get { return m_Direction == Direction.LeftToRight || m_Direction == Direction.RightToLeft; } }
-        bool Reversed { get { return m_Direction == Direction.RightToLeft || m_Direction == Direction.TopToBottom; } }
-        float StepSize { get { return m_WholeNumbers ? 1f : (m_MaxValue - m_MinValue) * 0.1f; } }
-
-        /// <summary>A move along the slider's own axis steps its value (unless a non-automatic
-        /// navigation has a neighbour there); other moves navigate.</summary>
-        public override void OnMove(AxisEventData eventData)
-        {
-            if (!IsActive() || !IsInteractable()) { base.OnMove(eventData); return; }
-            MoveDirection d = eventData.moveDir;
-            bool along = Horizontal ? d == MoveDirection.Left || d == MoveDirection.Right : d == MoveDirection.Up || d == MoveDirection.Down;
-            Selectable next = d == MoveDirection.Left ? FindSelectableOnLeft() : d == MoveDirection.Right ? FindSelectableOnRight() : d == MoveDirection.Up ? FindSelectableOnUp() : FindSelectableOnDown();
-            if (!along || navigation.mode != Navigation.Mode.Automatic && next != null)
-            {
-                base.OnMove(eventData);
-                return;
-            }
-            bool up = d == MoveDirection.Right || d == MoveDirection.Up;
-            Set(value + (up != Reversed ? StepSize : -StepSize));
-        }
     }
 
     [RequireComponent(typeof(RectTransform))]
-    public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
+    public class ScrollRect : UIBehaviour
     {
         public class ScrollRectEvent : UnityEvent<Vector2> { }
 
@@ -252,9 +168,7 @@ namespace UnityEngine.UI
         [SerializeField] bool m_Horizontal = true;
         [SerializeField] bool m_Vertical = true;
         [SerializeField] Vector2 m_NormalizedPosition;
-        [SerializeField] Vector2 m_Velocity;
         [NonSerialized] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
-        [NonSerialized] bool m_Dragging;
 
         protected ScrollRect() { }
 
@@ -290,36 +204,6 @@ namespace UnityEngine.UI
                 }
             }
             m_OnValueChanged.Invoke(m_NormalizedPosition);
-        }
-
-        public virtual void OnBeginDrag(PointerEventData eventData)
-        {
-            if (eventData.button != PointerEventData.InputButton.Left || !IsActive()) return;
-            m_Velocity = Vector2.zero;
-            m_Dragging = true;
-        }
-        /// <summary>Moves the content with the pointer: a drag of the content's hidden length
-        /// scrolls the whole way.</summary>
-        public virtual void OnDrag(PointerEventData eventData)
-        {
-            if (!m_Dragging || eventData.button != PointerEventData.InputButton.Left || !IsActive()) return;
-            RectTransform view = ViewRect;
-            if (m_Content == null || view == null) return;
-            Vector2 scale = view.lossyScale;
-            Rect cr = m_Content.rect, vr = view.rect;
-            for (int axis = 0; axis < 2; axis++)
-            {
-                if (axis == 0 ? !m_Horizontal : !m_Vertical) continue;
-                float hidden = cr.size[axis] - vr.size[axis];
-                if (hidden <= 0f || scale[axis] == 0f) continue;
-                SetNormalizedPosition(m_NormalizedPosition[axis] - eventData.delta[axis] / scale[axis] / hidden, axis);
-            }
-            if (Time.unscaledDeltaTime > 0f) m_Velocity = eventData.delta / Time.unscaledDeltaTime;
-        }
-        public virtual void OnEndDrag(PointerEventData eventData)
-        {
-            if (eventData.button != PointerEventData.InputButton.Left) return;
-            m_Dragging = false;
         }
     }
 }
