@@ -17,15 +17,7 @@ public class SaveTests : JobTest
         hatchback = Parked("Hatchback");
         cruiser = Parked("Parked cruiser");
         StandIn.SceneContents["OpenWorld"] = OpenWorld;
-        StandIn.SceneContents["Race0"] = scene =>
-        {
-            RacerProperties racer = ScriptableObject.CreateInstance<RacerProperties>();
-            racer.Prefab = TestWorld.RacerPrefab("Racer");
-            racer.RandomizeCustomizations = true;
-            racer.Difficulty = racer.Aggressiveness = 1;
-            Vector3[] road = Enumerable.Range(1, 10).Select(i => new Vector3(90, 0, 40 * i)).ToArray();
-            TestWorld.Race(new Vector3(90, 0, 0), 0, road, new[] { racer }, new[] { new Vector3(94, 0, 0) }, 10);
-        };
+        Races.Scene(0, new Races.Setup { Start = new Vector3(90, 0, 0), Racers = 1, RandomLooks = true });
         TestWorld.MoreManagers();
         // Kept across loads, as the startup keeps them: the world keeper, the player's spawner
         // (its genuine check quits; the test goes on behind it) and the memory manager.
@@ -50,7 +42,7 @@ public class SaveTests : JobTest
     {
         TestWorld.Ground();
         TestWorld.Hud();
-        TestWorld.RaceHud();
+        Races.Hud();
         TestWorld.ChaseHud();
         TestWorld.Daylight(300, false);
         new GameObject("Directional Light", typeof(Light));

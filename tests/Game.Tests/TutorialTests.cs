@@ -31,7 +31,7 @@ public class TutorialTests : JobTest
     {
         TestWorld.Ground();
         TestWorld.Hud();
-        TestWorld.RaceHud();
+        Races.Hud();
         TestWorld.Daylight(300, false);
         new GameObject("Directional Light", typeof(Light));
         TestWorld.PauseMenuPanel();
@@ -47,7 +47,7 @@ public class TutorialTests : JobTest
     static void TutorialFinal(Scene scene)
     {
         new GameObject("Tutorial music", typeof(AudioSource)).AddComponent<MusicPlayer>();
-        TestWorld.Race(new Vector3(-396, 0, -300), 60f, new[] { new Vector3(-396, 0, -200), new Vector3(-396, 0, -100) });
+        Races.Build(new Races.Setup { Start = new Vector3(-396, 0, -300), Racers = 0, TargetTime = 60f });
         GameObject intro = new GameObject("Intro");
         intro.SetActive(false);
         intro.AddComponent<AudioSource>().playOnAwake = false;

@@ -32,18 +32,11 @@ public static class Races
             TestWorld.Child(c, "EventType").AddComponent<Text>();
             TestWorld.Child(c, "EventName").AddComponent<Text>();
         });
-        graphics.RacerAvatar = StandIn.Prefab("RacerAvatar", root =>
-        {
-            root.AddComponent<RectTransform>();
-            root.AddComponent<OpponentAvatar>();
-            TestWorld.Child(root, "AvatarImage").AddComponent<Image>();
-            TestWorld.Child(root, "Name").AddComponent<Text>();
-        });
         graphics.Race = TestWorld.MapIcon("Race Icon");
         TestWorld.Child(graphics.Race, "Icon").AddComponent<MeshRenderer>();
 
         Hud();
-        PauseMenu();
+        TestWorld.PauseMenuPanel();
 
         GameObject progression = new GameObject("RaceProgression");
         progression.SetActive(false);
@@ -85,12 +78,19 @@ public static class Races
     }
 
     /// <summary>The HUD's race parts: under "Canvas" (TestWorld's driving HUD) the start-event
-    /// prompt, the blackout, the countdown and the hidden race window (time, lap, position, time
-    /// target, wrong way); the results screen, the intro's skip canvas and the start-event
-    /// panel.</summary>
-    static void Hud()
+    /// prompt, the blackout, the countdown, the hidden race window (time, lap, position, time
+    /// target, wrong way) and the racers' avatars (GraphicsManager's prefab); the results screen,
+    /// the intro's skip canvas and the start-event panel.</summary>
+    public static void Hud()
     {
         GameObject canvas = GameObject.Find("Canvas");
+        GraphicsManager.instance.RacerAvatar = StandIn.Prefab("RacerAvatar", root =>
+        {
+            root.AddComponent<RectTransform>();
+            root.AddComponent<OpponentAvatar>();
+            TestWorld.Child(root, "AvatarImage").AddComponent<Image>();
+            TestWorld.Child(root, "Name").AddComponent<Text>();
+        });
         Add<Button>(canvas, "Start Event Button");
         Add<Image>(canvas, "Start Event Graphic");
         Add<Text>(canvas, "Start Event Status");
@@ -170,23 +170,16 @@ public static class Races
         unlock.Window.SetActive(false);
     }
 
-    /// <summary>The pause menu's root with its hidden panel, which holds the quit and end-race
-    /// buttons (QuitButton).</summary>
-    static void PauseMenu()
-    {
-        PauseMenuHandler handler = TestWorld.PauseMenu();
-        handler.PauseMenu = TestWorld.Child(handler.gameObject, "Panel");
-        QuitButton quit = Add<Button>(handler.PauseMenu, "Quit").gameObject.AddComponent<QuitButton>();
-        quit.EndRace = Add<Button>(handler.PauseMenu, "EndRace").gameObject;
-        handler.PauseMenu.SetActive(false);
-    }
-
-    /// <summary>How a race scene is laid out: racers (none for a time trial against TargetTime),
-    /// laps (0 for a sprint), the intro (a countdown, with a camera flight of Flight seconds
-    /// first when above 0, or a drive-by of Flight seconds).</summary>
+    /// <summary>How a race scene is laid out: where its start line lies (Start: the route, grid
+    /// and player's start below are laid out from there), racers (none for a time trial against
+    /// TargetTime; RandomLooks gives them random parts and paint), laps (0 for a sprint), the intro
+    /// (a countdown, with a camera flight of Flight seconds first when above 0, or a drive-by of
+    /// Flight seconds).</summary>
     public class Setup
     {
+        public Vector3 Start;
         public int Racers = 2;
+        public bool RandomLooks;
         public float TargetTime;
         public int Laps;
         public RaceInitializer.animationType Intro = RaceInitializer.animationType.Countdown;
@@ -196,8 +189,8 @@ public static class Races
         public bool Replaced;
     }
 
-    /// <summary>The route: Waypoints points on a circle of Radius m through the start line at the
-    /// origin (heading +z, turning right); waypoint k lies 10 m + k laps/Waypoints along it.</summary>
+    /// <summary>The route: Waypoints points on a circle of Radius m through the start line (at the
+    /// origin unless Setup.Start moves it; heading +z, turning right); waypoint k lies 10 m + k laps/Waypoints along it.</summary>
     public const int Waypoints = 8;
     public const float Radius = 60f;
 
@@ -235,10 +228,11 @@ public static class Races
     /// <summary>A race scene's objects: RaceInitializer, the route of RaceWaypoints under it, the
     /// grid and the racers' RacerProperties (the first, "Vince", with an avatar); the intro's camera
     /// or the drive-by's replays.</summary>
-    static void Build(Setup setup)
+    public static void Build(Setup setup)
     {
         GameObject root = new GameObject("RaceInitializer");
         root.SetActive(false);
+        root.transform.position = setup.Start;
         RaceReplacer replacer = setup.Replaced ? root.AddComponent<RaceReplacer>() : null;
         RaceInitializer race = root.AddComponent<RaceInitializer>();
         race.AnimationType = setup.Intro;
@@ -280,6 +274,7 @@ public static class Races
             racer.RacerColor = new Material(Shader.Find("Standard")) { name = "Racer" + i + " Paint" };
             racer.Difficulty = 1f;
             racer.Aggressiveness = 1f;
+            racer.RandomizeCustomizations = setup.RandomLooks;
             if (i == 0)
             {
                 racer.racerName = "Vince";

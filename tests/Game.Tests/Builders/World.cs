@@ -100,8 +100,9 @@ public static class TestWorld
     }
 
     /// <summary>An AI racer's car: the shared car (weaker: torque 6, gears shifting at three
-    /// quarters of the player's speeds) with RaceAI (no nitro) and its RaceProgress, a ColorChooser
-    /// and a RacerCustomizer whose body renderer carries the "Paint" material.</summary>
+    /// quarters of the player's speeds), damageable and customizable (Customizable, two parts a
+    /// slot), driven by RaceAI (no nitro) with its RaceProgress, and a ColorChooser over the paint,
+    /// which the body's renderer carries too.</summary>
     public static GameObject RacerCarPrefab(string name = "RacerCar")
     {
         return StandIn.Prefab(name, root =>
@@ -113,18 +114,12 @@ public static class TestWorld
                 car.Gears[i].upshiftSpeed *= 0.75f;
                 car.Gears[i].downshiftSpeed *= 0.75f;
             }
+            Customizable(root, 2, 2, 2, 2, 2, 2);
+            // A serialized array field is never null: no nitro, no nitro visuals.
             root.AddComponent<RaceAI>().nV = new NitroVisuals[0];
-            Material paint = new Material(Shader.Find("Standard")) { name = "Paint" };
+            Material paint = root.GetComponent<RacerCustomizer>().defaultMat;
             car.body.gameObject.AddComponent<MeshRenderer>().sharedMaterial = paint;
             root.AddComponent<ColorChooser>().BodyMaterial = paint;
-            RacerCustomizer custom = root.AddComponent<RacerCustomizer>();
-            custom.defaultMat = paint;
-            custom.frontBumpers = custom.rearBumpers = custom.hoods = custom.spoilers = custom.sides = new GameObject[0];
-            custom.isWideBody = new[] { false };
-            custom.WidebodyCollider = Child(root, "WidebodyCollider");
-            custom.Wheels = new Transform[0];
-            custom.negativeMultiplier = new bool[0];
-            custom.body = car.body;
         });
     }
 
@@ -135,16 +130,6 @@ public static class TestWorld
         Car(root);
         root.AddComponent<PlayerController>();
         root.AddComponent<ApplyCustomizations>();
-    }
-
-    /// <summary>A car that no player drives (a racer): the shared car (Car). more adds parts.</summary>
-    public static GameObject CarPrefab(string name, System.Action<GameObject> more = null)
-    {
-        return StandIn.Prefab(name, root =>
-        {
-            Car(root);
-            more?.Invoke(root);
-        });
     }
 
     /// <summary>The car that the player's and the other drivers' prefabs share: rigidbody, engine
@@ -504,74 +489,6 @@ public static class TestWorld
         GameObject pointer = Child(handler.PauseMenu, "NextEvent");
         pointer.AddComponent<PointAtNextEvent>().Pointer = Child(pointer, "Arrow").transform;
         return handler;
-    }
-
-    /// <summary>The race parts of the world's HUD that RaceInitializer and SpawnPlayer look up: the
-    /// intro's skip canvas ("CutsceneCanvas" with its button), "Race Window" with the time, lap,
-    /// position and time-trial windows, "CountdownAnim", "Wrong Way" and "Blackout".</summary>
-    public static void RaceHud()
-    {
-        GameObject cutscene = new GameObject("CutsceneCanvas", typeof(Canvas));
-        Child(cutscene, "Skip").AddComponent<Button>();
-        cutscene.SetActive(false);
-        GameObject window = new GameObject("Race Window", typeof(Canvas));
-        Child(window, "Race Time").AddComponent<Text>();
-        Child(window, "Lap");
-        Child(window, "LapNum").AddComponent<Text>();
-        Child(window, "Lap animation").AddComponent<Text>().gameObject.AddComponent<AnimateText>();
-        Child(window, "PositionWindow");
-        Child(Child(window, "TimeWindow"), "TimeTarget").AddComponent<Text>();
-        window.SetActive(false);
-        new GameObject("CountdownAnim", typeof(Text)).AddComponent<AnimateText>();
-        new GameObject("Wrong Way").AddComponent<Text>();
-        new GameObject("Blackout").AddComponent<Image>();
-    }
-
-    /// <summary>A race as a race scene holds it: RaceInitializer (a countdown; against the clock
-    /// with the target time given, or against the racers given, from the grid) over a chain of
-    /// RaceWaypoints through the points (the race ends at the progress endRace, when given), the
-    /// player's start at start, the route arrows.</summary>
-    public static RaceInitializer Race(Vector3 start, float targetTime, Vector3[] points, RacerProperties[] racers = null, Vector3[] grid = null, int endRace = 0)
-    {
-        GameObject root = new GameObject("RaceInitializer");
-        root.SetActive(false);
-        RaceInitializer race = root.AddComponent<RaceInitializer>();
-        race.AnimationType = RaceInitializer.animationType.Countdown;
-        race.opponentType = racers == null ? RaceInitializer.OpponentType.Time : RaceInitializer.OpponentType.Car;
-        race.targetTime = targetTime;
-        race.racerProperties = racers ?? new RacerProperties[0];
-        race.VehiclePositions = new Transform[grid == null ? 0 : grid.Length];
-        for (int i = 0; i < race.VehiclePositions.Length; i++)
-            race.VehiclePositions[i] = Child(root, "Grid" + i, grid[i]).transform;
-        race.playerPosition = Child(root, "PlayerStart", start).transform;
-        race.Flares = new Transform[0];
-        race.arrows = Child(root, "Arrows");
-        race.arrowMat = new Material(Shader.Find("Arrows"));
-        RaceWaypoints next = null;
-        for (int i = points.Length - 1; i >= 0; i--)
-        {
-            RaceWaypoints waypoint = Child(root, "Waypoint" + i, points[i]).AddComponent<RaceWaypoints>();
-            waypoint.next = next ? next.transform : null;
-            // Each gate faces along the route.
-            waypoint.transform.rotation = Quaternion.LookRotation(points[Mathf.Min(i + 1, points.Length - 1)] - points[Mathf.Max(i - 1, 0)]);
-            next = waypoint;
-        }
-        race.firstWaypoint = next.transform;
-        race.endRace = endRace;
-        root.SetActive(true);
-        return race;
-    }
-
-    /// <summary>An AI racer: a damageable, customizable car (CarPrefab, Customizable) driven by RaceAI
-    /// along the race's waypoints, with its RaceProgress.</summary>
-    public static GameObject RacerPrefab(string name)
-    {
-        return CarPrefab(name, root =>
-        {
-            Customizable(root, 2, 2, 2, 2, 2, 2);
-            // A serialized array field is never null: no nitro, no nitro visuals.
-            root.AddComponent<RaceAI>().nV = new NitroVisuals[0];
-        });
     }
 
     public static GameObject Child(GameObject parent, string name, Vector3 localPosition = default(Vector3))
