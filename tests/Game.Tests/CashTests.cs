@@ -8,8 +8,6 @@ using Xunit;
 /// the garage's screens.</summary>
 public class CashTests : JobTest
 {
-    static int Money { get { return PlayerPrefs.GetInt("Money", StatsManager.DefaultMoney); } }
-
     [Fact]
     public void PacksShowStorePricesAndOnlyAPaidPurchaseGrantsTheCash()
     {
@@ -27,11 +25,11 @@ public class CashTests : JobTest
         Assert.Equal("200,000\n\n9.99 USD", buttons.TwoHundred.text);
 
         buttons.Purchase(25000);
-        Assert.Equal(15500, Money);
+        Assert.Equal(15500, Garage.Money);
 
         StandInStore.Pays = true;
         buttons.Purchase(25000);
-        Assert.Equal(40500, Money);
+        Assert.Equal(40500, Garage.Money);
     }
 
     [Fact]

@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>J37: the cheats, through ShowCheatWindow's button handlers.</summary>
@@ -41,19 +40,12 @@ public class CheatTests : JobTest
     /// <summary>The player's car with its chase HUD, and cops set on it, 30 m behind.</summary>
     static ChaseAI[] Chase(int count)
     {
-        GameObject hud = new GameObject("Chase HUD", typeof(Canvas));
-        TestWorld.Child(hud, "Cops").AddComponent<Text>().tag = "UI/NumberOfCops";
-        TestWorld.Child(hud, "Escape Timer").AddComponent<Text>().tag = "UI/EscapeTimer";
-        foreach (string text in new[] { "Time Text", "Pursuit Text", "Fine Text" })
-            TestWorld.Child(hud, text).AddComponent<Text>();
-        TestWorld.Child(hud, "Cop Text Animation").AddComponent<AnimateText>();
-        TestWorld.Child(hud, "Cop Image").AddComponent<Image>();
+        TestWorld.ChaseHud();
         GameObject prefab = TestWorld.PlayerCarPrefab();
         prefab.AddComponent<ChaseUI>();
         CarPhysics player = TestWorld.SpawnPlayer(Vector3.zero, 0, prefab);
 
-        PoliceSpeechManager radio = new GameObject("Police Radio").AddComponent<PoliceSpeechManager>();
-        radio.BullhornStop = radio.UnitNumbers = new[] { Resources.Load<AudioClip>("Bullhorn") };
+        TestPolice.Radio();
         GameObject cop = TestWorld.PlayerCarPrefab("Cop");
         cop.tag = "Untagged";
         Object.DestroyImmediate(cop.GetComponent<PlayerController>());
@@ -86,32 +78,6 @@ public class CheatTests : JobTest
         Assert.False(ChaseManager.isPlayerWanted);
     }
 
-    /// <summary>The player's car with its damage model: the painted body it dents, the lights it
-    /// moves (their own flares are left off), and the effects it spawns.</summary>
-    static CarPhysics DamageablePlayer()
-    {
-        TestWorld.Managers();
-        GraphicsManager graphics = GraphicsManager.instance;
-        graphics.WreckedChunks = StandIn.Prefab("WreckedChunks", root => { root.AddComponent<ParticleSystem>(); root.AddComponent<WreckedChunks>(); });
-        graphics.Sparks = StandIn.Prefab("Sparks", root => { root.AddComponent<ParticleSystem>(); root.AddComponent<Sparks>(); });
-        graphics.BlownSparks = StandIn.Prefab("BlownSparks");
-        graphics.HealthMeter = new Material(Shader.Find("HealthMeter"));
-        GameObject car = TestWorld.PlayerCarPrefab();
-        StandIn.Prefab("Damage model", _ =>
-        {
-            GameObject body = car.transform.Find("Body").gameObject;
-            body.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new[] { Vector3.zero, Vector3.forward, Vector3.right }, normals = new[] { Vector3.up, Vector3.up, Vector3.up }, triangles = new[] { 0, 1, 2 } };
-            MeshRenderer paint = body.AddComponent<MeshRenderer>();
-            paint.sharedMaterial = new Material(Shader.Find("Standard")) { name = "Paint" };
-            CarLights lights = TestWorld.Child(car, "Lights").AddComponent<CarLights>();
-            lights.enabled = false;
-            lights.FrontLights = lights.RearLights = lights.ReverseLights = new Transform[0];
-            lights.HeadLight = lights.transform;
-            car.AddComponent<CarDamage>().materialRenderer = paint;
-        });
-        return TestWorld.SpawnPlayer(Vector3.zero, 0, car);
-    }
-
     [Fact]
     public void RepairMendsTheBodyAndTyres()
     {
@@ -119,7 +85,7 @@ public class CheatTests : JobTest
         PlayerPrefs.SetFloat("Health", 900);
         PlayerPrefs.SetFloat("Front Health", 100);
         ArrayPrefs.SetBool("Blown Tires", true);
-        CarPhysics car = DamageablePlayer();
+        CarPhysics car = TestWorld.SpawnDamageable(Vector3.zero).GetComponent<CarPhysics>();
         float grip = car.MaxGrip;
         Assert.Equal(900, CarDamage.player.currentHealth);
         Assert.True(CarDamage.player.TiresBlown);

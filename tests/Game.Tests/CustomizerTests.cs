@@ -9,8 +9,6 @@ public class CustomizerTests : JobTest
 
     public CustomizerTests() { car = Garage.Car("GT"); }
 
-    static int Money { get { return PlayerPrefs.GetInt("Money", StatsManager.DefaultMoney); } }
-
     static void Press(System.Action handler)
     {
         handler();
@@ -36,7 +34,7 @@ public class CustomizerTests : JobTest
         Assert.False(Part("Hood0").activeSelf);
 
         Press(init.PurchasePart);
-        Assert.Equal(StatsManager.DefaultMoney - 2500, Money);
+        Assert.Equal(StatsManager.DefaultMoney - 2500, Garage.Money);
         Assert.Equal(1, PlayerPrefs.GetInt("GTHood2"));
         Assert.Equal(2, PlayerPrefs.GetInt("GTHood"));
         Assert.Equal("Installed", init.PartState.text);
@@ -53,7 +51,7 @@ public class CustomizerTests : JobTest
         Assert.Equal("Install", init.PartState.text);
         Press(init.InstallPart);
         Assert.Equal(0, PlayerPrefs.GetInt("GTHood"));
-        Assert.Equal(StatsManager.DefaultMoney - 2500, Money);
+        Assert.Equal(StatsManager.DefaultMoney - 2500, Garage.Money);
 
         // Leaving after browsing shows the installed part again.
         init.PreviousPart();
@@ -79,7 +77,7 @@ public class CustomizerTests : JobTest
         Assert.All(wheels, w => Assert.Same(CustomWheels.instance.Wheels[0], w.sharedMaterial));
 
         Press(init.PurchasePart);
-        Assert.Equal(StatsManager.DefaultMoney - 3000, Money);
+        Assert.Equal(StatsManager.DefaultMoney - 3000, Garage.Money);
         Assert.Equal(1, PlayerPrefs.GetInt("GTRims0"));
         Assert.Equal(0, PlayerPrefs.GetInt("GTRims"));
         Assert.Equal("Installed", init.PartState.text);
@@ -111,7 +109,7 @@ public class CustomizerTests : JobTest
         Assert.Same(lights.Blacked, lights.material.mainTexture);
 
         Press(init.PurchasePart);
-        Assert.Equal(StatsManager.DefaultMoney - 1000, Money);
+        Assert.Equal(StatsManager.DefaultMoney - 1000, Garage.Money);
         Assert.True(ArrayPrefs.GetBool("GTOwnsTailLights") && ArrayPrefs.GetBool("GTTailLights"));
         Assert.Same(lights.Blacked, ApplyCustomizations.texture);
         Assert.Equal("Installed", init.PartState.text);
@@ -119,7 +117,7 @@ public class CustomizerTests : JobTest
         Press(init.PreviousPart);
         Assert.Equal("Install", init.PartState.text);
         Press(init.InstallPart);
-        Assert.Equal(StatsManager.DefaultMoney - 1000, Money);
+        Assert.Equal(StatsManager.DefaultMoney - 1000, Garage.Money);
         Assert.False(ArrayPrefs.GetBool("GTTailLights"));
         Assert.Same(lights.Stock, ApplyCustomizations.texture);
         Assert.Equal("Installed", init.PartState.text);
@@ -143,7 +141,7 @@ public class CustomizerTests : JobTest
 
         Press(init.PurchasePart);
         Assert.True(GameObject.Find("InsufficientFunds"));
-        Assert.Equal(500, Money);
+        Assert.Equal(500, Garage.Money);
         Assert.Equal(0, PlayerPrefs.GetInt(ownedKey));
         Assert.False(PlayerPrefs.HasKey("GT" + screen));
     }

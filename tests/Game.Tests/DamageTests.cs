@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -161,7 +160,7 @@ public class DamageTests : JobTest
         GameObject recover = TestWorld.Child(GameObject.Find("Canvas"), "Recover");
         recover.AddComponent<Button>().onClick.AddListener(recover.AddComponent<RecoverVehicle>().Recover);
         StandIn.Step();
-        ExecuteEvents.Execute(recover, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        Ui.Click(recover);
         Assert.Equal(near.transform.position, car.transform.position);
         Assert.Equal(Vector3.forward, car.transform.forward);
         Assert.Equal(Vector3.zero, car.GetComponent<Rigidbody>().velocity);

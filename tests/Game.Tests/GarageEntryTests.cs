@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -24,11 +23,6 @@ public class GarageEntryTests : JobTest
         StandIn.Step();
     }
 
-    static void Click(Button button)
-    {
-        ExecuteEvents.Execute(button.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-    }
-
     [Fact]
     public void WithinFifteenMetresThePromptTakesTheCarIntoTheGarage()
     {
@@ -40,7 +34,7 @@ public class GarageEntryTests : JobTest
         Assert.Equal("Enter Garage", label.text);
         StandIn.SetAxis("TriggerRight", 0f);
 
-        Click(prompt);
+        Ui.Click(prompt.gameObject);
         Assert.False(PauseMenuHandler.pauseMenuHandler.gameObject.activeSelf);
         Assert.False(PlayerController.Instance.enabled);
         Assert.True(car.attachedRigidbody.isKinematic);
@@ -62,7 +56,7 @@ public class GarageEntryTests : JobTest
         StandIn.RunSeconds(1f);
         Assert.False(prompt.enabled);
         Assert.Equal("Lose the Cops", label.text);
-        Click(prompt);
+        Ui.Click(prompt.gameObject);
         StandIn.RunSeconds(5f);
         Assert.NotEqual("Menu", SceneManager.GetActiveScene().name);
         Assert.False(ArrayPrefs.GetBool("In Garage"));

@@ -17,8 +17,7 @@ public class LeaveGarageTests : JobTest
         City.Managers();
         City.Make<Camera>("Main Camera", c => c.gameObject.AddComponent<CameraManager>());
         TestWorld.Hud();
-        new GameObject("CountdownAnim", typeof(Text));
-        new GameObject("Race Window");
+        Races.Hud();
         City.Make<ExitGarage>("Exit", e => e.transform.position = Spawn);
         City.Make<ExitGarage>("FarExit", e => { e.transform.position = new Vector3(-600, 0, 500); e.DriveTime = 0.5f; });
     }
@@ -72,8 +71,8 @@ public class LeaveGarageTests : JobTest
         ui.DeInitializeTuning();
         UpgradeInitializer up = Garage.UpgradeScreen();
         up.InitializeNitro();
-        Garage.Click(up.Viewport.GetChild(3).gameObject);
-        Garage.Click(up.PartButton.gameObject);
+        Ui.Click(up.Viewport.GetChild(3).gameObject);
+        Ui.Click(up.PartButton.gameObject);
         Assert.Equal(StatsManager.DefaultMoney - 1000 - 5000 - 2000, PlayerPrefs.GetInt("Money"));
 
         // The garage's drive button.
@@ -85,7 +84,7 @@ public class LeaveGarageTests : JobTest
         drive.AddComponent<Button>().onClick.AddListener(() => load.loadLevel(true));
         drive.SetActive(true);
         StandIn.SceneContents["OpenWorld"] = OpenWorld;
-        Garage.Click(drive);
+        Ui.Click(drive);
 
         // Time is held while the zones around the spawn load.
         Assert.True(StandIn.RunUntil(() => CarPhysics.Player != null, 600));

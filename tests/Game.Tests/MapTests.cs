@@ -45,12 +45,7 @@ public class MapTests : JobTest
         graphics.Garage = Icon("Garage");
         graphics.Repair = Icon("Repair");
         graphics.Race = Icon("Race");
-        graphics.EventIndicator = StandIn.Prefab("EventIndicator", root =>
-        {
-            GameObject c = TestWorld.Child(TestWorld.Child(root, "Mesh"), "C");
-            TestWorld.Child(c, "EventType").AddComponent<Text>();
-            TestWorld.Child(c, "EventName").AddComponent<Text>();
-        });
+        graphics.EventIndicator = Races.EventIndicator();
         GameObject camera = new GameObject("Main Camera", typeof(Camera), typeof(CameraManager));
         camera.transform.SetPositionAndRotation(player + new Vector3(-10, 5, -10), Quaternion.Euler(0, 30, 0));
     }
@@ -70,17 +65,7 @@ public class MapTests : JobTest
     {
         World(Vector3.zero);
         // A garage with its entry prompt.
-        GameObject prompt = new GameObject("Garage Entry Canvas", typeof(Canvas));
-        TestWorld.Child(prompt, "Garage Entry Button").AddComponent<Button>();
-        TestWorld.Child(prompt, "Garage Entry Fadeout").AddComponent<Image>();
-        TestWorld.Child(prompt, "Garage Entry Image").AddComponent<Image>();
-        TestWorld.Child(prompt, "Garage Entry Text").AddComponent<Text>();
-        GameObject garage = new GameObject("Garage");
-        garage.SetActive(false);
-        EnterGarage enter = garage.AddComponent<EnterGarage>();
-        enter.GarageLocation = enter.spawnLocation = TestWorld.Child(garage, "Door", new Vector3(300, 0, 40)).transform;
-        enter.camera = TestWorld.Child(garage, "Garage Camera").AddComponent<Camera>();
-        garage.SetActive(true);
+        TestWorld.Garage(new Vector3(300, 0, 40));
         // A repair shop and its flash.
         GameObject flash = new GameObject("WhiteFlashUI");
         flash.SetActive(false);

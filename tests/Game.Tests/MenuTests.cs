@@ -107,22 +107,10 @@ public class MenuTests : JobTest
     {
         TestWorld.Ground();
         TestWorld.Hud();
-        new GameObject("CountdownAnim", typeof(Text));
-        new GameObject("Race Window");
-        new GameObject("Sun");
-        GameObject day = new GameObject("Daylight");
-        day.SetActive(false);
-        DaylightCycle cycle = day.AddComponent<DaylightCycle>();
-        cycle.Light = new GameObject("Directional Light", typeof(Light)).transform;
-        cycle.skyMaterial = new Material(Shader.Find("Sky"));
-        cycle.SunBackMaterial = new Material(Shader.Find("SunBack"));
-        cycle.sunMaterial = new Material(Shader.Find("Sun"));
-        day.SetActive(true);
-        new GameObject("Pause Menu").AddComponent<PauseMenuHandler>();
-        GameObject roadblocks = new GameObject("Roadblocks");
-        roadblocks.SetActive(false);
-        roadblocks.AddComponent<RoadBlockSpawner>().CarObjects = new[] { StandIn.Prefab("Roadblock Car") };
-        roadblocks.SetActive(true);
+        Races.Hud();
+        TestWorld.Daylight(300f, false);
+        TestWorld.PauseMenu();
+        TestPolice.RoadBlocks();
     }
 
     [Fact]

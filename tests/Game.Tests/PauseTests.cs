@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -37,16 +36,11 @@ public class PauseTests : JobTest
         StandIn.Step();
     }
 
-    static void Click(Button button)
-    {
-        ExecuteEvents.Execute(button.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-    }
-
     [Fact]
     public void PauseStopsTimeAndSoundAndResumeRestoresThem()
     {
         Time.timeScale = 0.5f;
-        Click(pause);
+        Ui.Click(pause.gameObject);
         float time = Time.time, sound = engine.time;
         StandIn.RunSeconds(1f);
         Assert.True(PauseMenuHandler.isPaused);
@@ -54,7 +48,7 @@ public class PauseTests : JobTest
         Assert.Equal(time, Time.time);
         Assert.Equal(sound, engine.time);
 
-        Click(resume);
+        Ui.Click(resume.gameObject);
         StandIn.RunSeconds(1f);
         Assert.False(menu.activeSelf);
         Assert.Equal(0.5f, Time.timeScale);
@@ -91,13 +85,13 @@ public class PauseTests : JobTest
         Assert.Equal(0f, Time.timeScale);
         Assert.True(AudioListener.pause);
 
-        Click(pause);
+        Ui.Click(pause.gameObject);
         Assert.False(PauseMenuHandler.isPaused);
         Assert.False(menu.activeSelf);
         results.SetActive(false);
         Assert.Equal(1f, Time.timeScale);
         Assert.False(AudioListener.pause);
-        Click(pause);
+        Ui.Click(pause.gameObject);
         Assert.True(PauseMenuHandler.isPaused);
     }
 }

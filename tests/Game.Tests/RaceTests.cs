@@ -9,7 +9,7 @@ public class RaceTests : JobTest
 {
     const int Race = 29;
     static Text Text(string name) { return GameObjectExtension.Find(name).GetComponent<Text>(); }
-    static void Click(string name) { Garage.Click(GameObjectExtension.Find(name)); }
+    static void Click(string name) { Ui.Click(GameObjectExtension.Find(name)); }
 
     /// <summary>The open world with the frontier event Race 29 (tier 2, as the player's car) 20 m
     /// ahead, the player driven up to it and the race started.</summary>

@@ -80,7 +80,6 @@ public class SettingsTests : JobTest
         Assert.Equal(-25f, Level(gameplay, "Gameplay Volume"));
     }
 
-    static Text Label(string name) { return new GameObject(name).AddComponent<Text>(); }
     static bool Shown(string name) { return GameObjectExtension.Find(name).activeSelf; }
 
     /// <summary>A camera view of ToggleViews: a camera under it.</summary>
@@ -111,10 +110,10 @@ public class SettingsTests : JobTest
         GameObject menu = new GameObject("Settings");
         menu.SetActive(false);
         SettingsManager settings = menu.AddComponent<SettingsManager>();
-        settings.ControlText = Label("Control");
-        settings.CameraText = Label("Camera");
-        settings.UnitText = Label("Units");
-        settings.TransmissionText = Label("Transmission");
+        settings.ControlText = Garage.Label("Control");
+        settings.CameraText = Garage.Label("Camera");
+        settings.UnitText = Garage.Label("Units");
+        settings.TransmissionText = Garage.Label("Transmission");
         settings.Transmission = new[] { TestWorld.Child(GameObject.Find("Canvas"), "ShiftUp") };
         settings.Highlights = new[] { new GameObject("Tilt"), new GameObject("Touch"), new GameObject("Wheel") };
         menu.SetActive(true);

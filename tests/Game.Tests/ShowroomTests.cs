@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>J5: buying a car in the showroom, browsed with CarChooser, bought through PurchaseCar's
@@ -8,8 +7,6 @@ public class ShowroomTests : JobTest
 {
     CarChooser chooser;
     PurchaseCar shop;
-
-    static int Money { get { return PlayerPrefs.GetInt("Money", StatsManager.DefaultMoney); } }
 
     /// <summary>The showroom scene's part: StatsManager, the Showroom (its Start marks the scene as
     /// the showroom), three cars (tiers 1, 1, 2) and the buy panel.</summary>
@@ -35,8 +32,8 @@ public class ShowroomTests : JobTest
         shop = panel.AddComponent<PurchaseCar>();
         shop.Prices = new[] { 10000, 12000, 30000 };
         shop.tier = new[] { 1, 1, 2 };
-        shop.showText = new GameObject("Label").AddComponent<Text>();
-        shop.ConfirmationText = new GameObject("Confirmation").AddComponent<Text>();
+        shop.showText = Garage.Label("Label");
+        shop.ConfirmationText = Garage.Label("Confirmation");
         shop.ConfirmPurchase = new GameObject("ConfirmPurchase");
         shop.InsufficientFunds = new GameObject("InsufficientFunds");
         shop.ConfirmPurchase.SetActive(false);
@@ -62,7 +59,7 @@ public class ShowroomTests : JobTest
         shop.FinishPurchase();
         StandIn.Step();
         Assert.False(shop.ConfirmPurchase.activeSelf);
-        Assert.Equal(StatsManager.DefaultMoney - 12000, Money);
+        Assert.Equal(StatsManager.DefaultMoney - 12000, Garage.Money);
         Assert.True(ArrayPrefs.GetBool("OwnsCar1"));
         Assert.Equal("Owned", shop.showText.text);
         // The car bought is the one chosen to drive.
@@ -84,7 +81,7 @@ public class ShowroomTests : JobTest
         shop.Back();
         StandIn.Step();
         Assert.False(shop.InsufficientFunds.activeSelf);
-        Assert.Equal(5000, Money);
+        Assert.Equal(5000, Garage.Money);
         Assert.False(ArrayPrefs.GetBool("OwnsCar0"));
         Assert.Null(SpawnPlayer.Prefab);
     }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -17,11 +16,6 @@ public class StartTests : JobTest
         SceneManager.sceneLoaded += (scene, mode) => loaded.Add(scene.name);
         SceneManager.LoadScene(0);
         StandIn.Step(2);
-    }
-
-    static void Click(string name)
-    {
-        ExecuteEvents.Execute(GameObject.Find(name), new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
     }
 
     [Fact]
@@ -40,8 +34,8 @@ public class StartTests : JobTest
     {
         Start(ownsStarterCar: false);
         StandIn.RunSeconds(0.5f);
-        Click("Skip");
-        Click("Skip");
+        Ui.Click(GameObject.Find("Skip"));
+        Ui.Click(GameObject.Find("Skip"));
         StandIn.Step(10);
         Assert.Equal(new[] { "Startup", "OpenWorld" }, loaded);
         Assert.True(InitializeGame.inTutorial);

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -67,7 +66,7 @@ public class TutorialTests : JobTest
     {
         SceneManager.LoadScene(0);
         StandIn.RunSeconds(0.5f);
-        ExecuteEvents.Execute(GameObject.Find("Skip"), new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        Ui.Click(GameObject.Find("Skip"));
         StandIn.Step(5);
         SceneManager.LoadScene("Menu");
         StandIn.Step(2);

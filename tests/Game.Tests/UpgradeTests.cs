@@ -36,7 +36,7 @@ public class UpgradeTests : JobTest
 
     Button Row(int i) { return up.Viewport.GetChild(i).GetComponent<Button>(); }
 
-    void Buy() { Garage.Click(up.PartButton.gameObject); }
+    void Buy() { Ui.Click(up.PartButton.gameObject); }
 
     [Fact]
     public void TiresAreBoughtPutBackToStockAndReinstalledFreeTooDearOnesRefused()
@@ -47,7 +47,7 @@ public class UpgradeTests : JobTest
         Assert.Equal("Installed", up.PartText.text);
         Assert.Equal("0.90 g", up.GripText.text);
 
-        Garage.Click(Row(3).gameObject);
+        Ui.Click(Row(3).gameObject);
         Assert.Equal("$4,500", up.PartText.text);
         Assert.Equal("0.94 g", up.GripGainText.text);
         Assert.Equal(Color.green, up.GripGainText.color);
@@ -60,18 +60,18 @@ public class UpgradeTests : JobTest
         Assert.Equal("Installed", up.PartText.text);
         Assert.Equal("0.94 g", up.GripText.text);
 
-        Garage.Click(Row(0).gameObject);
+        Ui.Click(Row(0).gameObject);
         Assert.Equal("Install", up.PartText.text);
         Buy();
         Assert.Equal(-1, PlayerPrefs.GetInt("GTTireIndex"));
-        Garage.Click(Row(3).gameObject);
+        Ui.Click(Row(3).gameObject);
         Assert.Equal("Install", up.PartText.text);
         Buy();
         Assert.Equal(2, PlayerPrefs.GetInt("GTTireIndex"));
         Assert.Equal(95500, PlayerPrefs.GetInt("Money"));
 
         PlayerPrefs.SetInt("Money", 40000);
-        Garage.Click(Row(10).gameObject);
+        Ui.Click(Row(10).gameObject);
         Assert.Equal("$50,000", up.PartText.text);
         Buy();
         Assert.True(GameObject.Find("InsufficientFunds").activeSelf);
@@ -85,15 +85,15 @@ public class UpgradeTests : JobTest
     {
         Open(3);
         up.InitializeEngine();
-        Garage.Click(Row(5).gameObject);
+        Ui.Click(Row(5).gameObject);
         Assert.Equal("Inline-4", up.PartIdentifier.text);
         Assert.Equal("Installed", up.PartText.text);
         // Size-1 engines (rows 1 and 2) are below the size-3 car's range (2 to 5).
         Assert.False(Row(1).interactable || Row(2).interactable);
-        Garage.Click(Row(1).gameObject);
+        Ui.Click(Row(1).gameObject);
         Assert.Equal("Installed", up.PartText.text);
 
-        Garage.Click(Row(3).gameObject);
+        Ui.Click(Row(3).gameObject);
         Assert.Equal("$25,000", up.PartText.text);
         Buy();
         Assert.Equal(75000, PlayerPrefs.GetInt("Money"));
@@ -102,7 +102,7 @@ public class UpgradeTests : JobTest
         Assert.Equal(0.5f, ApplyCustomizations.Power, 4);
 
         up.Back();
-        Garage.Click(Row(5).gameObject);
+        Ui.Click(Row(5).gameObject);
         Assert.Equal("Installed", up.PartText.text);
         Assert.Equal(up.PushedColor, Row(3).colors.normalColor);
     }

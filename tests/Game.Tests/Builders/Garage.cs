@@ -177,11 +177,9 @@ public static class Garage
         return up;
     }
 
-    /// <summary>A pointer click on the object, as a player's tap.</summary>
-    public static void Click(GameObject target)
-    {
-        ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-    }
+    /// <summary>The player's money as the garage's screens read it (StatsManager's default until
+    /// some is saved).</summary>
+    public static int Money { get { return PlayerPrefs.GetInt("Money", StatsManager.DefaultMoney); } }
 
     public static Material Mat(string name)
     {

@@ -70,8 +70,8 @@ public static class TestPolice
     }
 
     /// <summary>What a chase escalates to: SpawnCops with a standard, a special (the same for every
-    /// tier) and a SWAT cop prefab, the helicopter (hidden until requested) and RoadBlockSpawner with
-    /// its cars, fences, spike strips and the concrete barrier.</summary>
+    /// tier) and a SWAT cop prefab, the helicopter (hidden until requested) and the road blocks
+    /// (RoadBlocks).</summary>
     public static void Backup()
     {
         SpawnCops cops = new GameObject("SpawnCops").AddComponent<SpawnCops>();
@@ -88,7 +88,12 @@ public static class TestPolice
         helicopter.spotLight = TestWorld.Child(heli, "Spotlight").transform;
         helicopter.particles = TestWorld.Child(heli, "Dust").AddComponent<ParticleSystem>();
         helicopter.ground = TestWorld.GroundMask;
+        RoadBlocks();
+    }
 
+    /// <summary>RoadBlockSpawner with its cars, fences, spike strips and the concrete barrier.</summary>
+    public static void RoadBlocks()
+    {
         GraphicsManager.instance.ConcreteBarrier = Block("ConcreteBarrier", new Vector3(0.6f, 1f, 4f), false);
         GameObject blocks = new GameObject("RoadBlockSpawner");
         blocks.SetActive(false);

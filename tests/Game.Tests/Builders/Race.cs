@@ -22,16 +22,11 @@ public static class Races
         managers.SetActive(false);
         managers.AddComponent<StatsManager>();
         managers.AddComponent<MusicPlayer>().PlayOnStart = false;
-        managers.AddComponent<RoadBlockSpawner>().CarObjects = new[] { StandIn.Prefab("RoadBlockCar") };
         managers.SetActive(true);
+        TestPolice.RoadBlocks();
 
         GraphicsManager graphics = GraphicsManager.instance;
-        graphics.EventIndicator = StandIn.Prefab("EventIndicator", root =>
-        {
-            GameObject c = TestWorld.Child(TestWorld.Child(root, "Mesh"), "C");
-            TestWorld.Child(c, "EventType").AddComponent<Text>();
-            TestWorld.Child(c, "EventName").AddComponent<Text>();
-        });
+        graphics.EventIndicator = EventIndicator();
         graphics.Race = TestWorld.MapIcon("Race Icon");
         TestWorld.Child(graphics.Race, "Icon").AddComponent<MeshRenderer>();
 
@@ -55,6 +50,18 @@ public static class Races
         GameObjectExtension.Find("Event Initializer Button").GetComponent<Button>().onClick.AddListener(manager.LoadEvent);
         StandIn.Step();
         return e;
+    }
+
+    /// <summary>The prefab of an event's marker (GraphicsManager.EventIndicator): the event's type
+    /// and name texts.</summary>
+    public static GameObject EventIndicator()
+    {
+        return StandIn.Prefab("EventIndicator", root =>
+        {
+            GameObject c = TestWorld.Child(TestWorld.Child(root, "Mesh"), "C");
+            TestWorld.Child(c, "EventType").AddComponent<Text>();
+            TestWorld.Child(c, "EventName").AddComponent<Text>();
+        });
     }
 
     /// <summary>The car's camera views (ToggleViews): the far view (camera mode 0) a camera

@@ -28,6 +28,12 @@ public static class Ui
         return panel;
     }
 
+    /// <summary>A pointer click on the object, as a player's tap.</summary>
+    public static void Click(GameObject target)
+    {
+        ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+    }
+
     /// <summary>A button that counts its clicks in clicks[0] (when given).</summary>
     public static Button Button(GameObject parent, string name, int[] clicks = null, float x = 0f, float y = 0f)
     {
