@@ -106,18 +106,8 @@ public class DamageTests : JobTest
         spikes.size = new Vector3(10f, 0.1f, 0.5f);
         strip.AddComponent<SpikeStrips>();
 
-        GameObject white = TestWorld.Child(GameObject.Find("Canvas"), "WhiteFlashUI");
-        white.SetActive(false);
-        Image flash = white.AddComponent<Image>();
-        white.AddComponent<FlashTransition>().image = flash;
-        white.SetActive(true);
-        GraphicsManager.instance.Repair = TestWorld.MapIcon("Repair Icon");
-        GameObject shop = new GameObject("RepairShop");
-        shop.SetActive(false);
-        shop.transform.position = new Vector3(0f, 0f, 120f);
-        shop.AddComponent<BoxCollider>().size = new Vector3(60f, 10f, 30f);
-        shop.AddComponent<RepairShop>();
-        shop.SetActive(true);
+        TestWorld.RepairShop(new Vector3(0f, 0f, 120f));
+        Image flash = GameObject.Find("WhiteFlashUI").GetComponent<Image>();
         PlayerController.SetNitro(0f);
 
         Throttle();

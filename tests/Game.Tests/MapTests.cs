@@ -66,14 +66,7 @@ public class MapTests : JobTest
         World(Vector3.zero);
         // A garage with its entry prompt.
         TestWorld.Garage(new Vector3(300, 0, 40));
-        // A repair shop and its flash.
-        GameObject flash = new GameObject("WhiteFlashUI");
-        flash.SetActive(false);
-        flash.AddComponent<FlashTransition>();
-        GameObject shop = new GameObject("Repair Shop");
-        shop.transform.position = new Vector3(-200, 0, 80);
-        shop.AddComponent<BoxCollider>().size = new Vector3(20, 5, 20);
-        shop.AddComponent<RepairShop>();
+        TestWorld.RepairShop(new Vector3(-200, 0, 80));
         // Two events; with no race won only the first is open.
         GameObject events = new GameObject("Events");
         events.SetActive(false);

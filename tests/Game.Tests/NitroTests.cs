@@ -89,18 +89,9 @@ public class NitroTests : JobTest
     /// <summary>A two-lane road along z: traffic drives +z at x = 2 and -z at x = -2.</summary>
     static void Road()
     {
-        Lane(new Vector3(2f, 0f, -100f), new Vector3(2f, 0f, 1500f));
-        Lane(new Vector3(-2f, 0f, 1500f), new Vector3(-2f, 0f, -100f));
+        TestPolice.Road(new Vector3(2f, 0f, -100f), new Vector3(2f, 0f, 1500f), 1600f, 20f);
+        TestPolice.Road(new Vector3(-2f, 0f, 1500f), new Vector3(-2f, 0f, -100f), 1600f, 20f);
         new GameObject("LaneDetector").AddComponent<LaneDetector>();
-    }
-
-    static void Lane(Vector3 from, Vector3 to)
-    {
-        WaypointTraffic end = new GameObject("Waypoint").AddComponent<WaypointTraffic>();
-        end.transform.position = to;
-        WaypointTraffic start = new GameObject("Waypoint").AddComponent<WaypointTraffic>();
-        start.transform.position = from;
-        start.nextWaypoints.Add(end);
     }
 
     /// <summary>After a boost has emptied the tank (at about 140 mph), one more second: in one's own

@@ -63,10 +63,8 @@ public class SettingsTests : JobTest
     [Fact]
     public void TheVolumeSlidersSetTheMixersAndUnmutingRestoresTheSavedVolume()
     {
+        TestWorld.Audio(new GameObject("AudioManager"));
         AudioMixer gameplay = Resources.Load<AudioMixer>("Gameplay"), music = Resources.Load<AudioMixer>("Music");
-        StandIn.AddResource("Gameplay", gameplay);
-        StandIn.AddResource("Music", music);
-        new GameObject("AudioManager").AddComponent<AudioManager>();
         Slider master = Volume(true), song = Volume(false);
         StandIn.Step();
 
@@ -82,31 +80,12 @@ public class SettingsTests : JobTest
 
     static bool Shown(string name) { return GameObjectExtension.Find(name).activeSelf; }
 
-    /// <summary>A camera view of ToggleViews: a camera under it.</summary>
-    static GameObject View(GameObject views, string name)
-    {
-        GameObject view = TestWorld.Child(views, name);
-        TestWorld.Child(view, "Camera").AddComponent<Camera>();
-        return view;
-    }
-
     [Fact]
     public void TheControlCameraUnitAndGearboxHandlersSaveAndShowOnThePlayersCar()
     {
         PlayerPrefs.SetInt("Control", 0);
         CarPhysics car = TestWorld.SpawnPlayer(Vector3.zero);
-        GameObject views = new GameObject("Views");
-        views.SetActive(false);
-        ToggleViews toggle = views.AddComponent<ToggleViews>();
-        toggle.FarForward = View(views, "FarForward");
-        toggle.FarReverse = View(views, "FarReverse");
-        toggle.CloseForward = View(views, "CloseForward");
-        toggle.CloseReverse = View(views, "CloseReverse");
-        toggle.BumperForward = View(views, "BumperForward");
-        toggle.BumperReverse = View(views, "BumperReverse");
-        toggle.BonnetForward = View(views, "BonnetForward");
-        toggle.BonnetReverse = View(views, "BonnetReverse");
-        views.SetActive(true);
+        ToggleViews toggle = TestWorld.Views(car.gameObject);
         GameObject menu = new GameObject("Settings");
         menu.SetActive(false);
         SettingsManager settings = menu.AddComponent<SettingsManager>();

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Audio;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -142,9 +141,7 @@ public static class Garage
     /// mixers) that sounds their clicks; one frame run, so the rows are made.</summary>
     public static UpgradeInitializer UpgradeScreen()
     {
-        StandIn.AddResource("Gameplay", Resources.Load<AudioMixer>("Gameplay"));
-        StandIn.AddResource("Music", Resources.Load<AudioMixer>("Music"));
-        new GameObject("AudioManager", typeof(AudioManager));
+        TestWorld.Audio(new GameObject("AudioManager"));
         new GameObject("EventSystem", typeof(EventSystem));
         GameObject ui = new GameObject("UpgradeInitializer");
         ui.SetActive(false);

@@ -16,7 +16,7 @@ public static class Races
     public static StartEvent World(int number, float distance, int tier, bool split = false)
     {
         TestWorld.SpawnDamageable(Vector3.zero);
-        Views(CarPhysics.Player.gameObject);
+        TestWorld.Views(CarPhysics.Player.gameObject);
 
         GameObject managers = new GameObject("RaceManagers");
         managers.SetActive(false);
@@ -62,26 +62,6 @@ public static class Races
             TestWorld.Child(c, "EventType").AddComponent<Text>();
             TestWorld.Child(c, "EventName").AddComponent<Text>();
         });
-    }
-
-    /// <summary>The car's camera views (ToggleViews): the far view (camera mode 0) a camera
-    /// behind the car that takes over whenever it is shown; the other views empty.</summary>
-    static void Views(GameObject car)
-    {
-        GameObject views = TestWorld.Child(car, "Views");
-        views.SetActive(false);
-        ToggleViews toggle = views.AddComponent<ToggleViews>();
-        toggle.FarForward = TestWorld.Child(views, "FarForward", new Vector3(0f, 3f, -6f));
-        toggle.FarForward.AddComponent<Camera>();
-        toggle.FarForward.AddComponent<CameraManager>().setCurrent = true;
-        toggle.FarReverse = TestWorld.Child(views, "FarReverse");
-        toggle.CloseForward = TestWorld.Child(views, "CloseForward");
-        toggle.CloseReverse = TestWorld.Child(views, "CloseReverse");
-        toggle.BumperForward = TestWorld.Child(views, "BumperForward");
-        toggle.BumperReverse = TestWorld.Child(views, "BumperReverse");
-        toggle.BonnetForward = TestWorld.Child(views, "BonnetForward");
-        toggle.BonnetReverse = TestWorld.Child(views, "BonnetReverse");
-        views.SetActive(true);
     }
 
     /// <summary>The HUD's race parts: under "Canvas" (TestWorld's driving HUD) the start-event

@@ -52,12 +52,18 @@ public static class TestWorld
         physics.LaterGearCurve = new AnimationCurve(new Keyframe(0f, 0.4f), new Keyframe(0.8f, 1f), new Keyframe(1f, 0.9f));
         physics.GripCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
 
-        // AudioManager loads its mixer from Resources untyped; the asset there is a mixer.
-        StandIn.AddResource("Gameplay", Resources.Load<AudioMixer>("Gameplay"));
-        StandIn.AddResource("Music", Resources.Load<AudioMixer>("Music"));
-        managers.AddComponent<AudioManager>();
+        Audio(managers);
         managers.SetActive(true);
         StandIn.Step();
+    }
+
+    /// <summary>AudioManager on the object, with the two mixers it loads from Resources (untyped;
+    /// the assets there are mixers).</summary>
+    public static AudioManager Audio(GameObject on)
+    {
+        StandIn.AddResource("Gameplay", Resources.Load<AudioMixer>("Gameplay"));
+        StandIn.AddResource("Music", Resources.Load<AudioMixer>("Music"));
+        return on.AddComponent<AudioManager>();
     }
 
     static GameObject Wheel(string name)
@@ -85,6 +91,33 @@ public static class TestWorld
         Child(canvas, "Tilt Input");
         Child(canvas, "Wheel Input");
         return canvas;
+    }
+
+    /// <summary>The car's camera views (ToggleViews), each a camera: the far view (camera mode 0)
+    /// behind the car takes over whenever it is shown (CameraManager).</summary>
+    public static ToggleViews Views(GameObject car)
+    {
+        GameObject views = Child(car, "Views");
+        views.SetActive(false);
+        ToggleViews toggle = views.AddComponent<ToggleViews>();
+        toggle.FarForward = View(views, "FarForward", new Vector3(0f, 3f, -6f));
+        toggle.FarForward.AddComponent<CameraManager>().setCurrent = true;
+        toggle.FarReverse = View(views, "FarReverse");
+        toggle.CloseForward = View(views, "CloseForward");
+        toggle.CloseReverse = View(views, "CloseReverse");
+        toggle.BumperForward = View(views, "BumperForward");
+        toggle.BumperReverse = View(views, "BumperReverse");
+        toggle.BonnetForward = View(views, "BonnetForward");
+        toggle.BonnetReverse = View(views, "BonnetReverse");
+        views.SetActive(true);
+        return toggle;
+    }
+
+    static GameObject View(GameObject views, string name, Vector3 position = default(Vector3))
+    {
+        GameObject view = Child(views, name, position);
+        view.AddComponent<Camera>();
+        return view;
     }
 
     /// <summary>A player car: a 1.8 x 1.2 x 4.2 m body box with the "DriveMat" material, four
@@ -370,6 +403,29 @@ public static class TestWorld
         garage.spawnLocation = Child(go, "Spawn", new Vector3(0f, 0f, 10f)).transform;
         go.SetActive(true);
         return garage;
+    }
+
+    /// <summary>A repair shop (RepairShop on a box 60 m wide, 10 m high and 30 m deep) at a position.
+    /// The white flash it shows (FlashTransition with its image, under "Canvas") and the repair
+    /// shops' map icon are made with the first.</summary>
+    public static RepairShop RepairShop(Vector3 position)
+    {
+        if (GraphicsManager.instance.Repair == null) GraphicsManager.instance.Repair = MapIcon("Repair Icon");
+        if (GameObjectExtension.Find("WhiteFlashUI") == null)
+        {
+            GameObject white = Child(GameObject.Find("Canvas") ?? Hud(), "WhiteFlashUI");
+            white.SetActive(false);
+            Image flash = white.AddComponent<Image>();
+            white.AddComponent<FlashTransition>().image = flash;
+            white.SetActive(true);
+        }
+        GameObject go = new GameObject("RepairShop");
+        go.SetActive(false);
+        go.transform.position = position;
+        go.AddComponent<BoxCollider>().size = new Vector3(60f, 10f, 30f);
+        RepairShop shop = go.AddComponent<RepairShop>();
+        go.SetActive(true);
+        return shop;
     }
 
     /// <summary>A map icon prefab (MiniMapIcons on a mesh), as GraphicsManager holds for garages,
