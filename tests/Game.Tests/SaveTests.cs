@@ -45,7 +45,6 @@ public class SaveTests : JobTest
         Races.Hud();
         TestWorld.ChaseHud();
         TestWorld.Daylight(300, false);
-        new GameObject("Directional Light", typeof(Light));
         TestWorld.PauseMenu();
         new GameObject("Music", typeof(AudioSource)).AddComponent<MusicPlayer>();
         City.Make<Camera>("Main Camera", c => { c.transform.position = new Vector3(90, 2, 10); c.gameObject.AddComponent<CameraManager>(); });

@@ -32,7 +32,6 @@ public class TutorialTests : JobTest
         TestWorld.Hud();
         Races.Hud();
         TestWorld.Daylight(300, false);
-        new GameObject("Directional Light", typeof(Light));
         TestWorld.PauseMenuPanel();
         new GameObject("TipsWindowCanvas", typeof(Canvas));
         new GameObject("Exit").AddComponent<ExitGarage>();

@@ -20,8 +20,8 @@ public static class City
         return component;
     }
 
-    /// <summary>The ground, the managers kept from the startup with the effect prefabs that cars
-    /// and lights spawn, and the sun's light that shadows look up by name.</summary>
+    /// <summary>The ground, the managers kept from the startup with the flares that lights spawn,
+    /// and the sun's light that shadows look up by name.</summary>
     public static void Managers()
     {
         if (GameObject.Find("Ground") == null) TestWorld.Ground();
@@ -29,20 +29,7 @@ public static class City
         GraphicsManager g = GraphicsManager.instance;
         g.RedFlare = StandIn.Prefab("RedFlare");
         g.WhiteFlare = StandIn.Prefab("WhiteFlare");
-        g.HeadLight = StandIn.Prefab("HeadLight", h => Child(h, "Light").AddComponent<Light>());
-        g.BlobShadow = Shadow("BlobShadow", true);
-        g.BlobShadowNoScale = Shadow("BlobShadowNoScale", false);
-        g.OcclusionShadow = StandIn.Prefab("OcclusionShadow", s => s.AddComponent<OcclusionShadow>());
-        new GameObject("Directional Light", typeof(Light)).transform.forward = Vector3.down;
-    }
-
-    static GameObject Shadow(string name, bool scale)
-    {
-        return StandIn.Prefab(name, s =>
-        {
-            s.AddComponent<BlobShadow>().scaleShadow = scale;
-            Child(s, "Quad");
-        });
+        TestWorld.Sun();
     }
 
     /// <summary>A traffic car prefab: body, drive and hit colliders, a wheel, lights and look-ahead

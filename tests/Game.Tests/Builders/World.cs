@@ -23,8 +23,9 @@ public static class TestWorld
         return ground;
     }
 
-    /// <summary>GraphicsManager, PhysicsUpdator and AudioManager, then one frame so that their
-    /// Start sets the instances (a car's Awake reads them).</summary>
+    /// <summary>GraphicsManager (with the wheels, brakes, smoke, skid marks, neon, headlight and
+    /// shadows a car instantiates, and its meters), PhysicsUpdator and AudioManager, then one frame
+    /// so that their Start sets the instances (a car's Awake reads them).</summary>
     public static void Managers()
     {
         GameObject managers = new GameObject("Managers");
@@ -44,6 +45,10 @@ public static class TestWorld
             glow.AddComponent<MeshFilter>();
             glow.AddComponent<MeshRenderer>();
         });
+        graphics.HeadLight = StandIn.Prefab("HeadLight", root => Child(root, "Light").AddComponent<Light>());
+        graphics.BlobShadow = Shadow("BlobShadow", true);
+        graphics.BlobShadowNoScale = Shadow("BlobShadowNoScale", false);
+        graphics.OcclusionShadow = StandIn.Prefab("OcclusionShadow", root => root.AddComponent<OcclusionShadow>());
         graphics.PowerMeter = new Material(Shader.Find("PowerMeter"));
         graphics.NitroMeter = new Material(Shader.Find("NitroMeter"));
 
@@ -76,6 +81,23 @@ public static class TestWorld
             rim.AddComponent<MeshFilter>().sharedMesh = mesh;
             rim.AddComponent<MeshRenderer>();
         });
+    }
+
+    static GameObject Shadow(string name, bool scale)
+    {
+        return StandIn.Prefab(name, root =>
+        {
+            root.AddComponent<BlobShadow>().scaleShadow = scale;
+            Child(root, "Quad");
+        });
+    }
+
+    /// <summary>The sun's light, which shadows look up by name, shining straight down.</summary>
+    public static Light Sun()
+    {
+        GameObject sun = new GameObject("Directional Light", typeof(Light));
+        sun.transform.forward = Vector3.down;
+        return sun.GetComponent<Light>();
     }
 
     /// <summary>The driving HUD under "Canvas": speed, unit and gear texts, the nitro meter and the
@@ -255,11 +277,12 @@ public static class TestWorld
     }
 
     /// <summary>The player's car in the world at a position, facing the yaw in degrees: the ground,
-    /// the managers and the HUD are made first when the world has none; runs one frame so the
-    /// car's Start has run.</summary>
+    /// the sun, the managers and the HUD are made first when the world has none; runs one frame so
+    /// the car's Start has run.</summary>
     public static CarPhysics SpawnPlayer(Vector3 position, float yaw = 0f, GameObject prefab = null)
     {
         if (GameObject.Find("Ground") == null) Ground();
+        if (GameObject.Find("Directional Light") == null) Sun();
         if (GraphicsManager.instance == null) Managers();
         if (GameObject.Find("Canvas") == null) Hud();
         GameObject car = Object.Instantiate(prefab ?? PlayerCarPrefab(), position, Quaternion.Euler(0f, yaw, 0f));
@@ -270,8 +293,7 @@ public static class TestWorld
     // ---- Damage, the garage entrance, the day's clock, the pause menu, a wanted player ----
 
     /// <summary>What damage uses from the managers: the spark, chunk, blown-tyre spark and engine
-    /// smoke prefabs, the health meter, the headlight a car's lights make, and the crash and tyre
-    /// sounds.</summary>
+    /// smoke prefabs, the health meter, and the crash and tyre sounds.</summary>
     public static void DamageEffects()
     {
         if (GraphicsManager.instance == null) Managers();
@@ -285,7 +307,6 @@ public static class TestWorld
         });
         g.BlownSparks = StandIn.Prefab("BlownSparks", root => root.AddComponent<ParticleSystem>());
         g.EngineSmoke = StandIn.Prefab("EngineSmoke", root => root.AddComponent<ParticleSystem>());
-        g.HeadLight = StandIn.Prefab("HeadLight", root => Child(root, "Light").AddComponent<Light>());
         g.HealthMeter = new Material(Shader.Find("HealthMeter"));
         AudioManager audio = AudioManager.instance;
         audio.SmallCrashSounds = audio.MediumCrashSounds = audio.LargeCrashSounds = new[] { Resources.Load<AudioClip>("Crash") };
@@ -346,8 +367,8 @@ public static class TestWorld
         return SpawnPlayer(position, yaw, PlayerCarPrefab(more: Damageable)).GetComponent<CarDamage>();
     }
 
-    /// <summary>The day's clock (DaylightCycle) held at a time of day, with the sun, its light and
-    /// the sky materials it sets; one frame is run so that it starts, unless a scene's builder
+    /// <summary>The day's clock (DaylightCycle) held at a time of day, with the sun, its light (Sun)
+    /// and the sky materials it sets; one frame is run so that it starts, unless a scene's builder
     /// makes it (start false: the load starts it).</summary>
     public static DaylightCycle Daylight(float time = 300f, bool start = true)
     {
@@ -357,8 +378,7 @@ public static class TestWorld
         DaylightCycle cycle = go.AddComponent<DaylightCycle>();
         cycle.Active = false;
         cycle.time = time;
-        cycle.Light = Child(go, "Sun Light").transform;
-        cycle.Light.gameObject.AddComponent<Light>();
+        cycle.Light = Sun().transform;
         cycle.skyMaterial = new Material(Shader.Find("Sky"));
         cycle.SunBackMaterial = new Material(Shader.Find("SunBack"));
         cycle.sunMaterial = new Material(Shader.Find("Sun"));
