@@ -177,7 +177,8 @@ public static class Races
     }
 
     /// <summary>The route: Waypoints points on a circle of Radius m through the start line (at the
-    /// origin unless Setup.Start moves it; heading +z, turning right); waypoint k lies 10 m + k laps/Waypoints along it.</summary>
+    /// origin unless Setup.Start moves it; heading +z, turning right); waypoint k lies 10 m + k
+    /// laps/Waypoints along it.</summary>
     public const int Waypoints = 8;
     public const float Radius = 60f;
 
@@ -193,8 +194,8 @@ public static class Races
         return 10f + k * 2f * Mathf.PI * Radius / Waypoints;
     }
 
-    /// <summary>Sets the player's car down 3 m past waypoint k, heading along the route, and runs
-    /// a few frames so the waypoint sees it go by.</summary>
+    /// <summary>Sets the player's car down 3 m past waypoint k of a race at the origin, heading
+    /// along the route, and runs a few frames so the waypoint sees it go by.</summary>
     public static void Pass(int k)
     {
         Quaternion heading;
