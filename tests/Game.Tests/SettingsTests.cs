@@ -63,10 +63,8 @@ public class SettingsTests : JobTest
     [Fact]
     public void TheVolumeSlidersSetTheMixersAndUnmutingRestoresTheSavedVolume()
     {
+        TestWorld.Audio(new GameObject("AudioManager"));
         AudioMixer gameplay = Resources.Load<AudioMixer>("Gameplay"), music = Resources.Load<AudioMixer>("Music");
-        StandIn.AddResource("Gameplay", gameplay);
-        StandIn.AddResource("Music", music);
-        new GameObject("AudioManager").AddComponent<AudioManager>();
         Slider master = Volume(true), song = Volume(false);
         StandIn.Step();
 
@@ -80,41 +78,21 @@ public class SettingsTests : JobTest
         Assert.Equal(-25f, Level(gameplay, "Gameplay Volume"));
     }
 
-    static Text Label(string name) { return new GameObject(name).AddComponent<Text>(); }
     static bool Shown(string name) { return GameObjectExtension.Find(name).activeSelf; }
-
-    /// <summary>A camera view of ToggleViews: a camera under it.</summary>
-    static GameObject View(GameObject views, string name)
-    {
-        GameObject view = TestWorld.Child(views, name);
-        TestWorld.Child(view, "Camera").AddComponent<Camera>();
-        return view;
-    }
 
     [Fact]
     public void TheControlCameraUnitAndGearboxHandlersSaveAndShowOnThePlayersCar()
     {
         PlayerPrefs.SetInt("Control", 0);
         CarPhysics car = TestWorld.SpawnPlayer(Vector3.zero);
-        GameObject views = new GameObject("Views");
-        views.SetActive(false);
-        ToggleViews toggle = views.AddComponent<ToggleViews>();
-        toggle.FarForward = View(views, "FarForward");
-        toggle.FarReverse = View(views, "FarReverse");
-        toggle.CloseForward = View(views, "CloseForward");
-        toggle.CloseReverse = View(views, "CloseReverse");
-        toggle.BumperForward = View(views, "BumperForward");
-        toggle.BumperReverse = View(views, "BumperReverse");
-        toggle.BonnetForward = View(views, "BonnetForward");
-        toggle.BonnetReverse = View(views, "BonnetReverse");
-        views.SetActive(true);
+        ToggleViews toggle = TestWorld.Views(car.gameObject);
         GameObject menu = new GameObject("Settings");
         menu.SetActive(false);
         SettingsManager settings = menu.AddComponent<SettingsManager>();
-        settings.ControlText = Label("Control");
-        settings.CameraText = Label("Camera");
-        settings.UnitText = Label("Units");
-        settings.TransmissionText = Label("Transmission");
+        settings.ControlText = Garage.Label("Control");
+        settings.CameraText = Garage.Label("Camera");
+        settings.UnitText = Garage.Label("Units");
+        settings.TransmissionText = Garage.Label("Transmission");
         settings.Transmission = new[] { TestWorld.Child(GameObject.Find("Canvas"), "ShiftUp") };
         settings.Highlights = new[] { new GameObject("Tilt"), new GameObject("Touch"), new GameObject("Wheel") };
         menu.SetActive(true);

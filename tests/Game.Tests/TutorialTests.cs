@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -31,9 +30,8 @@ public class TutorialTests : JobTest
     {
         TestWorld.Ground();
         TestWorld.Hud();
-        TestWorld.RaceHud();
+        Races.Hud();
         TestWorld.Daylight(300, false);
-        new GameObject("Directional Light", typeof(Light));
         TestWorld.PauseMenuPanel();
         new GameObject("TipsWindowCanvas", typeof(Canvas));
         new GameObject("Exit").AddComponent<ExitGarage>();
@@ -47,7 +45,7 @@ public class TutorialTests : JobTest
     static void TutorialFinal(Scene scene)
     {
         new GameObject("Tutorial music", typeof(AudioSource)).AddComponent<MusicPlayer>();
-        TestWorld.Race(new Vector3(-396, 0, -300), 60f, new[] { new Vector3(-396, 0, -200), new Vector3(-396, 0, -100) });
+        Races.Build(new Races.Setup { Start = new Vector3(-396, 0, -300), Racers = 0, TargetTime = 60f });
         GameObject intro = new GameObject("Intro");
         intro.SetActive(false);
         intro.AddComponent<AudioSource>().playOnAwake = false;
@@ -67,7 +65,7 @@ public class TutorialTests : JobTest
     {
         SceneManager.LoadScene(0);
         StandIn.RunSeconds(0.5f);
-        ExecuteEvents.Execute(GameObject.Find("Skip"), new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        Ui.Click(GameObject.Find("Skip"));
         StandIn.Step(5);
         SceneManager.LoadScene("Menu");
         StandIn.Step(2);

@@ -16,34 +16,22 @@ public static class Races
     public static StartEvent World(int number, float distance, int tier, bool split = false)
     {
         TestWorld.SpawnDamageable(Vector3.zero);
-        Views(CarPhysics.Player.gameObject);
+        TestWorld.Views(CarPhysics.Player.gameObject);
 
         GameObject managers = new GameObject("RaceManagers");
         managers.SetActive(false);
         managers.AddComponent<StatsManager>();
         managers.AddComponent<MusicPlayer>().PlayOnStart = false;
-        managers.AddComponent<RoadBlockSpawner>().CarObjects = new[] { StandIn.Prefab("RoadBlockCar") };
         managers.SetActive(true);
+        TestPolice.RoadBlocks();
 
         GraphicsManager graphics = GraphicsManager.instance;
-        graphics.EventIndicator = StandIn.Prefab("EventIndicator", root =>
-        {
-            GameObject c = TestWorld.Child(TestWorld.Child(root, "Mesh"), "C");
-            TestWorld.Child(c, "EventType").AddComponent<Text>();
-            TestWorld.Child(c, "EventName").AddComponent<Text>();
-        });
-        graphics.RacerAvatar = StandIn.Prefab("RacerAvatar", root =>
-        {
-            root.AddComponent<RectTransform>();
-            root.AddComponent<OpponentAvatar>();
-            TestWorld.Child(root, "AvatarImage").AddComponent<Image>();
-            TestWorld.Child(root, "Name").AddComponent<Text>();
-        });
+        graphics.EventIndicator = EventIndicator();
         graphics.Race = TestWorld.MapIcon("Race Icon");
         TestWorld.Child(graphics.Race, "Icon").AddComponent<MeshRenderer>();
 
         Hud();
-        PauseMenu();
+        TestWorld.PauseMenuPanel();
 
         GameObject progression = new GameObject("RaceProgression");
         progression.SetActive(false);
@@ -64,33 +52,32 @@ public static class Races
         return e;
     }
 
-    /// <summary>The car's camera views (ToggleViews): the far view (camera mode 0) a camera
-    /// behind the car that takes over whenever it is shown; the other views empty.</summary>
-    static void Views(GameObject car)
+    /// <summary>The prefab of an event's marker (GraphicsManager.EventIndicator): the event's type
+    /// and name texts.</summary>
+    public static GameObject EventIndicator()
     {
-        GameObject views = TestWorld.Child(car, "Views");
-        views.SetActive(false);
-        ToggleViews toggle = views.AddComponent<ToggleViews>();
-        toggle.FarForward = TestWorld.Child(views, "FarForward", new Vector3(0f, 3f, -6f));
-        toggle.FarForward.AddComponent<Camera>();
-        toggle.FarForward.AddComponent<CameraManager>().setCurrent = true;
-        toggle.FarReverse = TestWorld.Child(views, "FarReverse");
-        toggle.CloseForward = TestWorld.Child(views, "CloseForward");
-        toggle.CloseReverse = TestWorld.Child(views, "CloseReverse");
-        toggle.BumperForward = TestWorld.Child(views, "BumperForward");
-        toggle.BumperReverse = TestWorld.Child(views, "BumperReverse");
-        toggle.BonnetForward = TestWorld.Child(views, "BonnetForward");
-        toggle.BonnetReverse = TestWorld.Child(views, "BonnetReverse");
-        views.SetActive(true);
+        return StandIn.Prefab("EventIndicator", root =>
+        {
+            GameObject c = TestWorld.Child(TestWorld.Child(root, "Mesh"), "C");
+            TestWorld.Child(c, "EventType").AddComponent<Text>();
+            TestWorld.Child(c, "EventName").AddComponent<Text>();
+        });
     }
 
     /// <summary>The HUD's race parts: under "Canvas" (TestWorld's driving HUD) the start-event
-    /// prompt, the blackout, the countdown and the hidden race window (time, lap, position, time
-    /// target, wrong way); the results screen, the intro's skip canvas and the start-event
-    /// panel.</summary>
-    static void Hud()
+    /// prompt, the blackout, the countdown, the hidden race window (time, lap, position, time
+    /// target, wrong way) and the racers' avatars (GraphicsManager's prefab); the results screen,
+    /// the intro's skip canvas and the start-event panel.</summary>
+    public static void Hud()
     {
         GameObject canvas = GameObject.Find("Canvas");
+        GraphicsManager.instance.RacerAvatar = StandIn.Prefab("RacerAvatar", root =>
+        {
+            root.AddComponent<RectTransform>();
+            root.AddComponent<OpponentAvatar>();
+            TestWorld.Child(root, "AvatarImage").AddComponent<Image>();
+            TestWorld.Child(root, "Name").AddComponent<Text>();
+        });
         Add<Button>(canvas, "Start Event Button");
         Add<Image>(canvas, "Start Event Graphic");
         Add<Text>(canvas, "Start Event Status");
@@ -170,23 +157,16 @@ public static class Races
         unlock.Window.SetActive(false);
     }
 
-    /// <summary>The pause menu's root with its hidden panel, which holds the quit and end-race
-    /// buttons (QuitButton).</summary>
-    static void PauseMenu()
-    {
-        PauseMenuHandler handler = TestWorld.PauseMenu();
-        handler.PauseMenu = TestWorld.Child(handler.gameObject, "Panel");
-        QuitButton quit = Add<Button>(handler.PauseMenu, "Quit").gameObject.AddComponent<QuitButton>();
-        quit.EndRace = Add<Button>(handler.PauseMenu, "EndRace").gameObject;
-        handler.PauseMenu.SetActive(false);
-    }
-
-    /// <summary>How a race scene is laid out: racers (none for a time trial against TargetTime),
-    /// laps (0 for a sprint), the intro (a countdown, with a camera flight of Flight seconds
-    /// first when above 0, or a drive-by of Flight seconds).</summary>
+    /// <summary>How a race scene is laid out: where its start line lies (Start: the route, grid
+    /// and player's start below are laid out from there), racers (none for a time trial against
+    /// TargetTime; RandomLooks gives them random parts and paint), laps (0 for a sprint), the intro
+    /// (a countdown, with a camera flight of Flight seconds first when above 0, or a drive-by of
+    /// Flight seconds).</summary>
     public class Setup
     {
+        public Vector3 Start;
         public int Racers = 2;
+        public bool RandomLooks;
         public float TargetTime;
         public int Laps;
         public RaceInitializer.animationType Intro = RaceInitializer.animationType.Countdown;
@@ -196,8 +176,9 @@ public static class Races
         public bool Replaced;
     }
 
-    /// <summary>The route: Waypoints points on a circle of Radius m through the start line at the
-    /// origin (heading +z, turning right); waypoint k lies 10 m + k laps/Waypoints along it.</summary>
+    /// <summary>The route: Waypoints points on a circle of Radius m through the start line (at the
+    /// origin unless Setup.Start moves it; heading +z, turning right); waypoint k lies 10 m + k
+    /// laps/Waypoints along it.</summary>
     public const int Waypoints = 8;
     public const float Radius = 60f;
 
@@ -213,8 +194,8 @@ public static class Races
         return 10f + k * 2f * Mathf.PI * Radius / Waypoints;
     }
 
-    /// <summary>Sets the player's car down 3 m past waypoint k, heading along the route, and runs
-    /// a few frames so the waypoint sees it go by.</summary>
+    /// <summary>Sets the player's car down 3 m past waypoint k of a race at the origin, heading
+    /// along the route, and runs a few frames so the waypoint sees it go by.</summary>
     public static void Pass(int k)
     {
         Quaternion heading;
@@ -235,10 +216,11 @@ public static class Races
     /// <summary>A race scene's objects: RaceInitializer, the route of RaceWaypoints under it, the
     /// grid and the racers' RacerProperties (the first, "Vince", with an avatar); the intro's camera
     /// or the drive-by's replays.</summary>
-    static void Build(Setup setup)
+    public static void Build(Setup setup)
     {
         GameObject root = new GameObject("RaceInitializer");
         root.SetActive(false);
+        root.transform.position = setup.Start;
         RaceReplacer replacer = setup.Replaced ? root.AddComponent<RaceReplacer>() : null;
         RaceInitializer race = root.AddComponent<RaceInitializer>();
         race.AnimationType = setup.Intro;
@@ -280,6 +262,7 @@ public static class Races
             racer.RacerColor = new Material(Shader.Find("Standard")) { name = "Racer" + i + " Paint" };
             racer.Difficulty = 1f;
             racer.Aggressiveness = 1f;
+            racer.RandomizeCustomizations = setup.RandomLooks;
             if (i == 0)
             {
                 racer.racerName = "Vince";

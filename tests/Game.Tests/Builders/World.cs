@@ -23,8 +23,9 @@ public static class TestWorld
         return ground;
     }
 
-    /// <summary>GraphicsManager, PhysicsUpdator and AudioManager, then one frame so that their
-    /// Start sets the instances (a car's Awake reads them).</summary>
+    /// <summary>GraphicsManager (with the wheels, brakes, smoke, skid marks, neon, headlight and
+    /// shadows a car instantiates, and its meters), PhysicsUpdator and AudioManager, then one frame
+    /// so that their Start sets the instances (a car's Awake reads them).</summary>
     public static void Managers()
     {
         GameObject managers = new GameObject("Managers");
@@ -44,6 +45,10 @@ public static class TestWorld
             glow.AddComponent<MeshFilter>();
             glow.AddComponent<MeshRenderer>();
         });
+        graphics.HeadLight = StandIn.Prefab("HeadLight", root => Child(root, "Light").AddComponent<Light>());
+        graphics.BlobShadow = Shadow("BlobShadow", true);
+        graphics.BlobShadowNoScale = Shadow("BlobShadowNoScale", false);
+        graphics.OcclusionShadow = StandIn.Prefab("OcclusionShadow", root => root.AddComponent<OcclusionShadow>());
         graphics.PowerMeter = new Material(Shader.Find("PowerMeter"));
         graphics.NitroMeter = new Material(Shader.Find("NitroMeter"));
 
@@ -52,12 +57,18 @@ public static class TestWorld
         physics.LaterGearCurve = new AnimationCurve(new Keyframe(0f, 0.4f), new Keyframe(0.8f, 1f), new Keyframe(1f, 0.9f));
         physics.GripCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
 
-        // AudioManager loads its mixer from Resources untyped; the asset there is a mixer.
-        StandIn.AddResource("Gameplay", Resources.Load<AudioMixer>("Gameplay"));
-        StandIn.AddResource("Music", Resources.Load<AudioMixer>("Music"));
-        managers.AddComponent<AudioManager>();
+        Audio(managers);
         managers.SetActive(true);
         StandIn.Step();
+    }
+
+    /// <summary>AudioManager on the object, with the two mixers it loads from Resources (untyped;
+    /// the assets there are mixers).</summary>
+    public static AudioManager Audio(GameObject on)
+    {
+        StandIn.AddResource("Gameplay", Resources.Load<AudioMixer>("Gameplay"));
+        StandIn.AddResource("Music", Resources.Load<AudioMixer>("Music"));
+        return on.AddComponent<AudioManager>();
     }
 
     static GameObject Wheel(string name)
@@ -70,6 +81,23 @@ public static class TestWorld
             rim.AddComponent<MeshFilter>().sharedMesh = mesh;
             rim.AddComponent<MeshRenderer>();
         });
+    }
+
+    static GameObject Shadow(string name, bool scale)
+    {
+        return StandIn.Prefab(name, root =>
+        {
+            root.AddComponent<BlobShadow>().scaleShadow = scale;
+            Child(root, "Quad");
+        });
+    }
+
+    /// <summary>The sun's light, which shadows look up by name, shining straight down.</summary>
+    public static Light Sun()
+    {
+        GameObject sun = new GameObject("Directional Light", typeof(Light));
+        sun.transform.forward = Vector3.down;
+        return sun.GetComponent<Light>();
     }
 
     /// <summary>The driving HUD under "Canvas": speed, unit and gear texts, the nitro meter and the
@@ -87,6 +115,33 @@ public static class TestWorld
         return canvas;
     }
 
+    /// <summary>The car's camera views (ToggleViews), each a camera: the far view (camera mode 0)
+    /// behind the car takes over whenever it is shown (CameraManager).</summary>
+    public static ToggleViews Views(GameObject car)
+    {
+        GameObject views = Child(car, "Views");
+        views.SetActive(false);
+        ToggleViews toggle = views.AddComponent<ToggleViews>();
+        toggle.FarForward = View(views, "FarForward", new Vector3(0f, 3f, -6f));
+        toggle.FarForward.AddComponent<CameraManager>().setCurrent = true;
+        toggle.FarReverse = View(views, "FarReverse");
+        toggle.CloseForward = View(views, "CloseForward");
+        toggle.CloseReverse = View(views, "CloseReverse");
+        toggle.BumperForward = View(views, "BumperForward");
+        toggle.BumperReverse = View(views, "BumperReverse");
+        toggle.BonnetForward = View(views, "BonnetForward");
+        toggle.BonnetReverse = View(views, "BonnetReverse");
+        views.SetActive(true);
+        return toggle;
+    }
+
+    static GameObject View(GameObject views, string name, Vector3 position = default(Vector3))
+    {
+        GameObject view = Child(views, name, position);
+        view.AddComponent<Camera>();
+        return view;
+    }
+
     /// <summary>A player car: a 1.8 x 1.2 x 4.2 m body box with the "DriveMat" material, four
     /// wheels (the front ones under steering parents), lights, engine and skid sounds and six
     /// gears; tagged "Player", with PlayerController and ApplyCustomizations. more adds parts.</summary>
@@ -100,8 +155,9 @@ public static class TestWorld
     }
 
     /// <summary>An AI racer's car: the shared car (weaker: torque 6, gears shifting at three
-    /// quarters of the player's speeds) with RaceAI (no nitro) and its RaceProgress, a ColorChooser
-    /// and a RacerCustomizer whose body renderer carries the "Paint" material.</summary>
+    /// quarters of the player's speeds), damageable and customizable (Customizable, two parts a
+    /// slot), driven by RaceAI (no nitro) with its RaceProgress, and a ColorChooser over the paint,
+    /// which the body's renderer carries too.</summary>
     public static GameObject RacerCarPrefab(string name = "RacerCar")
     {
         return StandIn.Prefab(name, root =>
@@ -113,18 +169,12 @@ public static class TestWorld
                 car.Gears[i].upshiftSpeed *= 0.75f;
                 car.Gears[i].downshiftSpeed *= 0.75f;
             }
+            Customizable(root, 2, 2, 2, 2, 2, 2);
+            // A serialized array field is never null: no nitro, no nitro visuals.
             root.AddComponent<RaceAI>().nV = new NitroVisuals[0];
-            Material paint = new Material(Shader.Find("Standard")) { name = "Paint" };
+            Material paint = root.GetComponent<RacerCustomizer>().defaultMat;
             car.body.gameObject.AddComponent<MeshRenderer>().sharedMaterial = paint;
             root.AddComponent<ColorChooser>().BodyMaterial = paint;
-            RacerCustomizer custom = root.AddComponent<RacerCustomizer>();
-            custom.defaultMat = paint;
-            custom.frontBumpers = custom.rearBumpers = custom.hoods = custom.spoilers = custom.sides = new GameObject[0];
-            custom.isWideBody = new[] { false };
-            custom.WidebodyCollider = Child(root, "WidebodyCollider");
-            custom.Wheels = new Transform[0];
-            custom.negativeMultiplier = new bool[0];
-            custom.body = car.body;
         });
     }
 
@@ -135,16 +185,6 @@ public static class TestWorld
         Car(root);
         root.AddComponent<PlayerController>();
         root.AddComponent<ApplyCustomizations>();
-    }
-
-    /// <summary>A car that no player drives (a racer): the shared car (Car). more adds parts.</summary>
-    public static GameObject CarPrefab(string name, System.Action<GameObject> more = null)
-    {
-        return StandIn.Prefab(name, root =>
-        {
-            Car(root);
-            more?.Invoke(root);
-        });
     }
 
     /// <summary>The car that the player's and the other drivers' prefabs share: rigidbody, engine
@@ -237,11 +277,12 @@ public static class TestWorld
     }
 
     /// <summary>The player's car in the world at a position, facing the yaw in degrees: the ground,
-    /// the managers and the HUD are made first when the world has none; runs one frame so the
-    /// car's Start has run.</summary>
+    /// the sun, the managers and the HUD are made first when the world has none; runs one frame so
+    /// the car's Start has run.</summary>
     public static CarPhysics SpawnPlayer(Vector3 position, float yaw = 0f, GameObject prefab = null)
     {
         if (GameObject.Find("Ground") == null) Ground();
+        if (GameObject.Find("Directional Light") == null) Sun();
         if (GraphicsManager.instance == null) Managers();
         if (GameObject.Find("Canvas") == null) Hud();
         GameObject car = Object.Instantiate(prefab ?? PlayerCarPrefab(), position, Quaternion.Euler(0f, yaw, 0f));
@@ -252,8 +293,7 @@ public static class TestWorld
     // ---- Damage, the garage entrance, the day's clock, the pause menu, a wanted player ----
 
     /// <summary>What damage uses from the managers: the spark, chunk, blown-tyre spark and engine
-    /// smoke prefabs, the health meter, the headlight a car's lights make, and the crash and tyre
-    /// sounds.</summary>
+    /// smoke prefabs, the health meter, and the crash and tyre sounds.</summary>
     public static void DamageEffects()
     {
         if (GraphicsManager.instance == null) Managers();
@@ -267,7 +307,6 @@ public static class TestWorld
         });
         g.BlownSparks = StandIn.Prefab("BlownSparks", root => root.AddComponent<ParticleSystem>());
         g.EngineSmoke = StandIn.Prefab("EngineSmoke", root => root.AddComponent<ParticleSystem>());
-        g.HeadLight = StandIn.Prefab("HeadLight", root => Child(root, "Light").AddComponent<Light>());
         g.HealthMeter = new Material(Shader.Find("HealthMeter"));
         AudioManager audio = AudioManager.instance;
         audio.SmallCrashSounds = audio.MediumCrashSounds = audio.LargeCrashSounds = new[] { Resources.Load<AudioClip>("Crash") };
@@ -328,8 +367,8 @@ public static class TestWorld
         return SpawnPlayer(position, yaw, PlayerCarPrefab(more: Damageable)).GetComponent<CarDamage>();
     }
 
-    /// <summary>The day's clock (DaylightCycle) held at a time of day, with the sun, its light and
-    /// the sky materials it sets; one frame is run so that it starts, unless a scene's builder
+    /// <summary>The day's clock (DaylightCycle) held at a time of day, with the sun, its light (Sun)
+    /// and the sky materials it sets; one frame is run so that it starts, unless a scene's builder
     /// makes it (start false: the load starts it).</summary>
     public static DaylightCycle Daylight(float time = 300f, bool start = true)
     {
@@ -339,8 +378,7 @@ public static class TestWorld
         DaylightCycle cycle = go.AddComponent<DaylightCycle>();
         cycle.Active = false;
         cycle.time = time;
-        cycle.Light = Child(go, "Sun Light").transform;
-        cycle.Light.gameObject.AddComponent<Light>();
+        cycle.Light = Sun().transform;
         cycle.skyMaterial = new Material(Shader.Find("Sky"));
         cycle.SunBackMaterial = new Material(Shader.Find("SunBack"));
         cycle.sunMaterial = new Material(Shader.Find("Sun"));
@@ -385,6 +423,29 @@ public static class TestWorld
         garage.spawnLocation = Child(go, "Spawn", new Vector3(0f, 0f, 10f)).transform;
         go.SetActive(true);
         return garage;
+    }
+
+    /// <summary>A repair shop (RepairShop on a box 60 m wide, 10 m high and 30 m deep) at a position.
+    /// The white flash it shows (FlashTransition with its image, under "Canvas") and the repair
+    /// shops' map icon are made with the first.</summary>
+    public static RepairShop RepairShop(Vector3 position)
+    {
+        if (GraphicsManager.instance.Repair == null) GraphicsManager.instance.Repair = MapIcon("Repair Icon");
+        if (GameObjectExtension.Find("WhiteFlashUI") == null)
+        {
+            GameObject white = Child(GameObject.Find("Canvas") ?? Hud(), "WhiteFlashUI");
+            white.SetActive(false);
+            Image flash = white.AddComponent<Image>();
+            white.AddComponent<FlashTransition>().image = flash;
+            white.SetActive(true);
+        }
+        GameObject go = new GameObject("RepairShop");
+        go.SetActive(false);
+        go.transform.position = position;
+        go.AddComponent<BoxCollider>().size = new Vector3(60f, 10f, 30f);
+        RepairShop shop = go.AddComponent<RepairShop>();
+        go.SetActive(true);
+        return shop;
     }
 
     /// <summary>A map icon prefab (MiniMapIcons on a mesh), as GraphicsManager holds for garages,
@@ -504,74 +565,6 @@ public static class TestWorld
         GameObject pointer = Child(handler.PauseMenu, "NextEvent");
         pointer.AddComponent<PointAtNextEvent>().Pointer = Child(pointer, "Arrow").transform;
         return handler;
-    }
-
-    /// <summary>The race parts of the world's HUD that RaceInitializer and SpawnPlayer look up: the
-    /// intro's skip canvas ("CutsceneCanvas" with its button), "Race Window" with the time, lap,
-    /// position and time-trial windows, "CountdownAnim", "Wrong Way" and "Blackout".</summary>
-    public static void RaceHud()
-    {
-        GameObject cutscene = new GameObject("CutsceneCanvas", typeof(Canvas));
-        Child(cutscene, "Skip").AddComponent<Button>();
-        cutscene.SetActive(false);
-        GameObject window = new GameObject("Race Window", typeof(Canvas));
-        Child(window, "Race Time").AddComponent<Text>();
-        Child(window, "Lap");
-        Child(window, "LapNum").AddComponent<Text>();
-        Child(window, "Lap animation").AddComponent<Text>().gameObject.AddComponent<AnimateText>();
-        Child(window, "PositionWindow");
-        Child(Child(window, "TimeWindow"), "TimeTarget").AddComponent<Text>();
-        window.SetActive(false);
-        new GameObject("CountdownAnim", typeof(Text)).AddComponent<AnimateText>();
-        new GameObject("Wrong Way").AddComponent<Text>();
-        new GameObject("Blackout").AddComponent<Image>();
-    }
-
-    /// <summary>A race as a race scene holds it: RaceInitializer (a countdown; against the clock
-    /// with the target time given, or against the racers given, from the grid) over a chain of
-    /// RaceWaypoints through the points (the race ends at the progress endRace, when given), the
-    /// player's start at start, the route arrows.</summary>
-    public static RaceInitializer Race(Vector3 start, float targetTime, Vector3[] points, RacerProperties[] racers = null, Vector3[] grid = null, int endRace = 0)
-    {
-        GameObject root = new GameObject("RaceInitializer");
-        root.SetActive(false);
-        RaceInitializer race = root.AddComponent<RaceInitializer>();
-        race.AnimationType = RaceInitializer.animationType.Countdown;
-        race.opponentType = racers == null ? RaceInitializer.OpponentType.Time : RaceInitializer.OpponentType.Car;
-        race.targetTime = targetTime;
-        race.racerProperties = racers ?? new RacerProperties[0];
-        race.VehiclePositions = new Transform[grid == null ? 0 : grid.Length];
-        for (int i = 0; i < race.VehiclePositions.Length; i++)
-            race.VehiclePositions[i] = Child(root, "Grid" + i, grid[i]).transform;
-        race.playerPosition = Child(root, "PlayerStart", start).transform;
-        race.Flares = new Transform[0];
-        race.arrows = Child(root, "Arrows");
-        race.arrowMat = new Material(Shader.Find("Arrows"));
-        RaceWaypoints next = null;
-        for (int i = points.Length - 1; i >= 0; i--)
-        {
-            RaceWaypoints waypoint = Child(root, "Waypoint" + i, points[i]).AddComponent<RaceWaypoints>();
-            waypoint.next = next ? next.transform : null;
-            // Each gate faces along the route.
-            waypoint.transform.rotation = Quaternion.LookRotation(points[Mathf.Min(i + 1, points.Length - 1)] - points[Mathf.Max(i - 1, 0)]);
-            next = waypoint;
-        }
-        race.firstWaypoint = next.transform;
-        race.endRace = endRace;
-        root.SetActive(true);
-        return race;
-    }
-
-    /// <summary>An AI racer: a damageable, customizable car (CarPrefab, Customizable) driven by RaceAI
-    /// along the race's waypoints, with its RaceProgress.</summary>
-    public static GameObject RacerPrefab(string name)
-    {
-        return CarPrefab(name, root =>
-        {
-            Customizable(root, 2, 2, 2, 2, 2, 2);
-            // A serialized array field is never null: no nitro, no nitro visuals.
-            root.AddComponent<RaceAI>().nV = new NitroVisuals[0];
-        });
     }
 
     public static GameObject Child(GameObject parent, string name, Vector3 localPosition = default(Vector3))
