@@ -58,8 +58,6 @@ namespace UnityEngine
         static Vector3 s_Gravity = k_Gravity;
         static List<Collider> s_Colliders = new List<Collider>();
         static List<Rigidbody> s_Bodies = new List<Rigidbody>();
-        static HashSet<long> s_IgnoredPairs = new HashSet<long>();
-        static uint[] s_IgnoredLayers = new uint[32];
         static Dictionary<long, Pair> s_Pairs = new Dictionary<long, Pair>();
         static List<Pair> s_PairOrder = new List<Pair>();
 
@@ -75,8 +73,6 @@ namespace UnityEngine
             s_Gravity = k_Gravity;
             s_Colliders = new List<Collider>();
             s_Bodies = new List<Rigidbody>();
-            s_IgnoredPairs = new HashSet<long>();
-            s_IgnoredLayers = new uint[32];
             s_Pairs = new Dictionary<long, Pair>();
             s_PairOrder = new List<Pair>();
         }
@@ -119,16 +115,11 @@ namespace UnityEngine
             return hits;
         }
 
-        // ---- ignore rules ----
+        // ---- pairs ----
         static long Key(Collider a, Collider b)
         {
             int x = a.GetInstanceID(), y = b.GetInstanceID();
             return x < y ? ((long)x << 32) | (uint)y : ((long)y << 32) | (uint)x;
-        }
-
-        static bool Ignored(Collider a, Collider b)
-        {
-            return (s_IgnoredLayers[a.gameObject.layer] & (1u << b.gameObject.layer)) != 0 || s_IgnoredPairs.Contains(Key(a, b));
         }
 
         // ---- the fixed step ----
@@ -180,7 +171,7 @@ namespace UnityEngine
                     if (j == i || b.body != null && j < i || ReferenceEquals(a.body, b.body)) continue;
                     bool trigger = a.c.m_IsTrigger || b.c.m_IsTrigger;
                     if (!trigger && !Dynamic(a.body) && !Dynamic(b.body)) continue;
-                    if (!Touching(a, b) || Ignored(a.c, b.c)) continue;
+                    if (!Touching(a, b)) continue;
                     var p = new Pair { key = Key(a.c, b.c), a = a.c, b = b.c, bodyA = a.body, bodyB = b.body, trigger = trigger };
                     if (!trigger) Resolve(p, a, b, byBody, dt);
                     pairs[p.key] = p;

@@ -161,49 +161,15 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class ScrollRect : UIBehaviour
     {
-        public class ScrollRectEvent : UnityEvent<Vector2> { }
-
-        [SerializeField] RectTransform m_Content;
-        [SerializeField] RectTransform m_Viewport;
         [SerializeField] bool m_Horizontal = true;
         [SerializeField] bool m_Vertical = true;
         [SerializeField] Vector2 m_NormalizedPosition;
-        [NonSerialized] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
         protected ScrollRect() { }
 
         public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
         public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
-        public float horizontalNormalizedPosition { get { return m_NormalizedPosition.x; } set { SetNormalizedPosition(value, 0); } }
-        public float verticalNormalizedPosition { get { return m_NormalizedPosition.y; } set { SetNormalizedPosition(value, 1); } }
-
-        RectTransform ViewRect { get { return m_Viewport != null ? m_Viewport : transform as RectTransform; } }
-
-        /// <summary>Keeps the position (0..1) and moves the content so that its hidden part is
-        /// scrolled that far: 0 shows the content's left/bottom edge, 1 its right/top edge.</summary>
-        protected virtual void SetNormalizedPosition(float value, int axis)
-        {
-            value = Mathf.Clamp01(value);
-            if (m_NormalizedPosition[axis] == value) return;
-            Vector2 n = m_NormalizedPosition;
-            n[axis] = value;
-            m_NormalizedPosition = n;
-            RectTransform view = ViewRect;
-            if (m_Content != null && view != null)
-            {
-                var c = new Vector3[4];
-                m_Content.GetWorldCorners(c);
-                Vector3 cMin = view.InverseTransformPoint(c[0]), cMax = view.InverseTransformPoint(c[2]);
-                Rect vr = view.rect;
-                float hidden = (cMax[axis] - cMin[axis]) - vr.size[axis];
-                if (hidden > 0f)
-                {
-                    Vector3 shift = Vector3.zero;
-                    shift[axis] = (vr.min[axis] - value * hidden) - cMin[axis];
-                    m_Content.position = view.TransformPoint(view.InverseTransformPoint(m_Content.position) + shift);
-                }
-            }
-            m_OnValueChanged.Invoke(m_NormalizedPosition);
-        }
+        public float horizontalNormalizedPosition { get { return m_NormalizedPosition.x; } set { m_NormalizedPosition.x = Mathf.Clamp01(value); } }
+        public float verticalNormalizedPosition { get { return m_NormalizedPosition.y; } set { m_NormalizedPosition.y = Mathf.Clamp01(value); } }
     }
 }
