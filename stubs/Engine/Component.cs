@@ -43,22 +43,21 @@ namespace UnityEngine
         /// <summary>True while the component takes part in the world: its object is active and,
         /// for a behaviour, it is enabled.</summary>
         internal virtual bool IsLive { get { return m_GameObject != null && !m_Destroyed && m_GameObject.activeInHierarchy; } }
+
+        /// <summary>The own enabled flag of behaviours, colliders and renderers.</summary>
+        internal bool m_Enabled = true;
+        internal void SetEnabled(bool value)
+        {
+            if (m_Enabled == value) return;
+            m_Enabled = value;
+            Lifecycle.RefreshComponent(this);
+        }
     }
 
     public class Behaviour : Component
     {
-        internal bool m_Enabled = true;
         internal bool m_Awoken;
-        public bool enabled
-        {
-            get { return m_Enabled; }
-            set
-            {
-                if (m_Enabled == value) return;
-                m_Enabled = value;
-                Lifecycle.RefreshComponent(this);
-            }
-        }
+        public bool enabled { get { return m_Enabled; } set { SetEnabled(value); } }
         public bool isActiveAndEnabled { get { return m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy && !m_Destroyed; } }
         internal override bool IsLive { get { return isActiveAndEnabled; } }
     }

@@ -200,7 +200,7 @@ namespace UnityEngine
                 if (c is Transform || c.m_Destroyed) continue;
                 var copy = (Component)Activator.CreateInstance(c.GetType(), true);
                 go.AttachComponent(copy);
-                if (c is Behaviour b) ((Behaviour)copy).m_Enabled = b.m_Enabled;
+                copy.m_Enabled = c.m_Enabled;
                 map[c] = copy;
                 pairs.Add((c, copy));
             }

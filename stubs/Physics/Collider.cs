@@ -12,20 +12,10 @@ namespace UnityEngine
 
     public class Collider : Component
     {
-        internal bool m_Enabled = true;
         internal bool m_IsTrigger;
         internal PhysicMaterial m_SharedMaterial;
 
-        public bool enabled
-        {
-            get { return m_Enabled; }
-            set
-            {
-                if (m_Enabled == value) return;
-                m_Enabled = value;
-                Lifecycle.RefreshComponent(this);
-            }
-        }
+        public bool enabled { get { return m_Enabled; } set { SetEnabled(value); } }
         public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
         public PhysicMaterial sharedMaterial { get { return m_SharedMaterial; } set { m_SharedMaterial = value; } }
 

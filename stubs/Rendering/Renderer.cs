@@ -8,23 +8,13 @@ namespace UnityEngine
 {
     public class Renderer : Component
     {
-        bool m_Enabled = true;
         Material[] m_Materials = new Material[0];
         /// <summary>The slots holding this renderer's own copies (a clone starts without any).</summary>
         [NonSerialized] Material[] m_Instances;
 
         internal Renderer() { }
 
-        public bool enabled
-        {
-            get { return m_Enabled; }
-            set
-            {
-                if (m_Enabled == value) return;
-                m_Enabled = value;
-                Lifecycle.RefreshComponent(this);
-            }
-        }
+        public bool enabled { get { return m_Enabled; } set { SetEnabled(value); } }
         internal override bool IsLive { get { return m_Enabled && base.IsLive; } }
 
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
