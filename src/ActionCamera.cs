@@ -36,6 +36,13 @@ public class ActionCamera : MonoBehaviour
 	Vector3 lPos;
 
     private bool canUpdate = true;
+
+    // With horizon tilt on and tilt steering in use, the view rolls with the device (a roll to the
+    // right gives a negative z) so the horizon on screen stays level with the real one.
+    static float Roll
+    {
+        get { return SettingsManager.HorizonTilt && PlayerController.ControlType == PlayerController.Controls.accelerometer && !ButtonSelector.ControllerEnabled ? -TiltControls.TiltAngle : 0; }
+    }
     /// <summary>
     /// Gets each child camera's flat distance from the rig plus 0.3, used as the reach of its wall
     /// check.
@@ -193,7 +200,7 @@ public class ActionCamera : MonoBehaviour
 
 		x = Mathf.Clamp(x, -20, 20);
 
-        Vector3 cameraRot = new Vector3(x, TrackPos.eulerAngles.y, 0);
+        Vector3 cameraRot = new Vector3(x, TrackPos.eulerAngles.y, Roll);
         m_transform.rotation = Quaternion.Euler(cameraRot);
 
         canUpdate = false;
@@ -239,7 +246,7 @@ public class ActionCamera : MonoBehaviour
 
 		x = Mathf.Clamp(x, -20, 20);
 
-		Vector3 cameraRot = new Vector3(x, TrackPos.eulerAngles.y, 0);
+		Vector3 cameraRot = new Vector3(x, TrackPos.eulerAngles.y, Roll);
 
 		// Eases toward the target rotation at 2.5 per second instead of snapping.
 		m_transform.rotation = Quaternion.Lerp(m_transform.rotation,Quaternion.Euler(cameraRot),Time.deltaTime * 2.5f);

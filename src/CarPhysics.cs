@@ -3026,11 +3026,11 @@ public class CarPhysics : MonoBehaviour
         {
             return;
         }
-        // Throws if WaypointTraffic.AllWaypoints is empty. The facing direction is only taken from
-        // a closer waypoint that has a successor; otherwise it stays world forward.
+        // Throws if WaypointTraffic.AllWaypoints is empty. The facing direction is taken from the
+        // nearest waypoint's first successor; without one it stays world forward.
         Transform nearestWaypoint = WaypointTraffic.AllWaypoints[0].transform;
         Vector3 nextWaypoint = Vector3.forward;
-        float closest = (m_transform.position - nearestWaypoint.position).sqrMagnitude;
+        float closest = float.MaxValue;
         for (int i = 0; i < WaypointTraffic.AllWaypoints.Count; i++)
         {
             float test = (m_transform.position - WaypointTraffic.AllWaypoints[i].transform.position).sqrMagnitude;

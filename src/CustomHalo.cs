@@ -61,8 +61,8 @@ public class CustomHalo : MonoBehaviour {
         // Squared so update can compare against sqrMagnitude without a square root; set after the
         // first update() call, so that call still sees zero here.
         m_maxDistance = maxDistance * maxDistance;
-        // Fade begins at 81% of maxDistance, e.g. 150 gives 121.5.
-        fadeStart = maxDistance * 0.81f;
+        // Fade begins at 81% of maxDistance, e.g. 150 gives 121.5; squared like m_maxDistance.
+        fadeStart = m_maxDistance * 0.81f * 0.81f;
 	}
 
 

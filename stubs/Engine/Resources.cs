@@ -1,6 +1,6 @@
 // Engine stand-in: UnityEngine.Resources. Load returns what the start or a test registered under
-// a path (StandIn.AddResource); a path nobody registered gives a blank placeholder of the asked
-// type, named after the path (the project's art and prefabs are not written).
+// a path (StandIn.AddResource); a path nobody registered answers null, as a missing asset does in
+// the engine (the project's art and prefabs are not written: a run registers blank ones).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,14 +10,13 @@ namespace UnityEngine
     public static class Resources
     {
         static Dictionary<string, Object> s_Assets = new Dictionary<string, Object>();
-        static Dictionary<(string, Type), Object> s_Placeholders = new Dictionary<(string, Type), Object>();
 
-        internal static void Reset() { s_Assets = new Dictionary<string, Object>(); s_Placeholders = new Dictionary<(string, Type), Object>(); }
+        internal static void Reset() { s_Assets = new Dictionary<string, Object>(); }
         internal static void Add(string path, Object asset) { s_Assets[path] = asset; }
         internal static IEnumerable<Object> Registered(Type type)
         {
             var all = new List<Object>();
-            foreach (Object o in s_Assets.Values.Concat(s_Placeholders.Values))
+            foreach (Object o in s_Assets.Values)
             {
                 if (o is GameObject go)
                 {
@@ -37,33 +36,10 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
         public static Object Load(string path, Type systemTypeInstance)
         {
-            if (s_Assets.TryGetValue(path, out Object asset) && !Object.IsNull(asset))
-            {
-                if (systemTypeInstance.IsInstanceOfType(asset)) return asset;
-                if (asset is GameObject go && typeof(Component).IsAssignableFrom(systemTypeInstance)) return go.GetComponent(systemTypeInstance);
-                return null;
-            }
-            if (s_Placeholders.TryGetValue((path, systemTypeInstance), out Object p) && !Object.IsNull(p)) return p;
-            p = Placeholder(path, systemTypeInstance);
-            s_Placeholders[(path, systemTypeInstance)] = p;
-            return p;
-        }
-
-        /// <summary>Missing art: a blank asset of the asked type, named after the path.</summary>
-        static Object Placeholder(string path, Type type)
-        {
-            Object o;
-            if (type == typeof(Object) || type == typeof(GameObject))
-            {
-                var go = new GameObject(path, true);
-                go.MoveToScene(SceneManagement.Scene.Assets);
-                o = go;
-            }
-            else if (typeof(Component).IsAssignableFrom(type)) return null;
-            else o = (Object)Activator.CreateInstance(type, true);
-            o.name = path.Contains("/") ? path.Substring(path.LastIndexOf('/') + 1) : path;
-            Debug.Log("Resources.Load: nothing registered at \"" + path + "\", a blank " + type.Name + " stands in");
-            return o;
+            if (!s_Assets.TryGetValue(path, out Object asset) || Object.IsNull(asset)) return null;
+            if (systemTypeInstance.IsInstanceOfType(asset)) return asset;
+            if (asset is GameObject go && typeof(Component).IsAssignableFrom(systemTypeInstance)) return go.GetComponent(systemTypeInstance);
+            return null;
         }
 
         public static T[] FindObjectsOfTypeAll<T>() where T : Object { return StandIn.FindAll(typeof(T), true).Cast<T>().ToArray(); }

@@ -241,5 +241,14 @@ namespace UnityEngine
 
         /// <summary>Registers what Resources.Load returns for a path.</summary>
         public static void AddResource(string path, Object asset) { Resources.Add(path, asset); }
+
+        /// <summary>Missing art: registers a blank asset of the type, named after the path.</summary>
+        public static T AddPlaceholder<T>(string path) where T : Object
+        {
+            T asset = typeof(T) == typeof(GameObject) ? (T)(Object)Prefab(path) : (T)Activator.CreateInstance(typeof(T), true);
+            asset.name = path;
+            Resources.Add(path, asset);
+            return asset;
+        }
     }
 }

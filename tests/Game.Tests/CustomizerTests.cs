@@ -69,6 +69,7 @@ public class CustomizerTests : JobTest
 
         Press(init.InitializeRim);
         Assert.Equal("Installed", init.PartState.text);
+        // Stock and the two rims loaded before the missing "Custom 2".
         Assert.Equal("1/3", init.PartNumber.text);
 
         Press(init.NextPart);

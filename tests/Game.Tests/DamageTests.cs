@@ -155,4 +155,16 @@ public class DamageTests : JobTest
         Assert.Equal(Vector3.forward, car.transform.forward);
         Assert.Equal(Vector3.zero, car.GetComponent<Rigidbody>().velocity);
     }
+
+    [Fact]
+    public void RecoverOntoTheFirstWaypointFacesAlongItsRoad()
+    {
+        CarPhysics car = TestWorld.SpawnPlayer(new Vector3(2f, 0f, 5f), 0f);
+        WaypointTraffic first = City.Waypoint(Vector3.zero);
+        first.nextWaypoints.Add(City.Waypoint(new Vector3(50f, 0f, 0f)));
+        StandIn.Step();
+        car.RecoverVehicle();
+        Assert.Equal(Vector3.zero, car.transform.position);
+        Assert.True(car.transform.forward == Vector3.right);
+    }
 }

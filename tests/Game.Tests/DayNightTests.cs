@@ -76,4 +76,26 @@ public class DayNightTests : JobTest
         Assert.False(flareGlow.enabled);
         Assert.Equal(0.8f, bloom.Intensity, 3);
     }
+
+    [Fact]
+    public void AHaloFadesOverTheLastFifthOfItsReach()
+    {
+        Camera camera = City.Make<Camera>("Main Camera", c => c.gameObject.AddComponent<CameraManager>());
+        QualitySettings.lodBias = 1;
+        MeshFilter quad = null;
+        City.Make<CustomHalo>("Halo", h =>
+        {
+            h.TurnCutoff = 1;
+            quad = TestWorld.Child(h.gameObject, "Quad").AddComponent<MeshFilter>();
+            quad.gameObject.AddComponent<MeshRenderer>();
+            quad.sharedMesh = new Mesh { vertices = new Vector3[4] };
+        });
+        // 150 m of reach: full at 60 m, 0.375 at 140 m of the fade from 121.5 m.
+        foreach ((float distance, float alpha) in new[] { (60f, 1f), (140f, 0.375f) })
+        {
+            camera.transform.position = new Vector3(0f, 0f, -distance);
+            StandIn.Step();
+            Assert.Equal(alpha, quad.mesh.colors[0].a, 3);
+        }
+    }
 }

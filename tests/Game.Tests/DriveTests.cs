@@ -108,7 +108,7 @@ public class DriveTests : JobTest
 
     /// <summary>The overlay of a control type under the HUD, its buttons in a row along the bottom
     /// of the screen (the steering wheel left of them).</summary>
-    static GameObject Overlay(PlayerController.Controls controls)
+    internal static GameObject Overlay(PlayerController.Controls controls)
     {
         string name = controls == PlayerController.Controls.touch ? "Touch Input" : controls == PlayerController.Controls.accelerometer ? "Tilt Input" : "Wheel Input";
         System.Type type = controls == PlayerController.Controls.touch ? typeof(TouchControls) : controls == PlayerController.Controls.accelerometer ? typeof(TiltControls) : typeof(WheelControls);

@@ -37,7 +37,7 @@ public class GamepadTests : JobTest
         int[] clicks = { 0 };
         Button back = Ui.Button(canvas, "Back", clicks);
         Image hint = Ui.Panel(back.gameObject, "Selector").GetComponent<Image>();
-        hint.sprite = Resources.Load<Sprite>("B");
+        hint.sprite = StandIn.AddPlaceholder<Sprite>("B");
         back.gameObject.AddComponent<ButtonSelector>();
 
         Plug("");

@@ -7,7 +7,7 @@ public class MusicTests : JobTest
     [Fact]
     public void PlaysARandomSongThenARacesSongAndFadesOutWhenALevelLoads()
     {
-        AudioClip[] songs = { Resources.Load<AudioClip>("Songs/A"), Resources.Load<AudioClip>("Songs/B") };
+        AudioClip[] songs = { StandIn.AddPlaceholder<AudioClip>("Songs/A"), StandIn.AddPlaceholder<AudioClip>("Songs/B") };
         GameObject music = new GameObject("Music");
         music.SetActive(false);
         music.AddComponent<MusicPlayer>().Songs = songs;
@@ -18,7 +18,13 @@ public class MusicTests : JobTest
         Assert.Contains(source.clip, songs);
         Assert.True(source.isPlaying);
 
+        // A race's song that is not there falls back to a random one.
+        MusicPlayer.instance.PlaySpecial("Race Song");
+        Assert.Contains(source.clip, songs);
+        Assert.True(source.isPlaying);
+
         // A race with a song of its own (RaceInitializer).
+        StandIn.AddPlaceholder<AudioClip>("Race Song");
         MusicPlayer.instance.PlaySpecial("Race Song");
         Assert.Equal("Race Song", source.clip.name);
         Assert.True(source.isPlaying);

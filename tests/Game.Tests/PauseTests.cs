@@ -30,7 +30,7 @@ public class PauseTests : JobTest
         root.SetActive(true);
 
         engine = new GameObject("Engine").AddComponent<AudioSource>();
-        engine.clip = Resources.Load<AudioClip>("Engine");
+        engine.clip = StandIn.AddPlaceholder<AudioClip>("Engine");
         engine.loop = true;
         engine.Play();
         StandIn.Step();

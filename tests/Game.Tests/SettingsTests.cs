@@ -125,4 +125,21 @@ public class SettingsTests : JobTest
         settings.ToggleManual();
         Assert.Equal((true, "Manual", true, true), (ArrayPrefs.GetBool("Manual"), settings.TransmissionText.text, settings.Transmission[0].activeSelf, car.ManualTransmission));
     }
+
+    [Fact]
+    public void HorizonTiltRollsTheDrivingViewWithTheDeviceUntilTurnedOff()
+    {
+        PlayerPrefs.SetInt("Control", 0);
+        TestWorld.SpawnPlayer(Vector3.zero);
+        DriveTests.Overlay(PlayerController.Controls.accelerometer);
+        SettingsManager settings = new GameObject("Settings").AddComponent<SettingsManager>();
+        Transform view = new GameObject("ActionCamera").AddComponent<ActionCamera>().transform;
+        // The device rolled 30 degrees to the right: the view rolls right with it.
+        StandIn.SetAcceleration(new Vector3(0.5f, -0.866f, 0f));
+        StandIn.RunSeconds(3f);
+        Assert.InRange(view.up.x, 0.49f, 0.5f);
+        settings.ToggleHorizonTilt();
+        StandIn.RunSeconds(3f);
+        Assert.InRange(view.up.x, -0.01f, 0.01f);
+    }
 }

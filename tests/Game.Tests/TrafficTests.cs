@@ -52,7 +52,7 @@ public class TrafficTests : JobTest
             c.Light1 = TestWorld.Child(c.gameObject, "Light1");
             c.Light2 = TestWorld.Child(c.gameObject, "Light2");
             c.audioSource = c.gameObject.AddComponent<AudioSource>();
-            c.audioSource.clip = Resources.Load<AudioClip>("Crossing Bell");
+            c.audioSource.clip = StandIn.AddPlaceholder<AudioClip>("Crossing Bell");
             c.bounds = c.gameObject.AddComponent<BoxCollider>();
             c.bounds.size = new Vector3(20, 5, 10);
         });

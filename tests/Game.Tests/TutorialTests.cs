@@ -76,6 +76,7 @@ public class TutorialTests : JobTest
     {
         ArrayPrefs.SetBool("OwnsCar0", true);
         TestWorld.MoreManagers();
+        StandIn.AddPlaceholder<AudioClip>("The Awakening");
         StandIn.AddResource("Player_GTR", TestWorld.PlayerCarPrefab("Player_GTR", car => TestWorld.Customizable(car, 6, 4, 3, 12, 4, 3)));
         Garage();
 

@@ -30,8 +30,8 @@ public static class Garage
     }
 
     /// <summary>The persistent managers: StatsManager (money), GraphicsManager (car shaders, neon
-    /// material; the one kept from the world when there is one) and CustomWheels (two custom rim
-    /// materials, carbon fibre).</summary>
+    /// material; the one kept from the world when there is one) and CustomWheels (carbon fibre, and
+    /// the custom rims it loads from Resources: "Custom 0" and "Custom 1").</summary>
     public static void Managers()
     {
         GameObject managers = new GameObject("Managers");
@@ -44,7 +44,9 @@ public static class Garage
         graphics.pearlescent = Shader.Find("Pearlescent");
         graphics.NeonMat = Mat("Neon");
         CustomWheels wheels = managers.AddComponent<CustomWheels>();
-        wheels.Wheels = new[] { Mat("Custom 0"), Mat("Custom 1") };
+        wheels.AutoLoad = true;
+        StandIn.AddResource("Custom 0", Mat("Custom 0"));
+        StandIn.AddResource("Custom 1", Mat("Custom 1"));
         wheels.CarbonFiber = Mat("CarbonFiber");
         managers.SetActive(true);
     }

@@ -63,7 +63,7 @@ public static class TestPolice
         GameObject radio = new GameObject("PoliceSpeechManager");
         radio.SetActive(false);
         PoliceSpeechManager speech = radio.AddComponent<PoliceSpeechManager>();
-        AudioClip clip = Resources.Load<AudioClip>("Radio");
+        AudioClip clip = StandIn.AddPlaceholder<AudioClip>("Radio");
         speech.BullhornStop = speech.UnitNumbers = speech.HeadQuarterLocations = speech.VehicleType = speech.JoiningPursuit = speech.Escaped = new[] { clip };
         speech.InPursuit = speech.VehicleDisabled = speech.Backup = clip;
         radio.SetActive(true);

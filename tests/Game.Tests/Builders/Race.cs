@@ -266,7 +266,7 @@ public static class Races
             if (i == 0)
             {
                 racer.racerName = "Vince";
-                racer.sprite = Resources.Load<Sprite>("Avatars/Vince");
+                racer.sprite = StandIn.AddPlaceholder<Sprite>("Avatars/Vince");
             }
             race.racerProperties[i] = racer;
         }

@@ -66,8 +66,8 @@ public static class TestWorld
     /// the assets there are mixers).</summary>
     public static AudioManager Audio(GameObject on)
     {
-        StandIn.AddResource("Gameplay", Resources.Load<AudioMixer>("Gameplay"));
-        StandIn.AddResource("Music", Resources.Load<AudioMixer>("Music"));
+        StandIn.AddPlaceholder<AudioMixer>("Gameplay");
+        StandIn.AddPlaceholder<AudioMixer>("Music");
         return on.AddComponent<AudioManager>();
     }
 
@@ -206,6 +206,7 @@ public static class TestWorld
         car.reverseLight = Child(root, "ReverseLight");
         car.skidSound = Child(root, "Skid").AddComponent<AudioSource>();
         car.DefaultWheelMaterial = new Material(Shader.Find("Standard")) { name = "Wheel" };
+        StandIn.AddPlaceholder<Material>("Wheel_Blurred");
         car.frontWheelDiameter = car.rearWheelDiameter = 0.7f;
         car.frontWheelWidth = car.rearWheelWidth = 0.25f;
         car.frontRimSize = car.rearRimSize = 1f;
@@ -260,7 +261,7 @@ public static class TestWorld
             cop.sirens.SetActive(false);
             SirenFlash flash = cop.sirens.AddComponent<SirenFlash>();
             flash.Sound = cop.sirens.AddComponent<AudioSource>();
-            flash.Sound.clip = Resources.Load<AudioClip>("Siren");
+            flash.Sound.clip = StandIn.AddPlaceholder<AudioClip>("Siren");
             flash.Red = new MeshRenderer[0];
             flash.Blue = new MeshRenderer[0];
             flash.RedLights = new Behaviour[0];
@@ -309,8 +310,8 @@ public static class TestWorld
         g.EngineSmoke = StandIn.Prefab("EngineSmoke", root => root.AddComponent<ParticleSystem>());
         g.HealthMeter = new Material(Shader.Find("HealthMeter"));
         AudioManager audio = AudioManager.instance;
-        audio.SmallCrashSounds = audio.MediumCrashSounds = audio.LargeCrashSounds = new[] { Resources.Load<AudioClip>("Crash") };
-        audio.TirePop = Resources.Load<AudioClip>("TirePop");
+        audio.SmallCrashSounds = audio.MediumCrashSounds = audio.LargeCrashSounds = new[] { StandIn.AddPlaceholder<AudioClip>("Crash") };
+        audio.TirePop = StandIn.AddPlaceholder<AudioClip>("TirePop");
     }
 
     /// <summary>Parts of a player car that takes damage (PlayerCarPrefab's more): CarDamage with a
@@ -503,7 +504,10 @@ public static class TestWorld
         CustomWheels custom = wheels.AddComponent<CustomWheels>();
         custom.Wheels = new Material[11];
         for (int i = 0; i < custom.Wheels.Length; i++)
+        {
             custom.Wheels[i] = new Material(Shader.Find("Standard")) { name = "Rim " + i };
+            StandIn.AddPlaceholder<Material>("Rim " + i + "_Blurred");
+        }
         custom.CarbonFiber = new Material(Shader.Find("Standard")) { name = "carbon fiber" };
         wheels.SetActive(true);
         StandIn.Step();
