@@ -242,10 +242,11 @@ namespace UnityEngine
         /// <summary>Registers what Resources.Load returns for a path.</summary>
         public static void AddResource(string path, Object asset) { Resources.Add(path, asset); }
 
-        /// <summary>Missing art: registers a blank asset of the type, named after the path.</summary>
+        /// <summary>Missing art: registers a blank asset of the type, named after the path (a prefab
+        /// is built with Prefab and registered with AddResource).</summary>
         public static T AddPlaceholder<T>(string path) where T : Object
         {
-            T asset = typeof(T) == typeof(GameObject) ? (T)(Object)Prefab(path) : (T)Activator.CreateInstance(typeof(T), true);
+            T asset = (T)Activator.CreateInstance(typeof(T), true);
             asset.name = path;
             Resources.Add(path, asset);
             return asset;
