@@ -173,7 +173,7 @@ public class BlobShadow : MonoBehaviour
 			{
 				// Tilt difference folded into 0 to 90 degrees, then 0 to 1: for example 350
 				// degrees becomes 10, giving 0.11.
-				num -= Target.eulerAngles.x;
+				num = Mathf.Abs(num - Target.eulerAngles.x);
 				if (num > 180f)
 				{
 					num = 0f - num + 360f;
@@ -184,7 +184,7 @@ public class BlobShadow : MonoBehaviour
 				}
 				num /= 90f;
 				float num3 = Mathf.Lerp(m_maxZSize, m_minZSize, num);
-				num2 -= Target.eulerAngles.z;
+				num2 = Mathf.Abs(num2 - Target.eulerAngles.z);
 				if (num2 > 180f)
 				{
 					num2 = 0f - num2 + 360f;
