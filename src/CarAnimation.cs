@@ -129,11 +129,11 @@ public class CarAnimation : MonoBehaviour {
 		car.ForceSetGearAndRPM();
 	}
 	void OnDestroy() {
-		End();
+		if (!m_isDone) End();
 	}
 	void FixedUpdate() {
 		// Without a car, End returns before marking done, so this check runs every step.
-		if (!car) End();
+		if (!car) { End(); return; }
 		if (isDone) return;
 		if (Frames.Count > 0) {
 			currentFrame ++;
