@@ -216,6 +216,7 @@ public class CarDamage : MonoBehaviour
         CP.RecalculateValues();
 
         TiresBlown = false;
+        isWrecked = false;
     }
 
     public void destroy ()
@@ -871,7 +872,7 @@ public class CarDamage : MonoBehaviour
             #if UNITY_EDITOR
             Debug.Log("Total Damage" + totalDamage);
             #endif
-            if(totalDamage > 80f)
+            if(totalDamage > 80f && !isWrecked)
                 WreckCar();
         }
     }

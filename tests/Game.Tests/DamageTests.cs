@@ -20,6 +20,21 @@ public class DamageTests : JobTest
         StandIn.SetAxis("TriggerRight", 1f);
     }
 
+    /// <summary>The wreck's slow-motion view (WreckCam) and the screen that the wreck loads.</summary>
+    static Camera WreckScreen()
+    {
+        Camera wreckCam = new GameObject("WreckCam").AddComponent<Camera>();
+        wreckCam.gameObject.AddComponent<WreckCam>().layerMask = TestWorld.GroundMask;
+        StandIn.AddResource("Wrecked Canvas", StandIn.Prefab("Wrecked Canvas", root =>
+        {
+            WreckedEffect effect = root.AddComponent<WreckedEffect>();
+            effect.canvas = TestWorld.Child(root, "Wrecked");
+            effect.canvas.SetActive(false);
+            TestWorld.Child(root, "Blackout").AddComponent<Image>().enabled = false;
+        }));
+        return wreckCam;
+    }
+
     [Fact]
     public void AHardHitDamagesTheFrontItStruck()
     {
@@ -50,15 +65,7 @@ public class DamageTests : JobTest
         PlayerPrefs.SetFloat("Front Health", 60f);
         TestWorld.Daylight(600f);
         GameObject menu = TestWorld.PauseMenu().gameObject;
-        Camera wreckCam = new GameObject("WreckCam").AddComponent<Camera>();
-        wreckCam.gameObject.AddComponent<WreckCam>().layerMask = TestWorld.GroundMask;
-        StandIn.AddResource("Wrecked Canvas", StandIn.Prefab("Wrecked Canvas", root =>
-        {
-            WreckedEffect effect = root.AddComponent<WreckedEffect>();
-            effect.canvas = TestWorld.Child(root, "Wrecked");
-            effect.canvas.SetActive(false);
-            TestWorld.Child(root, "Blackout").AddComponent<Image>().enabled = false;
-        }));
+        Camera wreckCam = WreckScreen();
         CarDamage car = TestWorld.SpawnDamageable(Vector3.zero);
         EnterGarage near = TestWorld.Garage(new Vector3(0f, 0f, 200f));
         TestWorld.Garage(new Vector3(0f, 0f, -300f));
@@ -87,6 +94,30 @@ public class DamageTests : JobTest
         GameObject canvas = GameObject.Find("Wrecked Canvas(Clone)").transform.Find("Wrecked").gameObject;
         Assert.True(StandIn.RunUntil(() => canvas.activeSelf, 600));
         Assert.True(StandIn.RunUntil(() => SceneManager.GetActiveScene().name == "Menu", 600));
+    }
+
+    [Fact]
+    public void AWreckIsWreckedOnceUntilItIsRepaired()
+    {
+        PlayerPrefs.SetFloat("Health", 100f);
+        PlayerPrefs.SetFloat("Front Health", 60f);
+        TestWorld.PauseMenu();
+        WreckScreen();
+        CarDamage car = TestWorld.SpawnDamageable(Vector3.zero);
+        TestWorld.Garage(new Vector3(0f, 0f, 200f));
+        Rigidbody body = car.GetComponent<Rigidbody>();
+        Wall(60f);
+        Throttle();
+        Assert.True(StandIn.RunUntil(() => car.isWrecked, 600));
+
+        // Driven into the wall again, harder: still one wreck and one wrecked screen.
+        body.position = new Vector3(0f, body.position.y, 50f);
+        body.velocity = new Vector3(0f, 0f, 30f);
+        StandIn.RunSeconds(3f);
+        Assert.Single(GameObjectExtension.FindGameObjects("Wrecked Canvas(Clone)"));
+
+        car.Repair();
+        Assert.False(car.isWrecked);
     }
 
     [Fact]
