@@ -708,13 +708,13 @@ public class CarPhysics : MonoBehaviour
             // Only box colliders using the material named "DriveMat" become driving colliders.
             // Their children are moved out first so flattening the box does not drag attached
             // parts.
-            if (Bodies[a].sharedMaterial.name.Equals("DriveMat"))
+            if (Bodies[a].sharedMaterial != null && Bodies[a].sharedMaterial.name.Equals("DriveMat"))
             {
                 drivemat = Bodies[a].sharedMaterial;
                 Colliders.Add(Bodies[a]);
                 if (Bodies[a].transform.childCount > 0)
                 {
-                    for (int b = 0; b < Bodies[a].transform.childCount; b++)
+                    for (int b = Bodies[a].transform.childCount - 1; b >= 0; b--)
                     {
                         Bodies[a].transform.GetChild(b).parent = Bodies[a].transform.parent;
                     }
@@ -776,8 +776,8 @@ public class CarPhysics : MonoBehaviour
             case Unit.MilesPerHour:
                 return topSpeed;
             case Unit.KilometersPerHour:
-                // topSpeed is stored in mph. This branch multiplies it by 3.6.
-                return topSpeed * 3.6f;
+                // topSpeed is stored in mph. This branch converts it to m/s, then multiplies by 3.6.
+                return (topSpeed / 2.2369363f) * 3.6f;
             case Unit.MetersPerSecond:
                 return (topSpeed / 2.2369363f);
             default:
