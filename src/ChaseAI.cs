@@ -232,7 +232,11 @@ public class ChaseAI : MonoBehaviour
 		{
 			// The chase manager lives on the target and is shared by all cops; the first cop to
 			// need it creates it when it is absent.
-			CM = Target.GetComponent<ChaseManager>() ?? Target.gameObject.AddComponent<ChaseManager>();
+			CM = Target.GetComponent<ChaseManager>();
+			if (!CM)
+			{
+				CM = Target.gameObject.AddComponent<ChaseManager>();
+			}
 			CM.enabled = true;
 		}
 		//If end pursuit, terminate
