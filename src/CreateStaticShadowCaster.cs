@@ -107,6 +107,7 @@ public class CreateStaticShadowCaster : MonoBehaviour
             go.gameObject.isStatic = true;
             go.position = meshRenderers[i].transform.position;
             go.rotation = meshRenderers[i].transform.rotation;
+            go.localScale = meshRenderers[i].transform.lossyScale;
             go.gameObject.AddComponent<MeshFilter>().sharedMesh = filter.sharedMesh;
             MeshRenderer mr = go.gameObject.AddComponent<MeshRenderer>();
             mr.sharedMaterials = meshRenderers[i].sharedMaterials;
@@ -184,6 +185,7 @@ public class CreateStaticShadowCaster : MonoBehaviour
 
                     continue;
                 }
+                if (!Opaque[i].meshRenderers[j]) { continue; }
                 //if its an opaque material, lets swap it to our shadow caster material
                 if (Opaque[i].shaderMode == ShaderMode.Opaque)
                 {
@@ -210,6 +212,7 @@ public class CreateStaticShadowCaster : MonoBehaviour
 
                     continue;
                 }
+                if (!NonOpaque[i].meshRenderers[j]) { continue; }
                 if (NonOpaque[i].shaderMode == ShaderMode.Opaque)
                 {
                     Material[] shareMats = NonOpaque[i].meshRenderers[j].sharedMaterials;
