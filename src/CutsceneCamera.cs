@@ -55,12 +55,12 @@ public class CutsceneCamera : MonoBehaviour {
 			TotalDuration += Scenes[i].Duration;
 		}
 
+		mainCam = GameObjectExtension.Find("Primary Camera").GetComponent <Camera>();
 		// With Return set, UI and views are left as they are.
 		if (Return) return;
 		ToggleViews.Disable();
 		
 		PauseMenuHandler.DisableUI();
-		mainCam = GameObjectExtension.Find("Primary Camera").GetComponent <Camera>();
 		camera.cullingMask = mainCam.cullingMask;
 		
 		if (!camera.GetComponent<CameraManager>()) camera.gameObject.AddComponent<CameraManager>();
@@ -171,6 +171,7 @@ public class CutsceneCamera : MonoBehaviour {
 		Destroy(gameObject);
 	}
 	void OnDestroy() {
+		if (!PauseMenuHandler.isPaused) Time.timeScale = 1;
 		if (Return) return;
 		ToggleViews.Enable();
 
