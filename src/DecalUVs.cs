@@ -167,14 +167,16 @@ public class DecalUVs : MonoBehaviour
 
     public void Generate(bool export = false)
     {
-        //Destroy previous meshes
+        //Destroy previous meshes that are no longer assigned
         for (int i = 0; i < meshes.Count; i++)
         {
-            if (meshes[i] != null)
+            MeshFilter filter = i < Renderers.Count && Renderers[i] != null ? Renderers[i].GetComponent<MeshFilter>() : null;
+            if (meshes[i] != null && (filter == null || filter.sharedMesh != meshes[i]))
             {
                 DestroyImmediate(meshes[i]);
             }
         }
+        List<MeshRenderer> previousRenderers = new List<MeshRenderer>(Renderers);
         meshes.Clear();
         Renderers.Clear();
 
@@ -190,11 +192,11 @@ public class DecalUVs : MonoBehaviour
             }
             else
             {
-                if (rendererList[i].sharedMaterial == material)
+                if (rendererList[i].sharedMaterial == material || previousRenderers.Contains(rendererList[i]))
                 {
                     meshes.Add(rendererList[i].GetComponent<MeshFilter>().mesh);
                     Renderers.Add(rendererList[i]);
-                    if (replacementMaterial)
+                    if (replacementMaterial && rendererList[i].sharedMaterial == material)
                     {
                         rendererList[i].material = replacementMaterial;
                     }
