@@ -20,7 +20,7 @@ public class FindStupidMaterials : MonoBehaviour
         for (int i = 0; i < allMeshes.Length; i ++)
         {
             // Matches are appended without a check, so calling Find twice lists each object twice.
-            if (allMeshes[i].sharedMaterial.name == StupidMaterial)
+            if (allMeshes[i].sharedMaterial != null && allMeshes[i].sharedMaterial.name == StupidMaterial)
             IdiotMaterials.Add(allMeshes[i].gameObject);
         }
     }
@@ -33,7 +33,8 @@ public class FindStupidMaterials : MonoBehaviour
     public void DeleteAll()
     {
         for (int i = 0; i < IdiotMaterials.Count; i ++)
-            DestroyImmediate(IdiotMaterials[i].gameObject);
+            if (IdiotMaterials[i] != null)
+                DestroyImmediate(IdiotMaterials[i].gameObject);
         
         // The list is emptied after deleting so it holds no destroyed objects.
         IdiotMaterials.Clear();
