@@ -140,7 +140,7 @@ public static class GameObjectExtension
         // Moves the body along the arc about origin, then turns it by the same rotation, through
         // MovePosition/MoveRotation so physics interpolation applies.
         rb.MovePosition(q * (rb.transform.position - origin) + origin);
-        rb.MoveRotation(rb.transform.rotation * q);
+        rb.MoveRotation(q * rb.transform.rotation);
     }
 
     /// <summary>
