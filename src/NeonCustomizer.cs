@@ -188,10 +188,11 @@ public class NeonCustomizer : MonoBehaviour
             saturation = NeonHSB.s;
         }
 
+        Color MeshColor = NeonColor;
         if (ArrayPrefs.GetBool(CarName + "NeonActive", false) == false)
         {
             // Inactive neon is drawn fully transparent rather than hidden.
-            NeonColor = Color.clear;
+            MeshColor = Color.clear;
             ApplyCustomizations.NeonActive = false;
         }
         else
@@ -201,10 +202,10 @@ public class NeonCustomizer : MonoBehaviour
 
         for (int i = 0; i < colors.Length; i++)
         {
-            colors[i] = NeonColor;
+            colors[i] = MeshColor;
         }
 
-        ApplyCustomizations.NeonColor = NeonColor;
+        ApplyCustomizations.NeonColor = MeshColor;
 
         M.colors = colors;
     }

@@ -51,6 +51,11 @@ public class NeonTests : JobTest
         Assert.Equal("Enable", ui.NeonText.text);
         Assert.Equal(Color.clear, MeshColor);
         Assert.False(ApplyCustomizations.NeonActive);
+
+        // Saved while off, the colour is kept for when it is switched on again.
+        ui.SetNeon();
+        ui.ToggleNeon();
+        Near(new Color(0, 1, 1), MeshColor);
     }
 
     [Fact]
