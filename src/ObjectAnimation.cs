@@ -22,6 +22,8 @@ public class ObjectAnimation : MonoBehaviour {
     public bool isDone { get; private set; }
     private void Update()
     {
+        if (isDone)
+            return;
         if (!rb)
         {
             if (!Target)
@@ -50,7 +52,7 @@ public class ObjectAnimation : MonoBehaviour {
 
     void FixedUpdate ()
     {
-        if (Frames.Count <= 0)
+        if (Frames.Count <= 0 || isDone)
             return;
 
         Target.position = Frames[currentFrame].position;
@@ -63,7 +65,8 @@ public class ObjectAnimation : MonoBehaviour {
 
     private void OnDestroy()
     {
-        End();
+        if (!isDone)
+            End();
     }
 
     /// <summary>
