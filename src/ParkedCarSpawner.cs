@@ -152,9 +152,9 @@ public class ParkedCarSpawner : MonoBehaviour
 						Debug.LogError("Wat",SpawnedCars[i]);
 					}
 					float Dist = (SpawnedCars[i].transform.position - PlayerPosition).sqrMagnitude;
-					// 90000 is 300 m squared. Cars farther away are deactivated, reparented and
+					// 160000 is 400 m squared. Cars farther away are deactivated, reparented and
 					// returned to the shared pool.
-					if(Dist > 90000f)
+					if(Dist > 160000f)
 					{
 						SpawnedCars[i].SetActive(false);
 						SpawnedCars[i].transform.parent = TrafficSpawner.instance.transform;
@@ -178,7 +178,7 @@ public class ParkedCarSpawner : MonoBehaviour
 						continue;
 					}
 					float Dist = (SpawnedPolice[i].transform.position - PlayerPosition).sqrMagnitude;
-					if(Dist > 90000f)
+					if(Dist > 160000f)
 					{
 						SpawnedPolice[i].SetActive(false);
 						SpawnedPolice[i].transform.parent = TrafficSpawner.instance.transform;
@@ -202,7 +202,7 @@ public class ParkedCarSpawner : MonoBehaviour
 						continue;
 					}
 					float Dist = (SpawnedStatic[i].transform.position - PlayerPosition).sqrMagnitude;
-					if(Dist > 90000f)
+					if(Dist > 160000f)
 					{
 						SpawnedStatic[i].SetActive(false);
 						SpawnedStatic[i].transform.parent = TrafficSpawner.instance.transform;
@@ -314,7 +314,8 @@ public class ParkedCarSpawner : MonoBehaviour
 				GameObject SpawnedCar = (GameObject)Instantiate(CarToSpawn);
 				
 				SpawnedCar.name = CarToSpawn.name;
-				// Positions are copied from the spawn point without parenting the car to it.
+				// The car is parented to the spawn point, which marks the point as occupied.
+				SpawnedCar.transform.parent = Parent;
 				SpawnedCar.transform.position = Parent.position;
 				SpawnedCar.transform.rotation = Parent.rotation;
 				SpawnedCar.SetActive(true);
@@ -324,6 +325,7 @@ public class ParkedCarSpawner : MonoBehaviour
 			{
 				GameObject SpawnedCar = StoredCars[Random.Range(0,StoredCars.Count)];
 				StoredCars.Remove(SpawnedCar);
+				SpawnedCar.transform.parent = Parent;
 				SpawnedCar.transform.position = Parent.position;
 				SpawnedCar.transform.rotation = Parent.rotation;
 				
@@ -341,6 +343,7 @@ public class ParkedCarSpawner : MonoBehaviour
 				SpawnedCar.name = CarToSpawn.name;
 				SpawnedCar.transform.position = Parent.position;
 				SpawnedCar.transform.rotation = Parent.rotation;
+				SpawnedCar.transform.parent = Parent;
 				SpawnedCar.SetActive(true);
 				SpawnedPolice.Add(SpawnedCar);
 			}
@@ -351,6 +354,7 @@ public class ParkedCarSpawner : MonoBehaviour
 				SpawnedCar.transform.position = Parent.position;
 				SpawnedCar.transform.rotation = Parent.rotation;
 				StoredPolice.Remove(SpawnedCar);
+				SpawnedCar.transform.parent = Parent;
 				SpawnedCar.SetActive(true);
 				SpawnedPolice.Add(SpawnedCar);
 			}
@@ -365,6 +369,7 @@ public class ParkedCarSpawner : MonoBehaviour
 				SpawnedCar.name = CarToSpawn.name;
 				SpawnedCar.transform.position = Parent.position;
 				SpawnedCar.transform.rotation = Parent.rotation;
+				SpawnedCar.transform.parent = Parent;
 				SpawnedCar.SetActive(true);
 				SpawnedStatic.Add(SpawnedCar);
 			}
@@ -374,6 +379,7 @@ public class ParkedCarSpawner : MonoBehaviour
 				SpawnedCar.transform.position = Parent.position;
 				SpawnedCar.transform.rotation = Parent.rotation;
 				StoredStatic.Remove(SpawnedCar);
+				SpawnedCar.transform.parent = Parent;
 				SpawnedCar.SetActive(true);
 				SpawnedStatic.Add(SpawnedCar);
 			}
