@@ -904,6 +904,10 @@ public class PersistentWorld : MonoBehaviour {
 			}
 			else
 			{
+				if(!traffic[i].GetComponent<TrafficCar>().Target)
+				{
+					continue;
+				}
 				PlayerPrefs.SetString("Inactive Cop Name_" + inactiveCopCount, traffic[i].gameObject.name.Replace("(Clone)",string.Empty).Trim());
 				TrafficCar _TC = traffic[i].GetComponent<TrafficCar>();
 				ArrayPrefs.SetVector3("Inactive Cop Position_" + inactiveCopCount, _TC.transform.position);
