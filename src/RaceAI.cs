@@ -405,7 +405,9 @@ public class RaceAI : MonoBehaviour {
             disabledSpeed = Mathf.Clamp(disabledSpeed, 0f, topSpeed);
             steerTracker.LookAt(lookPoint);
             m_transform.position = m_transform.position + (steerTracker.forward * disabledSpeed * Time.deltaTime);
-            if(Physics.Raycast(m_transform.position + Vector3.up * 4f, Vector3.down, out lastGroundedPosition, 40f, CP.groundLayers.value)) {
+            RaycastHit groundHit;
+            if(Physics.Raycast(m_transform.position + Vector3.up * 4f, Vector3.down, out groundHit, 40f, CP.groundLayers.value)) {
+                lastGroundedPosition = groundHit;
                 m_transform.position = lastGroundedPosition.point;
                 m_transform.up = lastGroundedPosition.normal;
             }
