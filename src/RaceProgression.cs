@@ -45,7 +45,7 @@ public class RaceProgression : MonoBehaviour {
         }
         // Uses progress before the increment, so the chase challenge flags set when progress read
         // 5, 15, 25 and so on.
-        if(progress % 10 == 5)
+        if(race == progress && progress % 10 == 5)
         {
             ArrayPrefs.SetBool("ChaseChallenge", true);
             ArrayPrefs.SetBool("ShowChallenge", true);

@@ -215,17 +215,19 @@ public class PoliceTests : JobTest
         Assert.True(PlayerController.Instance.enabled);
     }
 
-    /// <summary>The chase challenge comes with the race finished at progress 5, 15, 25 and so on.</summary>
+    /// <summary>The chase challenge comes with the race finished at progress 5, 15, 25 and so on;
+    /// replaying an earlier race moves nothing.</summary>
     [Theory]
-    [InlineData(15, true)]
-    [InlineData(6, false)]
-    public void FinishingTheFrontierRaceSetsAChaseChallengeEveryTenRaces(int progress, bool challenge)
+    [InlineData(15, 15, true)]
+    [InlineData(6, 6, false)]
+    [InlineData(15, 3, false)]
+    public void FinishingTheFrontierRaceSetsAChaseChallengeEveryTenRaces(int progress, int race, bool challenge)
     {
         new GameObject("RaceProgression").AddComponent<RaceProgression>();
         StandIn.Step();
         PlayerPrefs.SetInt(RaceProgression.Progress, progress);
-        RaceProgression.IncrementProgress(progress);
-        Assert.Equal(progress + 1, RaceProgression.GetProgress());
+        RaceProgression.IncrementProgress(race);
+        Assert.Equal(race == progress ? progress + 1 : progress, RaceProgression.GetProgress());
         Assert.Equal(challenge, ArrayPrefs.GetBool("ChaseChallenge", false));
         Assert.Equal(challenge, ArrayPrefs.GetBool("ShowChallenge", false));
     }
