@@ -108,7 +108,7 @@ public class RacerProperties : ScriptableObject
 		// A targetRank of zero or less uses the asset's Rank; ranks 300 to 599 damp aggressiveness
 		// by 5, 10 or 15 percent.
 		targetRank = (targetRank > 0) ? targetRank : Rank;
-		if (aggression < 0)
+		if (aggression <= 0)
 			aggression = 1;
 		switch (Mathf.FloorToInt(targetRank / 100.0f))
 		{
