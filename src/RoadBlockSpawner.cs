@@ -67,6 +67,13 @@ public class RoadBlockSpawner : MonoBehaviour
             ArrayPrefs.SetVector3("RoadBlockConcreteRotation_" + i, SpawnedConcrete[i].transform.forward);
         }
 
+        PlayerPrefs.SetInt("RoadBlockBarrierLarge", SpawnedBarrierLarge.Count);
+        for (int i = 0; i < SpawnedBarrierLarge.Count; i++)
+        {
+            ArrayPrefs.SetVector3("RoadBlockBarrierLargePosition_" + i, SpawnedBarrierLarge[i].transform.position);
+            ArrayPrefs.SetVector3("RoadBlockBarrierLargeRotation_" + i, SpawnedBarrierLarge[i].transform.forward);
+        }
+
         PlayerPrefs.SetInt("RoadBlockSpikes", SpawnedSpikes.Count);
         for (int i = 0; i < SpawnedSpikes.Count; i++)
         {
@@ -133,6 +140,14 @@ public class RoadBlockSpawner : MonoBehaviour
             SpawnedConcrete.Add(SpawnConcreteBarrier(position,forward,false));
         }
 
+        int numLarge = PlayerPrefs.GetInt("RoadBlockBarrierLarge");
+        for (int i = 0; i < numLarge; i++)
+        {
+            Vector3 position = ArrayPrefs.GetVector3("RoadBlockBarrierLargePosition_" + i);
+            Vector3 forward = ArrayPrefs.GetVector3("RoadBlockBarrierLargeRotation_" + i);
+            SpawnedBarrierLarge.Add(SpawnLargeBarrier(position, forward, false));
+        }
+
         int numSpikes = PlayerPrefs.GetInt("RoadBlockSpikes");
         for (int i = 0; i < numSpikes; i++)
         {
@@ -143,7 +158,7 @@ public class RoadBlockSpawner : MonoBehaviour
 
         // A restored roadblock blocks new spawns and restarts the distance check, as a fresh spawn
         // would.
-        if ((numCars + numCubes + numConcrete + numSpikes) > 0)
+        if ((numCars + numCubes + numConcrete + numLarge + numSpikes) > 0)
         {
             canSpawn = false;
             InvokeRepeating("CheckPositions", 2.0f, 2.0f);
