@@ -223,9 +223,13 @@ public class SettingsManager : MonoBehaviour
                 text.text = "Tilt";
             }
         }
-        else if (text)
+        else
         {
-            text.text = "Keyboard";
+            if (text)
+            {
+                text.text = "Keyboard";
+            }
+            return;
         }
         Refresh();
     }
