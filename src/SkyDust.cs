@@ -68,8 +68,11 @@ public class SkyDust : MonoBehaviour
 				p.Stop();
 			}
 		}
-		// Unlike Test, this line has no null check on the camera transform.
-		m_transform.position = CameraManager.TransformCurrent.position;
+		// Like Test, this skips the move when there is no camera transform.
+		if(CameraManager.TransformCurrent)
+		{
+			m_transform.position = CameraManager.TransformCurrent.position;
+		}
 	}
 
 }
