@@ -49,6 +49,7 @@ public class SpawnCops : MonoBehaviour {
         StandardCops.Clear();
         SpecialCops.Clear();
         SwatCar = null;
+        canSpawnCops = true;
     }
 
     void waitForCop()
