@@ -211,12 +211,14 @@ public class TrafficCar : MonoBehaviour {
 		if (hits.Length > 0) {
 			for (int c = 0; c < hits.Length; c++) {
 				if (hits [c].transform.root != m_Transform) {
-					pool ();}}}
+					pool ();
+					return;}}}
 		hits = Physics.RaycastAll (m_Transform.position + Vector3.up + m_Transform.forward * 20f, -m_Transform.forward, 20f, collisionLayers.value);
 		if (hits.Length > 0) {
 			for (int c = 0; c < hits.Length; c++) {
 				if (hits [c].transform.root != m_Transform) {
-					pool ();}}}
+					pool ();
+					return;}}}
 		MainBody.SetActive (true);
 		spawnTest = false;
 	}
@@ -238,11 +240,13 @@ public class TrafficCar : MonoBehaviour {
 		Destroy (normalPivot.gameObject);
 	}
 	/// <summary>
-	/// ForceSpawn cars skip all teardown. A PermanentDisable car keeps gravity and loses its
+	/// ForceSpawn cars only leave the car lists and skip the rest of teardown. A PermanentDisable car keeps gravity and loses its
 	/// shadows instead of being reset for reuse.
 	/// </summary>
 	void Disable () {
 		if (ForceSpawn) {
+			allCars.Remove (this);
+			GlobalVehicles.globalVehicles.Remove (gameObject);
 			return;}
 		ChangeBlurState (false);
 		allCars.Remove (this);
@@ -424,6 +428,8 @@ public class TrafficCar : MonoBehaviour {
 		Wrecked = true;
 		if (canDrive) {
 			yield return new WaitForSeconds (3f);
+			if (!canDrive) {
+				yield break;}
 			Wrecked = false;
 			currentSpeed = m_Transform.InverseTransformDirection (rb.velocity).z;
 			if (currentSpeed < 0f) {

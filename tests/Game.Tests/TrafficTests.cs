@@ -33,6 +33,25 @@ public class TrafficTests : JobTest
     }
 
     [Fact]
+    public void TrafficDoesNotSpawnIntoACarStandingOnItsWaypoint()
+    {
+        City.Managers();
+        City.Make<Camera>("Main Camera", c => c.gameObject.AddComponent<CameraManager>());
+        GameObject prefab = City.TrafficCarPrefab();
+        City.Make<TrafficPool>("TrafficPool", p => { p.Prefabs = new[] { prefab }; p.SpawnAmount = new[] { 1 }; });
+        City.Make<TrafficSpawner>("TrafficSpawner");
+        WaypointTraffic middle = City.Waypoint(new Vector3(0, 0, -230), false, City.Waypoint(new Vector3(0, 0, -270), false));
+        City.Waypoint(new Vector3(0, 0, -210), true, middle);
+        City.Make<BoxCollider>("Stopped car", b => { b.size = new Vector3(2, 2, 4); b.transform.position = new Vector3(0, 1, -210); });
+        TrafficCar car = TrafficPool.PooledObjects[0].GetComponent<TrafficCar>();
+
+        // Both spawn checks hit the stopped car: each try puts the car back in the pool once, unseen.
+        StandIn.RunSeconds(3);
+        Assert.Single(TrafficPool.PooledObjects, o => o == car.gameObject);
+        Assert.False(car.MainBody.activeSelf);
+    }
+
+    [Fact]
     public void ATrainAtTheCrossingRingsAndLowersTheBarrier()
     {
         Train train = City.Make<Train>("Freight", t =>
