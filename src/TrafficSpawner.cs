@@ -52,8 +52,11 @@ public class TrafficSpawner : MonoBehaviour {
 				positions.Add(WaypointTraffic.AllTransforms(i).position);
 			}
 		}
-		for (int i = 0; i < 30; i++) {
+		for (int i = 0; i < 30 && positions.Count > 0; i++) {
 			GameObject car = TrafficPool.Spawn(Vector3.zero, Vector3.zero, false);
+			if (car == false) {
+				break;
+			}
 			car.transform.position = positions[Random.Range(0, positions.Count)];
 		}
 		positions.Clear();
@@ -71,10 +74,6 @@ public class TrafficSpawner : MonoBehaviour {
 		}
 		vehicleCount = GlobalVehicles.Count;
 		if (vehicleCount < zoneLimit) {
-			GameObject Car = TrafficPool.Spawn(Vector3.zero, Vector3.zero, false);			
-			if (Car == false) {
-				return;
-			}
 			Vector3 CameraPosition = CameraManager.TransformCurrent.position;
 			Vector3 CameraForward = CameraManager.TransformCurrent.forward;
 			for (int i = 0; i < WaypointTraffic.AllWaypoints.Count; i++) {
@@ -98,11 +97,14 @@ public class TrafficSpawner : MonoBehaviour {
 				}
 			}
 			if (WTPositions.Count > 0) {
-				int i = (Random.Range(0, WTPositions.Count));
-				Car.transform.position = WTPositions[i].transform.position;
-				// OverrideRelocate may send the car back to the pool when the area already holds
-				// too many vehicles.
-				WTPositions[i].OverrideRelocate(Car.transform);
+				GameObject Car = TrafficPool.Spawn(Vector3.zero, Vector3.zero, false);
+				if (Car != false) {
+					int i = (Random.Range(0, WTPositions.Count));
+					Car.transform.position = WTPositions[i].transform.position;
+					// OverrideRelocate may send the car back to the pool when the area already holds
+					// too many vehicles.
+					WTPositions[i].OverrideRelocate(Car.transform);
+				}
 			}
 		}
 		positions.Clear();
