@@ -86,7 +86,7 @@ public class TutorialStart : MonoBehaviour
 		float audioLocation = audioSource.time;
 
 		// Each graphic is shown for DisplayTime seconds; with 16 s, the graphic at index 1 covers
-		// 16 to 32 s. Past the last graphic the index runs out of range.
+		// 16 to 32 s. Past the last graphic none is shown.
 		int index = Mathf.FloorToInt(audioLocation / DisplayTime);
 		for (int i = 0; i < Graphics.Length; i++)
 		{
@@ -96,7 +96,7 @@ public class TutorialStart : MonoBehaviour
 
 		// In the last GraphicFadeTime seconds the graphic fades out; with defaults, alpha drops
 		// over 14 to 16 s and black fades in over 15 to 16 s.
-		if (graphLocation > DisplayTime - GraphicFadeTime)
+		if (index < Graphics.Length && graphLocation > DisplayTime - GraphicFadeTime)
 		{
 			float graphFade = graphLocation - (DisplayTime - GraphicFadeTime);
 			graphFade /= GraphicFadeTime;
