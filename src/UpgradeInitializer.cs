@@ -1795,6 +1795,12 @@ public class UpgradeInitializer : MonoBehaviour
                         }
                     }
                 }
+                if (change)
+                {
+                    // The row's own listener selects the part that belongs to it.
+                    Buttons[button].onClick.Invoke();
+                    return;
+                }
             }
             PartPane.SetActive(Buttons[button].interactable);
             SelectPart(button, name, stock, index);

@@ -105,5 +105,11 @@ public class UpgradeTests : JobTest
         Ui.Click(Row(5).gameObject);
         Assert.Equal("Installed", up.PartText.text);
         Assert.Equal(up.PushedColor, Row(3).colors.normalColor);
+
+        // V6 opens on its first engine in range (row 3, size 2), not on the size-1 one before it.
+        up.Back();
+        Ui.Click(Row(8).gameObject);
+        Assert.Equal("$40,000", up.PartText.text);
+        Assert.Equal(up.PushedColor, Row(3).colors.normalColor);
     }
 }
