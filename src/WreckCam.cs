@@ -103,6 +103,11 @@ public class WreckCam : MonoBehaviour
     {
         if ((bool)instance)
         {
+            if (instance.canStart && instance.counter <= 2f)
+            {
+                Time.timeScale = 1;
+                Time.fixedDeltaTime = fixedDelta;
+            }
             instance.canStart = false;
             instance.cam.enabled = false;
             instance.counter = 0;
