@@ -4,7 +4,10 @@ using System.IO;
 public class TakePicture : MonoBehaviour {
 
     public void takePicture() {
-        Camera cam = GetComponent<Camera>() ?? gameObject.AddComponent<Camera>();
+        Camera cam = GetComponent<Camera>();
+        if (!cam) {
+            cam = gameObject.AddComponent<Camera>();
+        }
 
         RenderTexture activeRenderTexture = RenderTexture.active;
         Texture2D _imageOverview;
