@@ -4,7 +4,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J14 cash packs (PurchaseButtons, IAP, the store stand-in) and J15 the cash display and
+/// <summary>Cash packs (PurchaseButtons, IAP, the store stand-in) and the cash display and
 /// the garage's screens.</summary>
 public class CashTests : JobTest
 {

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J37: the cheats, through ShowCheatWindow's button handlers.</summary>
+/// <summary>The cheats, through ShowCheatWindow's button handlers.</summary>
 public class CheatTests : JobTest
 {
     [Fact]

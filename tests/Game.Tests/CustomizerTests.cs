@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J6-J9: the garage's part, rim, tail-light and paint screens, through the
+/// <summary>The garage's part, rim, tail-light and paint screens, through the
 /// CustomizerInitializer handlers the garage's buttons and sliders call, on Garage.Car.</summary>
 public class CustomizerTests : JobTest
 {

@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J20: damage from collisions, the wreck and the way back to the garage, and the repairs.</summary>
+/// <summary>Damage from collisions, the wreck and the way back to the garage, and the repairs.</summary>
 public class DamageTests : JobTest
 {
     static void Wall(float z)

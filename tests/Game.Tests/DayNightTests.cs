@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J35: day and night, through DaylightCycle's clock in the open world.</summary>
+/// <summary>Day and night, through DaylightCycle's clock in the open world.</summary>
 public class DayNightTests : JobTest
 {
     [Fact]

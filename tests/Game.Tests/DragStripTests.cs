@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J23: a timed run down the drag strip: the countdown, the quarter, half, three-quarter
+/// <summary>A timed run down the drag strip: the countdown, the quarter, half, three-quarter
 /// and mile times, the results window, and a run abandoned by leaving the strip.</summary>
 public class DragStripTests : JobTest
 {

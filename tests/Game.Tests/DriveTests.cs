@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J18: driving the player car from a gamepad or the on-screen controls, through
+/// <summary>Driving the player car from a gamepad or the on-screen controls, through
 /// PlayerController into CarPhysics, with the gearbox and the HUD texts.</summary>
 public class DriveTests : JobTest
 {

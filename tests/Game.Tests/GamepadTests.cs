@@ -3,7 +3,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J39: a gamepad in the menus: SettingsManager finds it, ButtonSelector, AxisSelector and
+/// <summary>A gamepad in the menus: SettingsManager finds it, ButtonSelector, AxisSelector and
 /// AnimatedSubmit press, ScrollViewHandler and ScrollAxis scroll, SliderMoveHandler slides.</summary>
 public class GamepadTests : JobTest
 {

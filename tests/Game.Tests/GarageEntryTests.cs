@@ -3,7 +3,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J21: the garage entrance's prompt in the open world, and the drive into the garage.</summary>
+/// <summary>The garage entrance's prompt in the open world, and the drive into the garage.</summary>
 public class GarageEntryTests : JobTest
 {
     readonly CarPhysics car;

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J16: leaving the garage through its drive button in the car chosen there (CarChooser),
+/// <summary>Leaving the garage through its drive button in the car chosen there (CarChooser),
 /// spawned in "OpenWorld" by SpawnPlayer with the garage's customisations, driven out by the
 /// nearest ExitGarage.</summary>
 public class LeaveGarageTests : JobTest

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.Rendering;
 using Xunit;
 
-/// <summary>J40: the level-building tools, through their inspector actions.</summary>
+/// <summary>The level-building tools, through their inspector actions.</summary>
 public class LevelToolTests : JobTest
 {
     static MeshRenderer Part(Transform parent, string name, Mesh mesh, params Material[] materials)

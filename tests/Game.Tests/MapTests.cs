@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J36: the maps, through MiniMap, MenuMap, MiniMapIcons and MiniMapTracker.</summary>
+/// <summary>The maps, through MiniMap, MenuMap, MiniMapIcons and MiniMapTracker.</summary>
 public class MapTests : JobTest
 {
     [Fact]

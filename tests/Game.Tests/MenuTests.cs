@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J2: play from the menu, through LoadGameplay on the menu's play button and the loading screen.</summary>
+/// <summary>Play from the menu, through LoadGameplay on the menu's play button and the loading screen.</summary>
 public class MenuTests : JobTest
 {
     static readonly string[] Tips = { "Drift to fill the nitro.", "Lose the cops before entering a garage." };

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J4: the music, through MusicPlayer as the scenes, races and level loads call it.</summary>
+/// <summary>The music, through MusicPlayer as the scenes, races and level loads call it.</summary>
 public class MusicTests : JobTest
 {
     [Fact]

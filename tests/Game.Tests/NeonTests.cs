@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J10: neon underglow through the garage screen's handlers and the model's NeonCustomizer.</summary>
+/// <summary>Neon underglow through the garage screen's handlers and the model's NeonCustomizer.</summary>
 public class NeonTests : JobTest
 {
     CustomizerInitializer ui;

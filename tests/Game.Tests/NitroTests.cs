@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J19: the nitro boost (PlayerController with NitroVisuals, NitroSounds, UINitro and the
+/// <summary>The nitro boost (PlayerController with NitroVisuals, NitroSounds, UINitro and the
 /// meter) and its refill (RefillNitro, LaneDetector), on a car that ApplyCustomizations fitted.</summary>
 public class NitroTests : JobTest
 {

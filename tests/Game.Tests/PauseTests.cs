@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J22: the pause menu (PauseMenuHandler) pauses and resumes time and sound, hides the HUD
+/// <summary>The pause menu (PauseMenuHandler) pauses and resumes time and sound, hides the HUD
 /// for a cutscene, and refuses to pause while a window (SetTimeScale) forbids it.</summary>
 public class PauseTests : JobTest
 {

@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J38: taking a picture, through TakePicture.takePicture.</summary>
+/// <summary>Taking a picture, through TakePicture.takePicture.</summary>
 public class PictureTests : JobTest
 {
     [Fact]

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J24-J27: a patrol car notices the player and gives chase (TrafficCop, ChaseAI,
+/// <summary>A patrol car notices the player and gives chase (TrafficCop, ChaseAI,
 /// CarPhysics), ChaseManager escalates, the HUD follows (ChaseUI, CopRadar, UISirens); the player
 /// escapes or is busted; the chase challenge set by RaceProgression is met by ChaseChallenge.</summary>
 public class PoliceTests : JobTest
@@ -136,7 +136,7 @@ public class PoliceTests : JobTest
     public void OutrunningThePoliceForTenSecondsEscapes()
     {
         player = TestPolice.Player(new Vector3(0f, 0f, -1500f));
-        // A chase challenge is pending (J27): the race at progress 5 set it.
+        // A chase challenge is pending: the race at progress 5 set it.
         PlayerPrefs.SetInt(RaceProgression.Progress, 5);
         RaceProgression.IncrementProgress(5);
         Assert.True(ArrayPrefs.GetBool("ChaseChallenge", false));

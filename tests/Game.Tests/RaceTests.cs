@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J28-J31: starting an event, the race, its results, abandoning it.</summary>
+/// <summary>Starting an event, the race, its results, abandoning it.</summary>
 public class RaceTests : JobTest
 {
     const int Race = 29;

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>J32: the world saved by MemoryManager's periodic save while driving, then resumed
+/// <summary>The world saved by MemoryManager's periodic save while driving, then resumed
 /// through PersistentWorld.LoadDirect ("Menu", then "OpenWorld" rebuilt as saved).</summary>
 public class SaveTests : JobTest
 {

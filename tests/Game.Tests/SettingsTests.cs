@@ -3,7 +3,7 @@ using UnityEngine.Audio;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J17: the settings' handlers (SettingsManager, QualitySlider, AudioSlider) save their keys
+/// <summary>The settings' handlers (SettingsManager, QualitySlider, AudioSlider) save their keys
 /// and change what reads them.</summary>
 public class SettingsTests : JobTest
 {

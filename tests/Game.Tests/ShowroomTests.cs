@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J5: buying a car in the showroom, browsed with CarChooser, bought through PurchaseCar's
+/// <summary>Buying a car in the showroom, browsed with CarChooser, bought through PurchaseCar's
 /// buttons.</summary>
 public class ShowroomTests : JobTest
 {

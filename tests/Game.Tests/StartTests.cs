@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>J1: the start of the game, through InitializeGame in the startup scene as the start builds it.</summary>
+/// <summary>The start of the game, through InitializeGame in the startup scene as the start builds it.</summary>
 public class StartTests : JobTest
 {
     readonly List<string> loaded = new List<string>();

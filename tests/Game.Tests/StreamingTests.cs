@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>J33: the open world streams its 1000-unit zones ("zone(x,y)", -3..3 on each axis)
+/// <summary>The open world streams its 1000-unit zones ("zone(x,y)", -3..3 on each axis)
 /// around the player's car.</summary>
 public class StreamingTests : JobTest
 {

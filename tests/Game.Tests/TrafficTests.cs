@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J34: traffic and the city around the player, in the open world.</summary>
+/// <summary>Traffic and the city around the player, in the open world.</summary>
 public class TrafficTests : JobTest
 {
     [Fact]

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J11 suspension and J12 tuning, through the garage screen's handlers and sliders and the
+/// <summary>Suspension and tuning, through the garage screen's handlers and sliders and the
 /// model's SuspensionSliders and CarTuning.</summary>
 public class TuningTests : JobTest
 {

@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J3: the tutorial, from the garage's tutorial button through InitializeGame (kept from
+/// <summary>The tutorial, from the garage's tutorial button through InitializeGame (kept from
 /// the startup) into the open world in the preset car, then the tutorial's final scene.</summary>
 public class TutorialTests : JobTest
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J13: performance upgrades through the upgrade screen's category handlers, its rows and
+/// <summary>Performance upgrades through the upgrade screen's category handlers, its rows and
 /// buy button, the model's UpgradeSystem and the ApplyCustomizations statics.</summary>
 public class UpgradeTests : JobTest
 {
