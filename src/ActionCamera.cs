@@ -121,7 +121,7 @@ public class ActionCamera : MonoBehaviour
         if(!car)
         {
             // m/s times 2.2369363 gives mph; 10 m/s gives about 22.4 mph.
-            speed = ((pos - lPos).magnitude / Time.deltaTime) * 2.2369363f; // to miles an hour.
+            speed = ((pos - lPos).magnitude / Time.deltaTime) * MathExtension.MetersPerSecondToMilesPerHour; // to miles an hour.
         }
         else
         {
@@ -131,7 +131,7 @@ public class ActionCamera : MonoBehaviour
             // target moved.
             if(car.attachedRigidbody.isKinematic)
             {
-                speed = ((pos - lPos).magnitude / Time.deltaTime) * 2.2369363f; // to miles an hour.
+                speed = ((pos - lPos).magnitude / Time.deltaTime) * MathExtension.MetersPerSecondToMilesPerHour; // to miles an hour.
             }
         }
 
@@ -149,7 +149,7 @@ public class ActionCamera : MonoBehaviour
         {
             v   /= speed;
 
-            speed = speed * 2.2369363f;
+            speed = speed * MathExtension.MetersPerSecondToMilesPerHour;
 
             // Above 10005 mph the camera faces the velocity direction, otherwise the car's
             // forward.

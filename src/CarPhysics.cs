@@ -527,15 +527,14 @@ public class CarPhysics : MonoBehaviour
 
         float unclampedTorqueMultiplier = Mathf.Lerp((force * 1.25f), (force * 0.75f), gearRatio);
         float torqueMultiplier = unclampedTorqueMultiplier;
-        const float kmhConversion = 2.2369363f;
         float disSpeedTimes = torqueMultiplier * shiftSpeed;
         disSpeedTimes *= 1f - Time.fixedDeltaTime * 0.05f;
         float otherPart = 3 - torqueMultiplier;
         otherPart *= 1f - Time.fixedDeltaTime * 0.05f;
-        otherPart *= kmhConversion;
+        otherPart *= MathExtension.MetersPerSecondToMilesPerHour;
         otherPart = -otherPart + 0.05f * shiftSpeed;
         disSpeedTimes /= otherPart;
-        disSpeedTimes *= kmhConversion;
+        disSpeedTimes *= MathExtension.MetersPerSecondToMilesPerHour;
 
         //Calculate where shifting will occur, to adjust for distribution
         float shiftSpeeds = CalculateRedlineSpeeds(gear.upshiftSpeed, gearRatio, GearMultiplier);
@@ -777,9 +776,9 @@ public class CarPhysics : MonoBehaviour
                 return topSpeed;
             case Unit.KilometersPerHour:
                 // topSpeed is stored in mph. This branch converts it to m/s, then multiplies by 3.6.
-                return (topSpeed / 2.2369363f) * 3.6f;
+                return (topSpeed / MathExtension.MetersPerSecondToMilesPerHour) * MathExtension.MsToKPH;
             case Unit.MetersPerSecond:
-                return (topSpeed / 2.2369363f);
+                return (topSpeed / MathExtension.MetersPerSecondToMilesPerHour);
             default:
                 return topSpeed;
         }
@@ -2542,7 +2541,7 @@ public class CarPhysics : MonoBehaviour
         {
             // 2.2369363 converts m/s to mph, so 10 m/s becomes 22.37 mph. Every speed threshold in
             // this class named speed is in mph.
-            speed = magnitude * 2.2369363f;
+            speed = magnitude * MathExtension.MetersPerSecondToMilesPerHour;
             VelocityNormalized = velocity / magnitude;
         }
         else
@@ -2594,7 +2593,7 @@ public class CarPhysics : MonoBehaviour
         xVelocity = velocityTransform.x;
         zVelocity = velocityTransform.z;
 
-        speed = magnitude * 2.2369363f;
+        speed = magnitude * MathExtension.MetersPerSecondToMilesPerHour;
         float groundMod = 1f;
 
         if (m_enabled)
@@ -3068,7 +3067,7 @@ public class CarPhysics : MonoBehaviour
             return speed;
         }
         // Any other unit is returned as km/h.
-        return magnitude * 3.6f;
+        return magnitude * MathExtension.MsToKPH;
     }
 
     public int GetSpeed(Unit unit)
@@ -3085,7 +3084,7 @@ public class CarPhysics : MonoBehaviour
         {
             return Mathf.RoundToInt(speed);
         }
-        return Mathf.RoundToInt(magnitude * 3.6f);
+        return Mathf.RoundToInt(magnitude * MathExtension.MsToKPH);
     }
 
     [SerializeField]

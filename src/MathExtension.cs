@@ -3,7 +3,7 @@ public static class MathExtension
 {
 
     public const float MetersPerSecondToMilesPerHour = 2.2369363f;
-    public const float KphToMph = 1.6093f;
+    public const float MphToKph = 1.6093f;
     public const float ftToM = 0.3048f;
     public const float MsToKPH = 3.6f;
 

@@ -396,7 +396,7 @@ public class RaceAI : MonoBehaviour {
             float topSpeed = CP.GetTopSpeed(CarPhysics.Unit.MetersPerSecond);
             // maxSpeed is in miles per hour; dividing by 2.2369363 gives meters per second, so 45
             // mph becomes about 20.1 m/s. A negative maxSpeed disables this cap.
-            float max = (Aggressiveness * maxSpeed / 2.2369363f);
+            float max = (Aggressiveness * maxSpeed / MathExtension.MetersPerSecondToMilesPerHour);
             if(disabledSpeed > max * (CP.MaxGrip + gripAdd) && max >= 0f) {
                 disabledSpeed -= (defaultBrakeForce * 2f) * Time.deltaTime;
             } else {

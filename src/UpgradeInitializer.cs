@@ -842,7 +842,7 @@ public class UpgradeInitializer : MonoBehaviour
         bool KMH = PlayerController.DisplayUnits == CarPhysics.Unit.KilometersPerHour;
         if (KMH)
         {
-            TopSpeedText.text = Mathf.Round(TopSpeed0 * 1.6093f) + " KPH";
+            TopSpeedText.text = Mathf.Round(TopSpeed0 * MathExtension.MphToKph) + " KPH";
         }
         else
         {
@@ -881,7 +881,7 @@ public class UpgradeInitializer : MonoBehaviour
         Brake0 *= 3.28084f;
         if (KMH)
         {
-            BrakeText.text = (Brake0 * 0.3048f).ToString("00.0") + " m";
+            BrakeText.text = (Brake0 * MathExtension.ftToM).ToString("00.0") + " m";
         }
         else
         {
@@ -901,11 +901,11 @@ public class UpgradeInitializer : MonoBehaviour
         // metres per second.
         if (KMH)
         {
-            NitroText.text = (Nitro0 * 3.6f).ToString("0.0") + " KPH";
+            NitroText.text = (Nitro0 * MathExtension.MsToKPH).ToString("0.0") + " KPH";
         }
         else
         {
-            NitroText.text = (2.2369363f * Nitro0).ToString("0.0") + " MPH";
+            NitroText.text = (MathExtension.MetersPerSecondToMilesPerHour * Nitro0).ToString("0.0") + " MPH";
         }
         // 15 is the full-bar value of nitro in its raw unit.
         Nitro.fillAmount = Nitro0 / 15;
@@ -914,7 +914,7 @@ public class UpgradeInitializer : MonoBehaviour
         float TopSpeed1 = CarPhysics.CalculateTopSpeed(Torque1, GearRatio, Gear1, GMultiplier1);
         if (KMH)
         {
-            TopSpeedGainText.text = Mathf.Round(TopSpeed1 * 1.6093f) + " KPH";
+            TopSpeedGainText.text = Mathf.Round(TopSpeed1 * MathExtension.MphToKph) + " KPH";
         }
         else
         {
@@ -941,7 +941,7 @@ public class UpgradeInitializer : MonoBehaviour
         Brake1 *= 3.28084f;
         if (KMH)
         {
-            BrakeGainText.text = (Brake1 * 0.3048f).ToString("00.0") + " m";
+            BrakeGainText.text = (Brake1 * MathExtension.ftToM).ToString("00.0") + " m";
         }
         else
         {
@@ -954,11 +954,11 @@ public class UpgradeInitializer : MonoBehaviour
 
         if (KMH)
         {
-            NitroGainText.text = (3.6f * Nitro1).ToString("0.0") + " KPH";
+            NitroGainText.text = (MathExtension.MsToKPH * Nitro1).ToString("0.0") + " KPH";
         }
         else
         {
-            NitroGainText.text = (2.2369363f * Nitro1).ToString("0.0") + " MPH";
+            NitroGainText.text = (MathExtension.MetersPerSecondToMilesPerHour * Nitro1).ToString("0.0") + " MPH";
         }
         NitroGain.fillAmount = Nitro1 / 15;
 
@@ -1102,7 +1102,7 @@ public class UpgradeInitializer : MonoBehaviour
 
         if (KMH)
         {
-            TopSpeedText.text = Mathf.Round(topSpeed * 1.6093f) + " KPH";
+            TopSpeedText.text = Mathf.Round(topSpeed * MathExtension.MphToKph) + " KPH";
         }
         else
         {
@@ -1130,7 +1130,7 @@ public class UpgradeInitializer : MonoBehaviour
         Brake *= 3.28084f;
         if (KMH)
         {
-            BrakeText.text = (Brake * 0.3048f).ToString("00.0") + " m";
+            BrakeText.text = (Brake * MathExtension.ftToM).ToString("00.0") + " m";
         }
         else
         {
@@ -1145,11 +1145,11 @@ public class UpgradeInitializer : MonoBehaviour
 
         if (KMH)
         {
-            NitroText.text = (3.6f * nitro).ToString("0.0") + " KPH";
+            NitroText.text = (MathExtension.MsToKPH * nitro).ToString("0.0") + " KPH";
         }
         else
         {
-            NitroText.text = (2.2369363f * nitro).ToString("0.0") + " MPH";
+            NitroText.text = (MathExtension.MetersPerSecondToMilesPerHour * nitro).ToString("0.0") + " MPH";
         }
         // This gain text has already been set to the installed values, so the hidden gain bar
         // never shows stale numbers.
