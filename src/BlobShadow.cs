@@ -150,7 +150,7 @@ public class BlobShadow : MonoBehaviour
 			return;
 		}
 		// Hide distance of 80 m, scaled by the LOD bias on both sides of the squared comparison.
-		if (distanceHide && (Target.position - CameraManager.TransformCurrent.position).sqrMagnitude > 6400f * QualitySettings.lodBias * QualitySettings.lodBias)
+		if (distanceHide && (Target.position - CameraManager.TransformCurrent.position).sqrMagnitude > hideDistance * QualitySettings.lodBias * QualitySettings.lodBias)
 		{
 			childObject.SetActive(false);
 			return;

@@ -66,7 +66,7 @@ public class Chunk : MonoBehaviour
     private void Start()
     {
         // Outside build index 3, any zone that starts unloads its own scene right away.
-        if (SceneManager.GetActiveScene().buildIndex != 3)
+        if (SceneManager.GetActiveScene().buildIndex != SpawnPlayer.GameplayID)
         {
             UnloadScene(string.Format("Zone({0},{1})", ZoneID.x, ZoneID.y));
         }

@@ -55,13 +55,13 @@ public class DontGoThroughThings : MonoBehaviour
 
         // Under 20 units/s nothing is done; from 20 to 40 only the overlap push runs; above that a
         // sweep test follows as well.
-        if (speed < 20)
+        if (speed < DontClipCarsThreshold)
         {
             lastPosition = pos;
             return;
         }
         DCC.ClipTest(true);
-        if (speed < 40)
+        if (speed < SpeedThreshold)
         {
             lastPosition = pos;
             return;

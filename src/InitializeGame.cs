@@ -160,7 +160,7 @@ public class InitializeGame : MonoBehaviour {
         // so later loads do nothing.
         if (!tutorial) yield break;
 
-        if (level != 3) yield break;
+        if (level != SpawnPlayer.GameplayID) yield break;
 
         tutorial = false;
 

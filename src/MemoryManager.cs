@@ -42,7 +42,7 @@ public class MemoryManager : MonoBehaviour
 	}
 	void OnLevelWasLoaded(int level)
 	{
-		if(level != 3)
+		if(level != SpawnPlayer.GameplayID)
 		{
 			ClearQueue();
 		}

@@ -53,7 +53,7 @@ public class MiniMapIcons : MonoBehaviour {
         gameObject.hideFlags = HideFlags.HideInHierarchy;
         m_transform = transform;
         // Only x and z of the requested position are used; height is fixed at the map level.
-        m_transform.position = new Vector3(position.x, 1005, position.z);
+        m_transform.position = new Vector3(position.x, MiniMap.MapHeight, position.z);
         mr = GetComponent<MeshFilter>();
         // The prefab's own mesh serves as the far mesh so it can be restored after switching to
         // CloseMesh.

@@ -42,7 +42,7 @@ public class MiniMapTracker : MonoBehaviour {
             return;
         };
 
-        m_Transform.position = new Vector3(target.position.x, 1005, target.position.z);
+        m_Transform.position = new Vector3(target.position.x, MiniMap.MapHeight, target.position.z);
         m_Transform.eulerAngles = new Vector3(0, target.eulerAngles.y, 0);
     }
 

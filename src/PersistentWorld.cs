@@ -56,7 +56,7 @@ public class PersistentWorld : MonoBehaviour {
 			AudioManager.CanPlayClips = false;
 			
 			//If we're about to load the open world
-			if(level == 2)
+			if(level == SpawnPlayer.menuID)
 			{
 				// The Menu scene is only a stop on the way. Disabling its UI stops clicks from
 				// starting a second load while OpenWorld streams in.
@@ -75,7 +75,7 @@ public class PersistentWorld : MonoBehaviour {
 				}
 				//And nothing else
 			}
-			else if(level == 3)
+			else if(level == SpawnPlayer.GameplayID)
 			{
 				yield return new WaitForEndOfFrame();
 				// Falls back to 300 when no time has ever been saved.
@@ -677,7 +677,7 @@ public class PersistentWorld : MonoBehaviour {
 				AudioManager.CanPlayClips = true;
 			}
 		}
-		else if(level == 3 || level == 5)
+		else if(level == SpawnPlayer.GameplayID || level == SpawnPlayer.debugID)
 		{
 			yield return new WaitForEndOfFrame();
 			DaylightCycle.instance.time = PlayerPrefs.GetFloat("Time",300);

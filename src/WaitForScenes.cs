@@ -16,7 +16,7 @@ public class WaitForScenes : MonoBehaviour
 
 	private void OnLevelWasLoaded(int level)
 	{
-		if (level == 3)
+		if (level == SpawnPlayer.GameplayID)
 		{
 			StartCoroutine(wait());
 		}
