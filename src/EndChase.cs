@@ -114,9 +114,9 @@ public class EndChase : MonoBehaviour {
 			endChaseCam.transform.position = closestCop.position+closestCop.forward*2+Vector3.up*1f;
 		} else {
 			endChaseCam.fieldOfView=60;
-			float change = Mathf.Lerp(-8,8,Mathf.SmoothStep(0,1,Mathf.PingPong(Time.time/8,1f)));
-			float height = Mathf.Lerp(-10,6,Mathf.SmoothStep(0,1,Mathf.PingPong((Time.time+4)/8f,1f)));
-			Vector3 pos = CarPhysics.PlayerTransform.TransformPoint(change,4,height);
+			float sideOffset = Mathf.Lerp(-8,8,Mathf.SmoothStep(0,1,Mathf.PingPong(Time.time/8,1f)));
+			float forwardOffset = Mathf.Lerp(-10,6,Mathf.SmoothStep(0,1,Mathf.PingPong((Time.time+4)/8f,1f)));
+			Vector3 pos = CarPhysics.PlayerTransform.TransformPoint(sideOffset,4,forwardOffset);
 			RaycastHit hit;
 			Vector3 posStart = CarPhysics.PlayerTransform.TransformPoint(0,3,-2);
 			Vector3 posDir = pos-posStart;

@@ -18,9 +18,9 @@ public class GarageReflections : MonoBehaviour {
         Shader.SetGlobalTexture("_SpecCube", Specular);
         Shader.SetGlobalTexture("_MetallicCube", Metallic);
         Shader.SetGlobalTexture("_MatteCube", Matte);
-        Matrix4x4 test = new Matrix4x4();
+        Matrix4x4 specRotation = new Matrix4x4();
         // Rotates specular lookups 90 degrees about X, with no offset and unit scale.
-        test.SetTRS(Vector3.zero, Quaternion.Euler(90, 0, 0), new Vector3(1, 1, 1));
-        Shader.SetGlobalMatrix("_SpecRot", test);
+        specRotation.SetTRS(Vector3.zero, Quaternion.Euler(90, 0, 0), new Vector3(1, 1, 1));
+        Shader.SetGlobalMatrix("_SpecRot", specRotation);
     }
 }

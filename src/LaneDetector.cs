@@ -46,8 +46,8 @@ public class LaneDetector : MonoBehaviour
 	public int IsOncoming(Rigidbody rb)
 	{
 		Vector3 pos = rb.position;
-		int dist = 0;
-		float dist2 = 50f;
+		int direction = 0;
+		float nearestLaneOffset = 50f;
 		// Only checked above 15 units/s (225 squared); slower cars always count as with traffic.
 		if (rb.velocity.sqrMagnitude > 225f)
 		{
@@ -73,7 +73,7 @@ public class LaneDetector : MonoBehaviour
 				{
 					continue;
 				}
-				dist2 = Mathf.Min(dist2, Mathf.Abs(v.x));
+				nearestLaneOffset = Mathf.Min(nearestLaneOffset, Mathf.Abs(v.x));
 				// Counts only a lane within 1.5 units sideways and ahead of the waypoint. The sign
 				// of the velocity along the lane gives the direction.
 				if (Mathf.Abs(v.x) > 1.5f)
@@ -84,19 +84,19 @@ public class LaneDetector : MonoBehaviour
 				{
 					continue;
 				}
-				dist = MathExtension.Sign(Vector3.Dot(rb.velocity, helper.forward));
+				direction = MathExtension.Sign(Vector3.Dot(rb.velocity, helper.forward));
 			}
 
 			// If no lane centre is within 5 units, the car is off the road and not oncoming.
-			if (dist2 > 5)
+			if (nearestLaneOffset > 5)
 			{
-				dist = 1;
+				direction = 1;
 			}
 		}
 		else
 		{
-			dist = 1;
+			direction = 1;
 		}
-		return dist;
+		return direction;
 	}
 }

@@ -521,15 +521,15 @@ public class PersistentWorld : MonoBehaviour {
 						_R.angularVelocity = ArrayPrefs.GetVector3("Active Cop Angular Velocity_" + i);
 						
 						
-						CarDamage _CC = _CCP.GetComponent<CarDamage>();
-						if(_CC)
+						CarDamage _CD = _CCP.GetComponent<CarDamage>();
+						if(_CD)
 						{
-						_CC.currentHealth = PlayerPrefs.GetFloat("Active Cop Health_" + i);
-						_CC.backHealth = PlayerPrefs.GetFloat("Active Cop Back Health_" + i);
-						_CC.frontHealth = PlayerPrefs.GetFloat("Active Cop Front Health_" + i);
-						_CC.leftHealth = PlayerPrefs.GetFloat("Active Cop Left Health_" + i);
-						_CC.rightHealth = PlayerPrefs.GetFloat("Active Cop Right Health_" + i);
-						_CC.topHealth = PlayerPrefs.GetFloat("Active Cop Top Health_" + i);
+						_CD.currentHealth = PlayerPrefs.GetFloat("Active Cop Health_" + i);
+						_CD.backHealth = PlayerPrefs.GetFloat("Active Cop Back Health_" + i);
+						_CD.frontHealth = PlayerPrefs.GetFloat("Active Cop Front Health_" + i);
+						_CD.leftHealth = PlayerPrefs.GetFloat("Active Cop Left Health_" + i);
+						_CD.rightHealth = PlayerPrefs.GetFloat("Active Cop Right Health_" + i);
+						_CD.topHealth = PlayerPrefs.GetFloat("Active Cop Top Health_" + i);
 						// Materials are refreshed after the health values are set, so damage shows
 						// straight away.
 						materialChanges = _CCP.GetComponentsInChildren<MaterialChange>(true);
@@ -540,11 +540,11 @@ public class PersistentWorld : MonoBehaviour {
 						//Materials don't get saved but change anyway when damaged
 						if(ArrayPrefs.GetBool("Active Cop Tires_" + i, false))
 						{
-							_CC.BlowTiresSet();
+							_CD.BlowTiresSet();
 						}
 						if(ArrayPrefs.GetBool("Active Cop Wrecked_" + i, false))
 						{
-							_CC.WreckCar();
+							_CD.WreckCar();
 						}
 						if(ArrayPrefs.GetBool("Active Cop Hood_" + i))
 						{
@@ -871,13 +871,12 @@ public class PersistentWorld : MonoBehaviour {
 			{
 				// The "(Clone)" suffix is stripped so the loader can match prefab names.
 				PlayerPrefs.SetString("Active Cop Name_" + ActiveCopCount, traffic[i].gameObject.name.Replace("(Clone)",string.Empty).Trim());
-				CarPhysics _PHysics = traffic[i].GetComponent<CarPhysics>();
-				Rigidbody _CC = traffic[i].GetComponent<Rigidbody>();
+				Rigidbody _CR = traffic[i].GetComponent<Rigidbody>();
 				ChaseAI _AI = traffic[i].GetComponent<ChaseAI>();
 				ArrayPrefs.SetVector3("Active Cop Position_" + ActiveCopCount, traffic[i].transform.position);
 				ArrayPrefs.SetVector3("Active Cop Rotation_" + ActiveCopCount, traffic[i].transform.eulerAngles);
-				ArrayPrefs.SetVector3("Active Cop Velocity_" + ActiveCopCount, _CC.velocity);
-				ArrayPrefs.SetVector3("Active Cop Angular Velocity_" + ActiveCopCount, _CC.angularVelocity);
+				ArrayPrefs.SetVector3("Active Cop Velocity_" + ActiveCopCount, _CR.velocity);
+				ArrayPrefs.SetVector3("Active Cop Angular Velocity_" + ActiveCopCount, _CR.angularVelocity);
 				ArrayPrefs.SetVector3("Active Cop Target_" + ActiveCopCount, _AI.Target.transform.position);
 				
 				// Membership in StandardCops decides which list the cop rejoins on load.
@@ -914,9 +913,9 @@ public class PersistentWorld : MonoBehaviour {
 				ArrayPrefs.SetVector3("Inactive Cop Rotation_" + inactiveCopCount, _TC.transform.eulerAngles);
 				PlayerPrefs.SetFloat("Inactive Cop Speed_" + inactiveCopCount, _TC.CurrentSpeed);
 				PlayerPrefs.SetFloat("Inactive Cop SpeedLimit_" + inactiveCopCount, _TC.speedLimit);
-				Rigidbody _CC = _TC.GetComponent<Rigidbody>();
-				ArrayPrefs.SetVector3("Inactive Cop Velocity_" + inactiveCopCount, _CC.velocity);
-				ArrayPrefs.SetVector3("Inactive Cop Angular Velocity_" + inactiveCopCount, _CC.angularVelocity);
+				Rigidbody _CR = _TC.GetComponent<Rigidbody>();
+				ArrayPrefs.SetVector3("Inactive Cop Velocity_" + inactiveCopCount, _CR.velocity);
+				ArrayPrefs.SetVector3("Inactive Cop Angular Velocity_" + inactiveCopCount, _CR.angularVelocity);
 				Debug.Log(_TC.isWrecked,_TC);
 				ArrayPrefs.SetBool("Inactive Cop Wrecked_" + inactiveCopCount, _TC.isWrecked);
 				ArrayPrefs.SetVector3("Inactive Cop Waypoint_" + inactiveCopCount, _TC.Target.position);

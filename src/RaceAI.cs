@@ -437,11 +437,11 @@ public class RaceAI : MonoBehaviour {
             m_transform.position = lastGroundedPosition.point + Vector3.up * 0.05f;
             // The yaw is saved before the up axis is aligned to the ground, because setting up
             // changes the heading; it is then written back.
-            float ree = m_transform.eulerAngles.y;
+            float yaw = m_transform.eulerAngles.y;
             m_transform.up = lastGroundedPosition.normal;
-            Vector3 eulerr = m_transform.eulerAngles;
-            eulerr.y = ree;
-            m_transform.eulerAngles = eulerr;
+            Vector3 groundedEuler = m_transform.eulerAngles;
+            groundedEuler.y = yaw;
+            m_transform.eulerAngles = groundedEuler;
         }
         disablePhysics = false;
         bool isReversing2 = false;

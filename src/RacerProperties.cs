@@ -91,15 +91,15 @@ public class RacerProperties : ScriptableObject
 			car.GetComponentInChildren<ColorChooser>().SetColor(RacerColor);
 		}
 
-		var firsty = firstWaypoint.GetComponent<RaceWaypoints>();
-		var maxSpeed = firsty.maxSpeed;
+		var firstRaceWaypoint = firstWaypoint.GetComponent<RaceWaypoints>();
+		var maxSpeed = firstRaceWaypoint.maxSpeed;
 		if (maxSpeed >= 0)
 		{
 			// A negative maxSpeed is left as is; only real limits get the buffer.
 			maxSpeed += 4; // Slight buffer
 		}
 
-		car.BroadcastMessage("SetNextWaypoint", new RaceWaypoints.Params(firsty, null, maxSpeed));
+		car.BroadcastMessage("SetNextWaypoint", new RaceWaypoints.Params(firstRaceWaypoint, null, maxSpeed));
 		car.BroadcastMessage("SetProgressPointOverride", firstWaypoint);
 
 		var playerCar = car.GetComponent<CarPhysics>();

@@ -161,10 +161,10 @@ public class SettingsManager : MonoBehaviour
 
     private void SetManual()
     {
-        bool boo = ArrayPrefs.GetBool("Manual");
+        bool manual = ArrayPrefs.GetBool("Manual");
         if (TransmissionText)
         {
-            if (boo)
+            if (manual)
             {
                 TransmissionText.text = "Manual";
             }
@@ -181,10 +181,10 @@ public class SettingsManager : MonoBehaviour
         }
         for (int i = 0; i < Transmission.Length; i++)
         {
-            Transmission[i].SetActive(boo);
+            Transmission[i].SetActive(manual);
         }
 
-        CarPhysics.SetPlayerManual(boo);
+        CarPhysics.SetPlayerManual(manual);
     }
 
     /// <summary>
@@ -355,14 +355,14 @@ public class SettingsManager : MonoBehaviour
             SetQualityLevel(PlayerPrefs.GetInt("Quality Level") - 1);
         }
     }
-    int test;
+    int joystickPollFrame;
 
     void Update()
     {
         // Checks for gamepads about once every 30 frames, not every frame.
-        test++;
-        test = test % 30;
-        if (test == 2)
+        joystickPollFrame++;
+        joystickPollFrame = joystickPollFrame % 30;
+        if (joystickPollFrame == 2)
         {
             string[] s = Input.GetJoystickNames();
             if (s.Length == 0)

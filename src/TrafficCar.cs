@@ -371,7 +371,7 @@ public class TrafficCar : MonoBehaviour {
 	void OnCollisionEnter (Collision collision) {
 		if (!enabled) {
 			return;}
-		bool Temp = false;
+		bool tempWreck = false;
 		for (int a = 0; a < collision.contacts.Length; a++) {
 			Rigidbody other = collision.contacts [a].otherCollider.attachedRigidbody;
 			// Impact speed along the contact normal: under 5 gives a small sound, under 15 a
@@ -404,20 +404,20 @@ public class TrafficCar : MonoBehaviour {
 			// Kinematic bodies never wreck the car outright; they only cause the 3 s temporary
 			// wreck.
 			if (other.isKinematic) {
-				Temp = true;
+				tempWreck = true;
 				continue;}
 			// A relative speed above 10 m/s (squared above 100) wrecks the car for good: canDrive
 			// goes false, so TempWreck will not recover it.
 			if (collision.relativeVelocity.sqrMagnitude > 100f) {
 				Debug.Log ("collision", gameObject);
-				Temp = false;
+				tempWreck = false;
 				currentSpeed = 0f;
 				Wrecked = true;
 				rb.useGravity = true;
 				canDrive = false;
 				break;}
-			Temp = true;}
-		if (Temp) {
+			tempWreck = true;}
+		if (tempWreck) {
 			StartCoroutine (TempWreck ());}
 	}
 	/// <summary>

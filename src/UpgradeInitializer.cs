@@ -161,17 +161,17 @@ public class UpgradeInitializer : MonoBehaviour
         if (!ButtonSelector.ControllerEnabled) return;
         if (!EventSystem.current) return;
         if (!EventSystem.current.currentSelectedGameObject) return;
-        bool doit = true;
+        bool outsideList = true;
         for (int i = 0; i < Buttons.Count; i++)
         {
             if (Buttons[i].gameObject == EventSystem.current.currentSelectedGameObject)
             {
-                doit = false;
+                outsideList = false;
                 break;
             }
         }
         // Only rows of this list trigger a preview; focus on any other object is left alone.
-        if (doit) return;
+        if (outsideList) return;
         if (EventSystem.current.currentSelectedGameObject == CurrentButton) return;
         // On the engine and gearbox category screens a submit would open a sub-list, so a
         // highlight move there must not act as a click.
