@@ -144,7 +144,7 @@ Debug.Log("DF");
 			{
 				objects = new GameObject[Prefabs.Length];
 				for (int j = 0; j < Prefabs.Length; j++){
-					objects[j] = Instantiate(Prefabs[j]) as GameObject;
+					objects[j] = Instantiate(Prefabs[j]);
 
 				}
 			}

@@ -576,7 +576,7 @@ public class CarDamage : MonoBehaviour
         sparks = new GameObject[CP.skidmarks.Length];
 
         for (int i = 0; i < sparks.Length; i++)
-            sparks[i] = Instantiate(GraphicsManager.instance.BlownSparks, CP.skidmarks[i], false) as GameObject;
+            sparks[i] = Instantiate(GraphicsManager.instance.BlownSparks, CP.skidmarks[i], false);
     }
 
     public void BlowTiresSet ()
@@ -599,7 +599,7 @@ public class CarDamage : MonoBehaviour
         sparks = new GameObject[CP.skidmarks.Length];
 
         for (int i = 0; i < sparks.Length; i++)
-            sparks[i] = Instantiate(GraphicsManager.instance.BlownSparks, CP.skidmarks[i], false) as GameObject;
+            sparks[i] = Instantiate(GraphicsManager.instance.BlownSparks, CP.skidmarks[i], false);
     }
     #endregion
 

@@ -634,7 +634,7 @@ public class CarPhysics : MonoBehaviour
         {
             for (int i = 0; i < skidmarks.Length; i++)
             {
-                GameObject dust = (GameObject)Instantiate(GraphicsManager.instance.Dust, skidmarks[i]);
+                GameObject dust = Instantiate(GraphicsManager.instance.Dust, skidmarks[i]);
                 dust.transform.localPosition = Vector3.zero;
                 dust.transform.localScale = Vector3.one;
                 dust.transform.localRotation = Quaternion.identity;
@@ -644,7 +644,7 @@ public class CarPhysics : MonoBehaviour
         BrakeCalipers = new Transform[wheels.Length];
         for (int i = 0; i < wheels.Length; i++)
         {
-            Transform calipers = ((GameObject)Instantiate(GraphicsManager.instance.CarBrakes)).transform;
+            Transform calipers = Instantiate(GraphicsManager.instance.CarBrakes).transform;
             calipers.parent = wheels[i];
             calipers.localRotation = Quaternion.identity;
             // The caliper is offset 0.1 inward, toward the car's centreline, on whichever side the
@@ -1008,11 +1008,11 @@ public class CarPhysics : MonoBehaviour
         }
         else if (m_player == this)
         {
-            sm = ((GameObject)Instantiate(GraphicsManager.instance.PlayerSkidmarks)).GetComponent<SkidMarks>();
+            sm = Instantiate(GraphicsManager.instance.PlayerSkidmarks).GetComponent<SkidMarks>();
         }
         else
         {
-            sm = ((GameObject)Instantiate(GraphicsManager.instance.Skidmarks)).GetComponent<SkidMarks>();
+            sm = Instantiate(GraphicsManager.instance.Skidmarks).GetComponent<SkidMarks>();
         }
         lastSkidmark = new int[skidmarks.Length];
         for (int i = 0; i < lastSkidmark.Length; i++)

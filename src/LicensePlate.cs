@@ -8,7 +8,7 @@ public class LicensePlate : MonoBehaviour
     /// </summary>
     public static LicensePlate spawnPlate (Transform parent)
     {
-        Transform object_ = (Instantiate(Resources.Load <GameObject>("LicensePlate")) as GameObject).transform;
+        Transform object_ = Instantiate(Resources.Load <GameObject>("LicensePlate")).transform;
 
         object_.parent = parent;
 

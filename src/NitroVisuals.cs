@@ -45,7 +45,7 @@ public class NitroVisuals : MonoBehaviour
 
 	public static NitroVisuals SpawnNitro(Transform parent)
 	{
-		Transform t = (Instantiate(GraphicsManager.instance.Nitro, parent.position, parent.rotation) as GameObject).transform;
+		Transform t = Instantiate(GraphicsManager.instance.Nitro, parent.position, parent.rotation).transform;
 		t.parent = parent;
 		return t.GetComponent<NitroVisuals>();
 	}

@@ -311,7 +311,7 @@ public class ParkedCarSpawner : MonoBehaviour
 			if(StoredCars.Count < 1)
 			{
 				GameObject CarToSpawn = ParkedCars.instance.Cars[Random.Range(0,ParkedCars.instance.Cars.Length)];
-				GameObject SpawnedCar = (GameObject)Instantiate(CarToSpawn);
+				GameObject SpawnedCar = Instantiate(CarToSpawn);
 				
 				SpawnedCar.name = CarToSpawn.name;
 				// The car is parented to the spawn point, which marks the point as occupied.
@@ -338,7 +338,7 @@ public class ParkedCarSpawner : MonoBehaviour
 			if(StoredPolice.Count < 1)
 			{
 				GameObject CarToSpawn = ParkedCars.instance.Police[Random.Range(0,ParkedCars.instance.Police.Length)];
-				GameObject SpawnedCar = (GameObject)Instantiate(CarToSpawn);
+				GameObject SpawnedCar = Instantiate(CarToSpawn);
 				
 				SpawnedCar.name = CarToSpawn.name;
 				SpawnedCar.transform.position = Parent.position;
@@ -364,7 +364,7 @@ public class ParkedCarSpawner : MonoBehaviour
 			if(StoredStatic.Count < 1)
 			{
 				GameObject CarToSpawn = ParkedCars.instance.Static[Random.Range(0,ParkedCars.instance.Static.Length)];
-				GameObject SpawnedCar = (GameObject)Instantiate(CarToSpawn);
+				GameObject SpawnedCar = Instantiate(CarToSpawn);
 				
 				SpawnedCar.name = CarToSpawn.name;
 				SpawnedCar.transform.position = Parent.position;

@@ -11,7 +11,7 @@ public class ReplaceWithObject : MonoBehaviour
 	{
 		if(m_Object)
 		{
-			Transform T = ((GameObject)Instantiate(m_Object, transform.position, transform.rotation)).transform;
+			Transform T = Instantiate(m_Object, transform.position, transform.rotation).transform;
 			T.parent = transform;
 		}
 		else

@@ -107,7 +107,7 @@ public class RoadBlockSpawner : MonoBehaviour
                     original = CarObjects[a];
                 }
             }
-            GameObject car = MonoBehaviour.Instantiate( original ) as GameObject;
+            GameObject car = MonoBehaviour.Instantiate( original );
             car.transform.position = ArrayPrefs.GetVector3("RoadBlockCarPosition_" + i);
             car.transform.eulerAngles = ArrayPrefs.GetVector3("RoadBlockCarRotation_" + i);
             Rigidbody rb = car.GetComponent<Rigidbody>();
@@ -121,7 +121,7 @@ public class RoadBlockSpawner : MonoBehaviour
         for (int i = 0; i < numCubes; i++)
         {
             GameObject original = FenceObject;
-            GameObject cube = MonoBehaviour.Instantiate(original) as GameObject;
+            GameObject cube = MonoBehaviour.Instantiate(original);
             cube.transform.position = ArrayPrefs.GetVector3("RoadBlockBarrierSmallPosition_" + i);
             cube.transform.eulerAngles = ArrayPrefs.GetVector3("RoadBlockBarrierSmallRotation_" + i);
             Rigidbody rb = cube.GetComponent<Rigidbody>();
@@ -186,7 +186,7 @@ public class RoadBlockSpawner : MonoBehaviour
         {
             for (int a=0;a<count;a++)
             {
-                GameObject t = (GameObject)Object.Instantiate(CarObjects[i], Vector3.zero, Quaternion.identity);
+                GameObject t = Object.Instantiate(CarObjects[i], Vector3.zero, Quaternion.identity);
                 Pool(t, objectType.Car);
             }
         }
@@ -217,7 +217,7 @@ public class RoadBlockSpawner : MonoBehaviour
             return obj;
         }
 
-        GameObject g = (GameObject)Object.Instantiate(CarObjects[Random.Range(0, CarObjects.Length)], position, Quaternion.identity);
+        GameObject g = Object.Instantiate(CarObjects[Random.Range(0, CarObjects.Length)], position, Quaternion.identity);
         g.transform.forward = forward;
         return g;
     }
@@ -237,7 +237,7 @@ public class RoadBlockSpawner : MonoBehaviour
         }
 
 
-        GameObject g = (GameObject)Object.Instantiate(FenceObject,position, Quaternion.identity);
+        GameObject g = Object.Instantiate(FenceObject,position, Quaternion.identity);
         g.transform.forward = forward;
         return g;
     }
@@ -257,7 +257,7 @@ public class RoadBlockSpawner : MonoBehaviour
         }
 
 
-        GameObject g = (GameObject)Object.Instantiate(GraphicsManager.instance.ConcreteBarrier, position, Quaternion.identity);
+        GameObject g = Object.Instantiate(GraphicsManager.instance.ConcreteBarrier, position, Quaternion.identity);
         g.transform.forward = forward;
         return g;
     }
@@ -277,7 +277,7 @@ public class RoadBlockSpawner : MonoBehaviour
 
         // The heavy barrier prefab is loaded from Resources on every call, but only when the pool
         // is empty.
-        GameObject g = MonoBehaviour.Instantiate(Resources.Load<GameObject>("HeavyBarrier"), position, Quaternion.identity) as GameObject;
+        GameObject g = MonoBehaviour.Instantiate(Resources.Load<GameObject>("HeavyBarrier"), position, Quaternion.identity);
         g.transform.forward = forward;
         return g;
     }
@@ -297,7 +297,7 @@ public class RoadBlockSpawner : MonoBehaviour
         }
 
 
-        GameObject g = (GameObject)Object.Instantiate(Spikes, position, Quaternion.identity);
+        GameObject g = Object.Instantiate(Spikes, position, Quaternion.identity);
         g.transform.forward = forward;
         return g;
     }

@@ -76,7 +76,7 @@ public class SpawnCops : MonoBehaviour {
             yield break;
         }
 
-        GameObject cop = (GameObject)Instantiate(copPrefabs[Random.Range(0, copPrefabs.Length)], Vector3.zero, Quaternion.identity);
+        GameObject cop = Instantiate(copPrefabs[Random.Range(0, copPrefabs.Length)], Vector3.zero, Quaternion.identity);
         StandardCops.Add(cop);
         TrafficPool.Pool(cop);
     }
@@ -95,7 +95,7 @@ public class SpawnCops : MonoBehaviour {
             yield break;
         }
 
-        GameObject cop = (GameObject)Instantiate(specialPrefabs[Level], Vector3.zero, Quaternion.identity);
+        GameObject cop = Instantiate(specialPrefabs[Level], Vector3.zero, Quaternion.identity);
         SpecialCops.Add(cop);
         TrafficPool.Pool(cop);
     }
@@ -114,7 +114,7 @@ public class SpawnCops : MonoBehaviour {
             yield break;
         }
 
-        SwatCar = (GameObject)Instantiate(SwatPrefab, Vector3.zero, Quaternion.identity);
+        SwatCar = Instantiate(SwatPrefab, Vector3.zero, Quaternion.identity);
         TrafficPool.Pool(SwatCar);
         Debug.Log("Requ");
     }
@@ -137,7 +137,7 @@ public class SpawnCops : MonoBehaviour {
             yield break;
         }
 
-        GameObject cop = (GameObject)Instantiate(specialPrefabs[Level], Vector3.zero, Quaternion.identity);
+        GameObject cop = Instantiate(specialPrefabs[Level], Vector3.zero, Quaternion.identity);
         SpecialCops.Add(cop);
         TrafficPool.Pool(cop);
     }

@@ -90,7 +90,7 @@ public class SpawnTires : MonoBehaviour
 			// by 180 degrees and pushes it outward.
 			int side = transform.InverseTransformPoint(wheels[i].position).x < 0 ? 1 : -1;
 
-			SpawnedTires[ i ] = Instantiate(GraphicsManager.instance.CarWheel) as GameObject;
+			SpawnedTires[ i ] = Instantiate(GraphicsManager.instance.CarWheel);
 			SpawnedTires[ i ].transform.parent = wheels[ i ];
 			SpawnedTires[ i ].transform.localEulerAngles = new Vector3(0, (side < 0 ? 180 : 0), 0);
 

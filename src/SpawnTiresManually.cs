@@ -77,7 +77,7 @@ public class SpawnTiresManually : MonoBehaviour
                     //Rear Wheel:
                     if(blurRearWheels) 
                     {
-                        SpawnedTires[ i ] = Instantiate(GraphicsManager.instance.BlurredWheel) as GameObject;
+                        SpawnedTires[ i ] = Instantiate(GraphicsManager.instance.BlurredWheel);
                         SpawnedTires[ i ].transform.parent = wheels[ i ];
                         SpawnedTires[ i ].transform.localEulerAngles = new Vector3(0, (side < 0 ? 180 : 0), 0);
 
@@ -92,7 +92,7 @@ public class SpawnTiresManually : MonoBehaviour
                     }
                     else 
                     {
-                        SpawnedTires[ i ] = Instantiate(GraphicsManager.instance.CarWheel) as GameObject;
+                        SpawnedTires[ i ] = Instantiate(GraphicsManager.instance.CarWheel);
                         SpawnedTires[ i ].transform.parent = wheels[ i ];
                         SpawnedTires[ i ].transform.localEulerAngles = new Vector3(0, (side < 0 ? 180 : 0), 0);
 
@@ -160,7 +160,7 @@ public class SpawnTiresManually : MonoBehaviour
                 }
                 else
                 {
-                    SpawnedTires[ i ] = Instantiate(GraphicsManager.instance.CarWheel) as GameObject;
+                    SpawnedTires[ i ] = Instantiate(GraphicsManager.instance.CarWheel);
                     SpawnedTires[ i ].transform.parent = wheels[ i ];
                     SpawnedTires[ i ].transform.localEulerAngles = new Vector3(0, (side < 0 ? 180 : 0), 0);
 
@@ -225,7 +225,7 @@ public class SpawnTiresManually : MonoBehaviour
             {
                 int side = transform.InverseTransformPoint(wheels[i].position).x < 0 ? 1 : -1;
 
-                SpawnedTires[ i ] = Instantiate(GraphicsManager.instance.CarWheel) as GameObject;
+                SpawnedTires[ i ] = Instantiate(GraphicsManager.instance.CarWheel);
                 SpawnedTires[ i ].transform.parent = wheels[ i ];
                 SpawnedTires[ i ].transform.localEulerAngles = new Vector3(0, (side < 0 ? 180 : 0), 0);
 

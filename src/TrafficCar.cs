@@ -162,11 +162,11 @@ public class TrafficCar : MonoBehaviour {
 		shadowTarget.localPosition = rb.centerOfMass;
 		shadowTarget.localRotation = Quaternion.identity;
 
-		BlobShadow b = (Instantiate (GraphicsManager.instance.BlobShadowNoScale) as GameObject).GetComponent <BlobShadow>();
+		BlobShadow b = Instantiate (GraphicsManager.instance.BlobShadowNoScale).GetComponent <BlobShadow>();
 		shadow = b.gameObject;
 		b.SetTarget (shadowTarget);
 
-		occlusionShadow = (Instantiate (GraphicsManager.instance.OcclusionShadow) as GameObject).GetComponent <OcclusionShadow>();
+		occlusionShadow = Instantiate (GraphicsManager.instance.OcclusionShadow).GetComponent <OcclusionShadow>();
 		occlusionShadow.target = shadowTarget;
 		occlusionShadow.SetVerts (transform);
 

@@ -40,7 +40,7 @@ public class TrafficPool : MonoBehaviour {
 		instance = this;
 		for (int i = 0; i < instance.Prefabs.Length; i++) {
 			for (int j = 0; j < instance.SpawnAmount[i]; j++) {
-				GameObject spawn = Instantiate(instance.Prefabs[i], Vector3.zero, Quaternion.identity) as GameObject;
+				GameObject spawn = Instantiate(instance.Prefabs[i], Vector3.zero, Quaternion.identity);
 				spawn.name = instance.Prefabs[i].name;
 				// carType records which prefab index the car came from.
 				spawn.GetComponent<TrafficCar>().carType = i;
@@ -78,7 +78,7 @@ public class TrafficPool : MonoBehaviour {
 			return load;
 		} else if (instantiate) {
 			int random = Random.Range(0, instance.Prefabs.Length);
-			GameObject spawn = Instantiate(instance.Prefabs[random], position, Quaternion.Euler(rotation)) as GameObject;
+			GameObject spawn = Instantiate(instance.Prefabs[random], position, Quaternion.Euler(rotation));
 			spawn.name = instance.Prefabs[random].name;
 			spawn.transform.parent = spawnedStorer;
 			Debug.Log("wat");

@@ -117,11 +117,11 @@ public class Train : MonoBehaviour
 				// The last car of each set is the front prefab.
 				if(per % TrainCount == TrainCount - 1)
 				{
-					Trains[per] = ((GameObject)Instantiate(TrainFrontPrefab)).transform;
+					Trains[per] = Instantiate(TrainFrontPrefab).transform;
 				}
 				else
 				{
-					Trains[per] = ((GameObject)Instantiate(TrainCarPrefabs[MathExtension.Loop(per,TrainCarPrefabs.Length)])).transform;
+					Trains[per] = Instantiate(TrainCarPrefabs[MathExtension.Loop(per,TrainCarPrefabs.Length)]).transform;
 				}
 				rb[per] = Trains[per].GetComponent<Rigidbody>();
 				if(rb[per])
