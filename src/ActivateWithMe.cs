@@ -9,7 +9,7 @@ public class ActivateWithMe : MonoBehaviour
 		for (int i = 0; i < Objects.Length; i++)
 		{
 			// Destroyed or empty slots are skipped.
-			if ((bool)Objects[i])
+			if (Objects[i])
 			{
 				Objects[i].SetActive(true);
 			}
@@ -20,7 +20,7 @@ public class ActivateWithMe : MonoBehaviour
 	{
 		for (int i = 0; i < Objects.Length; i++)
 		{
-			if ((bool)Objects[i])
+			if (Objects[i])
 			{
 				Objects[i].SetActive(false);
 			}

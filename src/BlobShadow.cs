@@ -156,7 +156,7 @@ public class BlobShadow : MonoBehaviour
 			return;
 		}
 		RaycastHit hitInfo = default(RaycastHit);
-		if (Physics.Raycast(Target.position, Sun, out hitInfo, 20f, (int)layerMask))
+		if (Physics.Raycast(Target.position, Sun, out hitInfo, 20f, layerMask))
 		{
 			hitLastFrame = true;
 			childObject.SetActive(true);

@@ -18,8 +18,7 @@ public class CustomizerInitializer : MonoBehaviour
         instance = this;
         // FindObjectsOfTypeAll also returns inactive objects, so a disabled CarChooser is still
         // found; an empty result throws here.
-        Component[] components = Resources.FindObjectsOfTypeAll<CarChooser>();
-        c = (CarChooser)components[0];
+        c = Resources.FindObjectsOfTypeAll<CarChooser>()[0];
         // Slider listeners are added once in Start, so the slider references must be assigned in
         // the inspector before this runs.
         RideHeight.onValueChanged.AddListener(delegate { setRideHeight(); });

@@ -622,10 +622,10 @@ public class RaceAI : MonoBehaviour {
                 // toward the dv named right.
                 if (dvRight.Approximately(dvLeft, 0.2f)) {
                     distanceFR = distanceFL = 9000f;
-                    if(Physics.Raycast(waypointTracker.position, m_transform.TransformDirection(0.4472136f, 0f, 0.8944272f), out hit, speed, (int)PhysicsUpdator.instance.RacerAvoidanceLayers, QueryTriggerInteraction.Ignore)) {
+                    if(Physics.Raycast(waypointTracker.position, m_transform.TransformDirection(0.4472136f, 0f, 0.8944272f), out hit, speed, PhysicsUpdator.instance.RacerAvoidanceLayers, QueryTriggerInteraction.Ignore)) {
                         distanceFR = hit.distance;
                     }
-                    if(Physics.Raycast(waypointTracker.position, m_transform.TransformDirection(-0.4472136f, 0f, 0.8944272f), out hit, speed, (int)PhysicsUpdator.instance.RacerAvoidanceLayers, QueryTriggerInteraction.Ignore)) {
+                    if(Physics.Raycast(waypointTracker.position, m_transform.TransformDirection(-0.4472136f, 0f, 0.8944272f), out hit, speed, PhysicsUpdator.instance.RacerAvoidanceLayers, QueryTriggerInteraction.Ignore)) {
                         distanceFL = hit.distance;
                     }
                     if(Mathf.Min(distanceFR, distanceFL) > 8000f) {

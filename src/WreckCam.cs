@@ -101,7 +101,7 @@ public class WreckCam : MonoBehaviour
     /// </summary>
     public static void Deactivate()
     {
-        if ((bool)instance)
+        if (instance)
         {
             if (instance.canStart && instance.counter <= 2f)
             {
