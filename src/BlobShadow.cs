@@ -166,36 +166,36 @@ public class BlobShadow : MonoBehaviour
 			Vector3 eulerAngles = m_transform.eulerAngles;
 			eulerAngles.y = 0f;
 			m_transform.eulerAngles = eulerAngles;
-			float num = m_transform.eulerAngles.x;
-			float num2 = m_transform.eulerAngles.z;
+			float pitchDiff = m_transform.eulerAngles.x;
+			float rollDiff = m_transform.eulerAngles.z;
 			child.localEulerAngles = new Vector3(0f, Target.eulerAngles.y, 0f);
 			if (scaleShadow)
 			{
 				// Tilt difference folded into 0 to 90 degrees, then 0 to 1: for example 350
 				// degrees becomes 10, giving 0.11.
-				num = Mathf.Abs(num - Target.eulerAngles.x);
-				if (num > 180f)
+				pitchDiff = Mathf.Abs(pitchDiff - Target.eulerAngles.x);
+				if (pitchDiff > 180f)
 				{
-					num = 0f - num + 360f;
+					pitchDiff = 0f - pitchDiff + 360f;
 				}
-				if (num > 90f)
+				if (pitchDiff > 90f)
 				{
-					num = 0f - num + 180f;
+					pitchDiff = 0f - pitchDiff + 180f;
 				}
-				num /= 90f;
-				float num3 = Mathf.Lerp(m_maxZSize, m_minZSize, num);
-				num2 = Mathf.Abs(num2 - Target.eulerAngles.z);
-				if (num2 > 180f)
+				pitchDiff /= 90f;
+				float zSize = Mathf.Lerp(m_maxZSize, m_minZSize, pitchDiff);
+				rollDiff = Mathf.Abs(rollDiff - Target.eulerAngles.z);
+				if (rollDiff > 180f)
 				{
-					num2 = 0f - num2 + 360f;
+					rollDiff = 0f - rollDiff + 360f;
 				}
-				if (num2 > 90f)
+				if (rollDiff > 90f)
 				{
-					num2 = 0f - num2 + 180f;
+					rollDiff = 0f - rollDiff + 180f;
 				}
-				num2 /= 90f;
-				float num4 = Mathf.Lerp(m_maxXSize, m_minXSize, num2);
-				child.localScale = new Vector3(num4, 1f, num3);
+				rollDiff /= 90f;
+				float xSize = Mathf.Lerp(m_maxXSize, m_minXSize, rollDiff);
+				child.localScale = new Vector3(xSize, 1f, zSize);
 			}
 		}
 		else

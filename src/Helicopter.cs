@@ -188,20 +188,20 @@ public class Helicopter : MonoBehaviour
 			// The saved target reference cannot persist, so the car closest to the saved target
 			// position is picked; AllCars must not be empty.
 			CarPhysics carPhysics = CarPhysics.AllCars[0];
-			Vector3 vector = ArrayPrefs.GetVector3("HeliTarget");
-			float sqrMagnitude = (vector - carPhysics.transform.position).sqrMagnitude;
-			Transform transform = carPhysics.transform;
+			Vector3 savedTarget = ArrayPrefs.GetVector3("HeliTarget");
+			float closestSqr = (savedTarget - carPhysics.transform.position).sqrMagnitude;
+			Transform closest = carPhysics.transform;
 			for (int i = 0; i < CarPhysics.AllCars.Count; i++)
 			{
-				float sqrMagnitude2 = (CarPhysics.AllCars[i].transform.position - vector).sqrMagnitude;
-				if (sqrMagnitude2 < sqrMagnitude)
+				float candidateSqr = (CarPhysics.AllCars[i].transform.position - savedTarget).sqrMagnitude;
+				if (candidateSqr < closestSqr)
 				{
-					sqrMagnitude = sqrMagnitude2;
-					transform = CarPhysics.AllCars[i].transform;
+					closestSqr = candidateSqr;
+					closest = CarPhysics.AllCars[i].transform;
 				}
 			}
-			Target = transform;
-			cp = transform.GetComponent<CarPhysics>();
+			Target = closest;
+			cp = closest.GetComponent<CarPhysics>();
 			instance.transform.position = ArrayPrefs.GetVector3("HeliPosition");
 			instance.transform.eulerAngles = ArrayPrefs.GetVector3("HeliRotation");
 			instance.gameObject.SetActive(true);
@@ -232,10 +232,10 @@ public class Helicopter : MonoBehaviour
 	{
 		// Fraction of the way through the current physics step, used to interpolate between the
 		// last two FixedUpdate poses for smooth rendering.
-		float num = Time.time - Time.fixedTime;
-		num /= Time.fixedDeltaTime;
-		m_transform.position = Vector3.Lerp(lastPosition, nextPosition, num);
-		m_transform.rotation = Quaternion.Lerp(lastRotation, nextRotation, num);
+		float stepFraction = Time.time - Time.fixedTime;
+		stepFraction /= Time.fixedDeltaTime;
+		m_transform.position = Vector3.Lerp(lastPosition, nextPosition, stepFraction);
+		m_transform.rotation = Quaternion.Lerp(lastRotation, nextRotation, stepFraction);
 		Rotor1.Rotate(0f, 1440f * Time.deltaTime, 0f, Space.Self);
 		Rotor2.Rotate(0f, -1440f * Time.deltaTime, 0f, Space.Self);
 		RaycastHit hitInfo = default(RaycastHit);
@@ -322,45 +322,45 @@ public class Helicopter : MonoBehaviour
 		m_transform.position = Target.position;
 		// Desired distance ahead of the car scales with car speed, from 50 m when stopped to 375 m
 		// at 150 m/s and beyond.
-		float num = 50f * Mathf.Lerp(1f, 7.5f, speed / 150f);
-		if (zPos < num)
+		float targetDistance = 50f * Mathf.Lerp(1f, 7.5f, speed / 150f);
+		if (zPos < targetDistance)
 		{
 			// Random walk biased toward the desired distance: the further short of it, the wider
 			// the positive range, for example 100 m short gives -5 to 305 per second.
-			zPos += UnityEngine.Random.Range(-5f, 5f + (num - zPos) * 3f) * Time.fixedDeltaTime;
+			zPos += UnityEngine.Random.Range(-5f, 5f + (targetDistance - zPos) * 3f) * Time.fixedDeltaTime;
 		}
 		else
 		{
-			zPos += UnityEngine.Random.Range(-5f + (num - zPos) * 3f, 5f) * Time.fixedDeltaTime;
+			zPos += UnityEngine.Random.Range(-5f + (targetDistance - zPos) * 3f, 5f) * Time.fixedDeltaTime;
 		}
 		// Sways sideways between -4 and 4 m over an 11.4 s cycle.
 		m_transform.position = Target.TransformPoint(Mathf.SmoothStep(-4f, 4f, Mathf.PingPong(Time.time / 5.7f, 1f)), 0f, zPos);
-		Vector3 vector = m_transform.position;
-		Vector3 vector2 = Target.InverseTransformPoint(vector);
+		Vector3 position = m_transform.position;
+		Vector3 localPosition = Target.InverseTransformPoint(position);
 		RaycastHit hitInfo = default(RaycastHit);
 		// Casts forward from the car at the helicopter's height so it stays 4 m short of any wall
 		// in front instead of flying through it.
-		if (Physics.Raycast(new Vector3(Target.position.x, nextPosition.y, Target.position.z), Target.forward, out hitInfo, vector2.z + 4f, (int)world, QueryTriggerInteraction.Ignore))
+		if (Physics.Raycast(new Vector3(Target.position.x, nextPosition.y, Target.position.z), Target.forward, out hitInfo, localPosition.z + 4f, (int)world, QueryTriggerInteraction.Ignore))
 		{
-			vector = Target.TransformPoint(vector2.x, vector2.y, hitInfo.distance - 4f);
+			position = Target.TransformPoint(localPosition.x, localPosition.y, hitInfo.distance - 4f);
 			zPos = Mathf.Lerp(zPos, hitInfo.distance - 4f, Time.fixedDeltaTime * 10f);
 		}
 		// Height eases from 200 m to 10 m above the target over the first 5 s of the chase.
-		float num2 = Target.position.y + Mathf.SmoothStep(200f, 10f, timer / 5f);
-		vector.y = num2;
-		vector.x = Mathf.Lerp(nextPosition.x, vector.x, Time.fixedDeltaTime * 0.5f);
-		vector.z = Mathf.Lerp(nextPosition.z, vector.z, Time.fixedDeltaTime * 0.5f);
-		vector.y = Mathf.Lerp(nextPosition.y, vector.y, Time.fixedDeltaTime * 2f);
-		vector = Target.InverseTransformPoint(vector);
+		float height = Target.position.y + Mathf.SmoothStep(200f, 10f, timer / 5f);
+		position.y = height;
+		position.x = Mathf.Lerp(nextPosition.x, position.x, Time.fixedDeltaTime * 0.5f);
+		position.z = Mathf.Lerp(nextPosition.z, position.z, Time.fixedDeltaTime * 0.5f);
+		position.y = Mathf.Lerp(nextPosition.y, position.y, Time.fixedDeltaTime * 2f);
+		position = Target.InverseTransformPoint(position);
 		// Keeps the helicopter no more than 10 m behind the car.
-		vector.z = Mathf.Max(vector.z, -10f);
-		m_transform.position = Target.TransformPoint(vector);
+		position.z = Mathf.Max(position.z, -10f);
+		m_transform.position = Target.TransformPoint(position);
 		// Keeps at least 6 m above ground under the helicopter.
 		if (Physics.Raycast(m_transform.position + Vector3.up, Vector3.down, out hitInfo, 7f, (int)ground, QueryTriggerInteraction.Ignore))
 		{
-			vector = m_transform.position;
-			vector.y = hitInfo.point.y + 6f;
-			m_transform.position = vector;
+			position = m_transform.position;
+			position.y = hitInfo.point.y + 6f;
+			m_transform.position = position;
 		}
 		if (cm.Escaped)
 		{
@@ -379,11 +379,11 @@ public class Helicopter : MonoBehaviour
 		{
 			endChase = true;
 		}
-		Vector3 vector3 = m_transform.position - nextPosition;
-		vector3.y = 0f;
+		Vector3 travel = m_transform.position - nextPosition;
+		travel.y = 0f;
 		// Yaws toward horizontal travel direction; a zero move gives a zero LookRotation vector,
 		// which Unity reports and turns into identity.
-		m_transform.rotation = Quaternion.Lerp(nextRotation, Quaternion.LookRotation(vector3), Time.fixedDeltaTime);
+		m_transform.rotation = Quaternion.Lerp(nextRotation, Quaternion.LookRotation(travel), Time.fixedDeltaTime);
 		nextPosition = m_transform.position;
 		nextRotation = m_transform.rotation;
 		lastLocalVelocity = localVelocity;
