@@ -509,10 +509,10 @@ public class CarPhysics : MonoBehaviour
         return CalculateTopSpeed(force, gearRatio, gears[gears.Length - 1], GearMultiplier);
     }
 
-    public static float CalculateTopSpeed(float force, float gearRatio, float gear, float GearMultiplier)
+    public static float CalculateTopSpeed(float force, float gearRatio, float upshiftSpeed, float GearMultiplier)
     {
         Gear g = new Gear();
-        g.upshiftSpeed = gear;
+        g.upshiftSpeed = upshiftSpeed;
 
         return CalculateTopSpeed(force, gearRatio, g, GearMultiplier);
     }
@@ -1426,13 +1426,13 @@ public class CarPhysics : MonoBehaviour
                             {
                                 shiftSpeeds *= 0.95f;
                             }
-                            float shiftSpeedsd = -1;
+                            float downshiftSpeed = -1;
                             if (lastGear > 0)
                             {
                                 // Downshift point: the lower of 75% of this gear's shift speed and
                                 // 20 below the previous gear's shift speed. First gear keeps -1
                                 // and so never downshifts here.
-                                shiftSpeedsd = Mathf.Min(shiftSpeeds * 0.75f, CalculateShiftSpeeds(Gears[lastGear - 1].upshiftSpeed, gearRatio, GearMultiplier) - 20);
+                                downshiftSpeed = Mathf.Min(shiftSpeeds * 0.75f, CalculateShiftSpeeds(Gears[lastGear - 1].upshiftSpeed, gearRatio, GearMultiplier) - 20);
                             }
                             // Forward revs track speed over the gear's redline. At 50 mph with a
                             // 100 mph redline, that is 4000 RPM before flare.
@@ -1513,7 +1513,7 @@ public class CarPhysics : MonoBehaviour
                             {
                                 ShiftUp();
                             }
-                            if (speed <= shiftSpeedsd)
+                            if (speed <= downshiftSpeed)
                             {
                                 ShiftDown();
                             }
@@ -3028,18 +3028,18 @@ public class CarPhysics : MonoBehaviour
         // Throws if WaypointTraffic.AllWaypoints is empty. The facing direction is taken from the
         // nearest waypoint's first successor; without one it stays world forward.
         Transform nearestWaypoint = WaypointTraffic.AllWaypoints[0].transform;
-        Vector3 nextWaypoint = Vector3.forward;
+        Vector3 roadDirection = Vector3.forward;
         float closest = float.MaxValue;
         for (int i = 0; i < WaypointTraffic.AllWaypoints.Count; i++)
         {
-            float test = (m_transform.position - WaypointTraffic.AllWaypoints[i].transform.position).sqrMagnitude;
-            if (test < closest)
+            float sqrDistance = (m_transform.position - WaypointTraffic.AllWaypoints[i].transform.position).sqrMagnitude;
+            if (sqrDistance < closest)
             {
-                closest = test;
+                closest = sqrDistance;
                 nearestWaypoint = WaypointTraffic.AllWaypoints[i].transform;
                 if (WaypointTraffic.AllWaypoints[i].nextWaypoints.Count > 0)
                 {
-                    nextWaypoint = WaypointTraffic.AllWaypoints[i].nextWaypoints[0].transform.position - nearestWaypoint.position;
+                    roadDirection = WaypointTraffic.AllWaypoints[i].nextWaypoints[0].transform.position - nearestWaypoint.position;
                 }
             }
         }
@@ -3048,7 +3048,7 @@ public class CarPhysics : MonoBehaviour
         m_transform.position = nearestWaypoint.position;
         // Zeroing both velocities before the teleport keeps the car from carrying its fall into
         // the new position.
-        m_transform.forward = nextWaypoint;
+        m_transform.forward = roadDirection;
     }
 
     public float GetSpeedFloat(Unit unit)
