@@ -283,8 +283,8 @@ public class ChaseAI : MonoBehaviour
 		// method undoes this, so no early return may be added in between.
 		SetLayers();
 
-		Vector3 V = CP.attachedRigidbody.velocity;
-		Vector3 TV = m_Target.attachedRigidbody.velocity;
+		Vector3 velocity = CP.attachedRigidbody.velocity;
+		Vector3 targetVelocity = m_Target.attachedRigidbody.velocity;
 
 		float sqrDist = (m_transform.position - targetTransform.position).sqrMagnitude;
 		Distance = Mathf.Sqrt(sqrDist);
@@ -349,13 +349,13 @@ public class ChaseAI : MonoBehaviour
 		if (!Ram)
 		{
 			//if traffic slows down or target overtakes, prepare for braking
-			if ((V - TV).sqrMagnitude > (sqrDist + 25f/*5m*/) && (mySpeed > targetSpeed) && (mySpeed > 45f))
+			if ((velocity - targetVelocity).sqrMagnitude > (sqrDist + 25f/*5m*/) && (mySpeed > targetSpeed) && (mySpeed > 45f))
 			{
 				predictedBlock = true;
 			}
 		}
 
-		var targetDirection = (TV).normalized;
+		var targetDirection = (targetVelocity).normalized;
 		targetTracker.localPosition = half;
 		targetTracker.LookAt(targetTransform.position);
 		float angleToTarget = Vector3.Dot(targetTracker.forward, m_transform.forward);
@@ -371,7 +371,7 @@ public class ChaseAI : MonoBehaviour
 		velocityTracker.localPosition = half;
 		// Aims at the point the target will reach in one third of a second at its current
 		// velocity.
-		velocityTracker.LookAt(targetTransform.position + TV / 3f);
+		velocityTracker.LookAt(targetTransform.position + targetVelocity / 3f);
 		float trackAngle = Vector3.Dot(velocityTracker.forward, m_transform.forward);
 
 		// If the lead point falls behind this car, it follows the target's travel direction
@@ -389,9 +389,8 @@ public class ChaseAI : MonoBehaviour
 		float aim = Vector3.Dot(CP.VelocityNormalized, targetDirection);
 
 		RaycastHit hit;
-		Vector3 localVelocity = m_transform.InverseTransformDirection(V);
-		float V2 = localVelocity.z;
-        float VSeek = mySpeed * 0.9f;
+		Vector3 localVelocity = m_transform.InverseTransformDirection(velocity);
+		float forwardSpeed = localVelocity.z;
 		float predictedSteer = 1.2f;
 		float rightDV = 0f;
 		float centerDV = 0f;
@@ -403,16 +402,16 @@ public class ChaseAI : MonoBehaviour
 		{
 			//anti-calculation field; it is anti lead because it doesn't lead the target but it leads the AI to not collide with anything
 			//center velocity tracker
-			if (Physics.Raycast(velocityTracker.position, velocityTracker.forward, out hit, V2, CollisionLayers, QueryTriggerInteraction.Ignore))
+			if (Physics.Raycast(velocityTracker.position, velocityTracker.forward, out hit, forwardSpeed, CollisionLayers, QueryTriggerInteraction.Ignore))
 			{
 				float dV;
 				if (hit.rigidbody)
 				{
-					dV = V2 - m_transform.InverseTransformDirection(hit.rigidbody.velocity).z;
+					dV = forwardSpeed - m_transform.InverseTransformDirection(hit.rigidbody.velocity).z;
 				}
 				else
 				{
-					dV = V2;
+					dV = forwardSpeed;
 				}
 				centerDV = CarPhysics.CalculateDV(dV, hit.distance);
 			}
@@ -421,18 +420,18 @@ public class ChaseAI : MonoBehaviour
 			if (Physics.Raycast(velocityTracker.position + -velocityTracker.right * leftHorizontalDistance,
 			    velocityTracker.forward,
 			    out hit,
-			    V2,
+			    forwardSpeed,
 			    CollisionLayers,
 			    QueryTriggerInteraction.Ignore))
 			{
 				float dV;
 				if (hit.rigidbody)
 				{
-					dV = V2 - m_transform.InverseTransformDirection(hit.rigidbody.velocity).z;
+					dV = forwardSpeed - m_transform.InverseTransformDirection(hit.rigidbody.velocity).z;
 				}
 				else
 				{
-					dV = V2;
+					dV = forwardSpeed;
 				}
 				leftDV = CarPhysics.CalculateDV(dV, hit.distance);
 			}
@@ -441,18 +440,18 @@ public class ChaseAI : MonoBehaviour
 			if (Physics.Raycast(velocityTracker.position + velocityTracker.right * rightHorizontalDistance,
 			    velocityTracker.forward,
 			    out hit,
-			    V2,
+			    forwardSpeed,
 			    CollisionLayers,
 			    QueryTriggerInteraction.Ignore))
 			{
 				float dV;
 				if (hit.rigidbody)
 				{
-					dV = V2 - m_transform.InverseTransformDirection(hit.rigidbody.velocity).z;
+					dV = forwardSpeed - m_transform.InverseTransformDirection(hit.rigidbody.velocity).z;
 				}
 				else
 				{
-					dV = V2;
+					dV = forwardSpeed;
 				}
 				rightDV = CarPhysics.CalculateDV(dV, hit.distance);
 			}
@@ -473,7 +472,7 @@ public class ChaseAI : MonoBehaviour
 					float dist2 = 9000f;
 					//steer right
 					if(Physics.Raycast(velocityTracker.position,
-					                    m_transform.TransformDirection(0.44721360f,0f,0.89442720f),out hit, V2,
+					                    m_transform.TransformDirection(0.44721360f,0f,0.89442720f),out hit, forwardSpeed,
 					                     CollisionLayers, QueryTriggerInteraction.Ignore))
 					{
 						dist1 = hit.distance;
@@ -481,7 +480,7 @@ public class ChaseAI : MonoBehaviour
 
 					//steer left
 					if(Physics.Raycast(velocityTracker.position,
-					                    m_transform.TransformDirection(-0.44721360f,0f,0.89442720f),out hit, V2,
+					                    m_transform.TransformDirection(-0.44721360f,0f,0.89442720f),out hit, forwardSpeed,
 					                     CollisionLayers, QueryTriggerInteraction.Ignore))
 					{
 						dist2 = hit.distance;

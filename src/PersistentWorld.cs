@@ -958,9 +958,9 @@ public class PersistentWorld : MonoBehaviour {
 		{
 			ArrayPrefs.SetBool("SaveRace",true);
 			//save race
-			RaceInitializer race_stuff = RaceInitializer.instance;
-			PlayerPrefs.SetFloat("RaceTime",race_stuff.RaceTime);
-			ArrayPrefs.SetBool("FinishedCountdown",race_stuff.FinishedCountdown);
+			RaceInitializer race_initializer = RaceInitializer.instance;
+			PlayerPrefs.SetFloat("RaceTime",race_initializer.RaceTime);
+			ArrayPrefs.SetBool("FinishedCountdown",race_initializer.FinishedCountdown);
 			//Save the player
 			PlayerPrefs.SetInt("PlayerProgress",RaceProgress.player.progress);
 			// The player's next waypoint is saved by position, and the loader matches it within
@@ -977,29 +977,29 @@ public class PersistentWorld : MonoBehaviour {
 				PlayerPrefs.SetInt("OptionalAdd",RaceProgress.player.OptionalAdd);
 			}
 				
-			if(race_stuff.cars.Count > 1) //can be false for command sprints or if you load after you won
+			if(race_initializer.cars.Count > 1) //can be false for command sprints or if you load after you won
 			{
-				for(int i = 1; i < race_stuff.cars.Count; i ++)
+				for(int i = 1; i < race_initializer.cars.Count; i ++)
 				{
 					// Opponent keys start at 0 because cars[0] is the player.
 					int carID = i -1;
 					//Save the racers (progress and spawning waypoint)
-					RaceProgress currentProgress = race_stuff.cars[i].GetComponent<RaceProgress>();
-					RaceAI currentAI = race_stuff.cars[i].GetComponent<RaceAI>();
+					RaceProgress currentProgress = race_initializer.cars[i].GetComponent<RaceProgress>();
+					RaceAI currentAI = race_initializer.cars[i].GetComponent<RaceAI>();
 					
 					PlayerPrefs.SetInt("RacerProgress_" + carID, currentProgress.progress);
 					ArrayPrefs.SetVector3("RacerTarget_" + carID, currentAI.nextWaypoint.position);
 					ArrayPrefs.SetVector3("RacerProgressTarget_" + carID, currentProgress.nextWaypoint.position);
 				
 					PlayerPrefs.SetFloat("RacerSpeed_" + carID, currentAI.maxSpeed);
-					ArrayPrefs.SetVector3("RacerPosition_" + carID, race_stuff.cars[i].transform.position);
+					ArrayPrefs.SetVector3("RacerPosition_" + carID, race_initializer.cars[i].transform.position);
 					// This uses the AI's velocity, not the rigidbody's.
 					ArrayPrefs.SetVector3("RacerVelocity_" + carID, currentAI.velocity);
-					ArrayPrefs.SetVector3("RacerAngularVelocity_" + carID, race_stuff.cars[i].attachedRigidbody.angularVelocity);
-					ArrayPrefs.SetVector3("RacerRotation_" + carID, race_stuff.cars[i].transform.eulerAngles);
+					ArrayPrefs.SetVector3("RacerAngularVelocity_" + carID, race_initializer.cars[i].attachedRigidbody.angularVelocity);
+					ArrayPrefs.SetVector3("RacerRotation_" + carID, race_initializer.cars[i].transform.eulerAngles);
 				
 					//Save Racer Health
-					CarDamage racerDamage = race_stuff.cars[i].GetComponent<CarDamage>();
+					CarDamage racerDamage = race_initializer.cars[i].GetComponent<CarDamage>();
 					PlayerPrefs.SetFloat("RacerDamageFront_" + carID, racerDamage.frontHealth);
 					PlayerPrefs.SetFloat("RacerDamageBack_" + carID, racerDamage.backHealth);
 					PlayerPrefs.SetFloat("RacerDamageRight_" + carID, racerDamage.rightHealth);
@@ -1017,9 +1017,9 @@ public class PersistentWorld : MonoBehaviour {
 						ArrayPrefs.SetBool("RacerHoodDamage_" + carID, false);
 					}
 					
-					RacerCustomizer _RC = race_stuff.cars[i].GetComponentInChildren<RacerCustomizer>();
+					RacerCustomizer _RC = race_initializer.cars[i].GetComponentInChildren<RacerCustomizer>();
 					
-					if(race_stuff != null)//used for pursuit races
+					if(race_initializer != null)//used for pursuit races
 					{
 						RacerCustomizer.CustomSettings current = _RC.settings;
 						// Racers that have a Mat in their settings are marked as not saved, and

@@ -198,15 +198,15 @@ public class Train : MonoBehaviour
 	}
 	void MoveTrain(int i)
 	{
-		int Train = i;
-		while(Train >= TrainCount)
+		int slot = i;
+		while(slot >= TrainCount)
 		{
-			Train -= TrainCount;
+			slot -= TrainCount;
 		}
 		float totalToOrder = Mathf.Floor((float)i / (float)TrainCount);
 		// Each car sits at progress plus its slot times spacing, and each set is offset by its
 		// share of the loop. For example, 2 sets on a 1000 m loop start 500 m apart.
-		float DistFromStart = progress + Train * TrainSpacing + (totalToOrder / TotalTrains) * TotalDistance;
+		float DistFromStart = progress + slot * TrainSpacing + (totalToOrder / TotalTrains) * TotalDistance;
 		int DistanceIndex = Index;
 		while(DistFromStart > Distances[DistanceIndex])
 		{
