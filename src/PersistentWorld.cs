@@ -903,12 +903,12 @@ public class PersistentWorld : MonoBehaviour {
 			}
 			else
 			{
-				if(!traffic[i].GetComponent<TrafficCar>().Target)
+				TrafficCar _TC = traffic[i].GetComponent<TrafficCar>();
+				if(!_TC.Target)
 				{
 					continue;
 				}
 				PlayerPrefs.SetString("Inactive Cop Name_" + inactiveCopCount, traffic[i].gameObject.name.Replace("(Clone)",string.Empty).Trim());
-				TrafficCar _TC = traffic[i].GetComponent<TrafficCar>();
 				ArrayPrefs.SetVector3("Inactive Cop Position_" + inactiveCopCount, _TC.transform.position);
 				ArrayPrefs.SetVector3("Inactive Cop Rotation_" + inactiveCopCount, _TC.transform.eulerAngles);
 				PlayerPrefs.SetFloat("Inactive Cop Speed_" + inactiveCopCount, _TC.CurrentSpeed);
