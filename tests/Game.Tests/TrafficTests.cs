@@ -5,14 +5,20 @@ using Xunit;
 /// <summary>Traffic and the city around the player, in the open world.</summary>
 public class TrafficTests : JobTest
 {
-    [Fact]
-    public void TrafficSpawnsInTheRingFollowsItsWaypointsAndReturnsToThePoolFarAway()
+    /// <summary>The managers, the camera, a pool of one traffic car and the traffic spawner.</summary>
+    static void Traffic()
     {
         City.Managers();
         City.Make<Camera>("Main Camera", c => c.gameObject.AddComponent<CameraManager>());
         GameObject prefab = City.TrafficCarPrefab();
         City.Make<TrafficPool>("TrafficPool", p => { p.Prefabs = new[] { prefab }; p.SpawnAmount = new[] { 1 }; });
         City.Make<TrafficSpawner>("TrafficSpawner");
+    }
+
+    [Fact]
+    public void TrafficSpawnsInTheRingFollowsItsWaypointsAndReturnsToThePoolFarAway()
+    {
+        Traffic();
         // A road leading away from the camera: only its first waypoint is in the spawn ring.
         WaypointTraffic end = City.Waypoint(new Vector3(0, 0, -270), false);
         WaypointTraffic middle = City.Waypoint(new Vector3(0, 0, -230), false, end);
@@ -35,11 +41,7 @@ public class TrafficTests : JobTest
     [Fact]
     public void TrafficDoesNotSpawnIntoACarStandingOnItsWaypoint()
     {
-        City.Managers();
-        City.Make<Camera>("Main Camera", c => c.gameObject.AddComponent<CameraManager>());
-        GameObject prefab = City.TrafficCarPrefab();
-        City.Make<TrafficPool>("TrafficPool", p => { p.Prefabs = new[] { prefab }; p.SpawnAmount = new[] { 1 }; });
-        City.Make<TrafficSpawner>("TrafficSpawner");
+        Traffic();
         WaypointTraffic middle = City.Waypoint(new Vector3(0, 0, -230), false, City.Waypoint(new Vector3(0, 0, -270), false));
         City.Waypoint(new Vector3(0, 0, -210), true, middle);
         City.Make<BoxCollider>("Stopped car", b => { b.size = new Vector3(2, 2, 4); b.transform.position = new Vector3(0, 1, -210); });
