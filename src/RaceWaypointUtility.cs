@@ -70,7 +70,7 @@ public class RaceWaypointUtility : MonoBehaviour {
 		if (Waypoints.Count > 0)
 		{
 			RaceWaypoints thisWaypoint = Waypoints[Waypoints.Count - 1];
-			thisWaypoint.next = waypointPosition;
+			thisWaypoint.SetNext(waypointPosition);
 
 			BoxCollider c = thisWaypoint.gameObject.GetComponent<BoxCollider>();
 			//First, set rotation to LookRotation to get rough axis for creating boxCollider

@@ -130,6 +130,7 @@ public class LevelToolTests : JobTest
         {
             Assert.Equal("Waypoint" + i, path[i].name);
             Assert.Same(path[i + 1].transform, path[i].next);
+            Assert.Same(path[i + 1], path[i].next1);
             Assert.True(path[i + 1].transform.position.z > path[i].transform.position.z);
         }
         // Five above the ground, straight down the road, the box from side to side where no wall is hit.
