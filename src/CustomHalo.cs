@@ -127,6 +127,7 @@ public class CustomHalo : MonoBehaviour {
         // A cutoff outside (-1, 1) disables angle culling, as a dot product of unit vectors never
         // leaves that range.
         if (TurnCutoff >= 1f || TurnCutoff <= -1f) {
+            meshRenderer.enabled = true;
             MeshColor.a = alphaMultiplier;
         }
         else {

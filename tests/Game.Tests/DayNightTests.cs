@@ -97,5 +97,12 @@ public class DayNightTests : JobTest
             StandIn.Step();
             Assert.Equal(alpha, quad.mesh.colors[0].a, 3);
         }
+        // Out of reach it is hidden; back up close it shows again.
+        camera.transform.position = new Vector3(0f, 0f, -160f);
+        StandIn.Step();
+        Assert.False(quad.GetComponent<MeshRenderer>().enabled);
+        camera.transform.position = new Vector3(0f, 0f, -60f);
+        StandIn.Step();
+        Assert.True(quad.GetComponent<MeshRenderer>().enabled);
     }
 }
