@@ -7,11 +7,11 @@ public class setparent : MonoBehaviour
     public string ObjectTag;
     private void OnEnable()
     {
-        // With findtag set, only the parent field is filled in. The transform itself is not
-        // re-parented on this pass.
+        // With findtag set, the parent is the object tagged ObjectTag.
         if (findtag == true)
         {
             this.parent = GameObject.FindWithTag(ObjectTag).transform;
+            this.transform.parent = this.parent;
         }
         else
         {
